@@ -536,7 +536,7 @@ public class Client : Sql.IdObject<Client>
 		// The member is mapped to its column name. An unmapped member gives an empty column name
 		// in the statement.
 		string cmd = string.Format("update clients set {0} = {1} where id = {2}", FieldName(member), SqlMacros.SqlValue(newValue), id_);
-		if( Sql.ExecuteOnRow(SqlMacros.QueryCommand(cmd,conn,tran), ref err) )
+		if( ExecuteOnRow(SqlMacros.QueryCommand(cmd,conn,tran), ref err) )
 		{
 			set(member, newValue);
 			
@@ -598,7 +598,7 @@ public class Client : Sql.IdObject<Client>
 				AddParameter(qc, "@lastname", LastName);
 				// The SSN is stored in its dashed report form when it has 9 characters.
 				AddParameter(qc, "@ssn", SSNReport);
-				if(Sql.InsertRow(qc, ref id, ref err))
+				if(InsertRow(qc, ref id, ref err))
 				{
 					// The id is set before the history record is written, so the client keeps its
 					// new id even if the history write fails.
@@ -1291,7 +1291,7 @@ public class Client : Sql.IdObject<Client>
 		{
 			// The item's own values are packed and stored as Base64 under root, followed by one
 			// record element per child.
-			string xml = "<"+tag+" id='"+this.Id+"'><root>"+Convert.ToBase64String(Utils.PackRecord(DbValues,null))+"</root>";
+			string xml = "<"+tag+" id='"+this.Id+"'><root>"+Convert.ToBase64String(CMN.Utils.PackRecord(DbValues,null))+"</root>";
 			foreach (MedicationRecord r in Records)
 			{
 				xml += "\n"+r.ToXML("record",null);
@@ -1323,7 +1323,7 @@ public class Client : Sql.IdObject<Client>
 					}
 					else if(reader.Name == "root")
 					{
-						ok = Utils.UnpackRecord(DbValues,Convert.FromBase64String(reader.ReadString()));
+						ok = CMN.Utils.UnpackRecord(DbValues,Convert.FromBase64String(reader.ReadString()));
 					}
 				}
 				return ok;
@@ -1679,7 +1679,7 @@ public class Client : Sql.IdObject<Client>
 		//--------------
 		public override string ToXML(string tag, string fields = null)
 		{
-			string xml = "<"+tag+" id='"+this.Id+"'><root>"+Convert.ToBase64String(Utils.PackRecord(DbValues,null))+"</root>";
+			string xml = "<"+tag+" id='"+this.Id+"'><root>"+Convert.ToBase64String(CMN.Utils.PackRecord(DbValues,null))+"</root>";
 			foreach (DiagnosisRecord r in Codes9)
 			{
 				xml += "\n"+r.ToXML("record",null);
@@ -1709,7 +1709,7 @@ public class Client : Sql.IdObject<Client>
 					}
 					else if(reader.Name == "root")
 					{
-						ok = Utils.UnpackRecord(DbValues,Convert.FromBase64String(reader.ReadString()));
+						ok = CMN.Utils.UnpackRecord(DbValues,Convert.FromBase64String(reader.ReadString()));
 					}
 				}
 				return ok;
@@ -2139,7 +2139,7 @@ public class Client : Sql.IdObject<Client>
 		//------
 		public override string ToXML(string tag, string fields = null)
 		{
-			string xml = "<"+tag+" id='"+this.Id+"'><root>"+Convert.ToBase64String(Utils.PackRecord(DbValues,null))+"</root>";
+			string xml = "<"+tag+" id='"+this.Id+"'><root>"+Convert.ToBase64String(CMN.Utils.PackRecord(DbValues,null))+"</root>";
 			foreach (Line r in Lines)
 			{
 				xml += "\n"+r.ToXML("record",null);
@@ -2169,7 +2169,7 @@ public class Client : Sql.IdObject<Client>
 					}
 					else if(reader.Name == "root")
 					{
-						ok = Utils.UnpackRecord(DbValues,Convert.FromBase64String(reader.ReadString()));
+						ok = CMN.Utils.UnpackRecord(DbValues,Convert.FromBase64String(reader.ReadString()));
 					}
 				}
 				return ok;
@@ -2484,20 +2484,20 @@ public class Client : Sql.IdObject<Client>
 			{
 				if(mltInfo_ == null)
 				{
-					mltInfo_ = new DBItem<CMN.DictItem>.Dict_t();
-					mltInfo_.Add(0, CMN.DictItem.Special(0,""));
-					mltInfo_.Add(1, CMN.DictItem.Special(1,"One"));
-					mltInfo_.Add(2, CMN.DictItem.Special(2,"First"));
-					mltInfo_.Add(3, CMN.DictItem.Special(3,"Last"));
-					mltInfo_.Add(4, CMN.DictItem.Special(4,"Two"));
-					mltInfo_.Add(5, CMN.DictItem.Special(5,"First, Third"));
-					mltInfo_.Add(6, CMN.DictItem.Special(6,"Second, Forth"));
+					mltInfo_ = new DBItem<DataModel.DictItem>.Dict_t();
+					mltInfo_.Add(0, DataModel.DictItem.Special(0,""));
+					mltInfo_.Add(1, DataModel.DictItem.Special(1,"One"));
+					mltInfo_.Add(2, DataModel.DictItem.Special(2,"First"));
+					mltInfo_.Add(3, DataModel.DictItem.Special(3,"Last"));
+					mltInfo_.Add(4, DataModel.DictItem.Special(4,"Two"));
+					mltInfo_.Add(5, DataModel.DictItem.Special(5,"First, Third"));
+					mltInfo_.Add(6, DataModel.DictItem.Special(6,"Second, Forth"));
 					
 				}
 			}
-			private static DBItem<CMN.DictItem>.Dict_t mltInfo_ = null;
+			private static DBItem<DataModel.DictItem>.Dict_t mltInfo_ = null;
 			//-------------
-			public static CMN.DictItem MonthLimit(MonthLimitType type)
+			public static DataModel.DictItem MonthLimit(MonthLimitType type)
 			{
 				init_mlt();
 				// Monthly limit values outside 0 to 6 make this lookup throw.
@@ -2525,7 +2525,7 @@ public class Client : Sql.IdObject<Client>
 				// Owner 0 means an unsaved schedule, so there is nothing to delete.
 				if(owner == 0)return true;
 				string cmd = "delete from client_schedule_lines where owner = "+owner;
-				return Sql.DeleteRows(SqlMacros.QueryCommand(cmd, conn, tran), ref err) >= 0;
+				return DeleteRows(SqlMacros.QueryCommand(cmd, conn, tran), ref err) >= 0;
 			}
 			//---------------
 			public uint TotalUnits(DateTime date)

@@ -17,7 +17,7 @@ public class DiagnosisRecord : IdObject<DiagnosisRecord>
         if (owner == 0)
             return true;
         var delSQL = "delete from client_diagnosis_entry where owner = " + owner;
-        return Sql.DeleteRows(SqlMacros.QueryCommand(delSQL, conn, tran), ref err) >= 0;
+        return DeleteRows(SqlMacros.QueryCommand(delSQL, conn, tran), ref err) >= 0;
     }
     protected override string DBTable()
     {
@@ -27,7 +27,7 @@ public class DiagnosisRecord : IdObject<DiagnosisRecord>
     public DiagnosisRecord Copy()
     {
         var crec = new DiagnosisRecord();
-        Sql.copy(DbValues, crec.DbValues, null);
+        copy(DbValues, crec.DbValues, null);
         return crec;
     }
 

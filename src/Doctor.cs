@@ -50,7 +50,7 @@ public class Doctor : IdObject<Doctor>
 	public static bool LoadDoctors(IDbConnection conn,IDbTransaction tran)
 	{
         doctors_ = new BaseObject<Doctor>.List_t();
-		return Sql.LoadList<Doctor>(SqlMacros.QueryCommand("select * from doctors", conn, tran),doctors_);
+		return LoadList<Doctor>(SqlMacros.QueryCommand("select * from doctors", conn, tran),doctors_);
 	}
 
 	/// <summary>

@@ -16,7 +16,6 @@ using DataModel;
 using Billing;
 using System.Data;
 using System.IO;
-using KDCFTPUtils;
 
 public class Global
 {

@@ -49,7 +49,7 @@ public class MedicationRecord : IdObject<MedicationRecord>
         if (owner == 0)
             return true;
         var delSQL = "delete from client_medprofile_entry where owner = " + owner;
-        return Sql.DeleteRows(SqlMacros.QueryCommand(delSQL, conn, tran), ref err) >= 0;
+        return DeleteRows(SqlMacros.QueryCommand(delSQL, conn, tran), ref err) >= 0;
     }
     protected override string DBTable()
     {
@@ -59,7 +59,7 @@ public class MedicationRecord : IdObject<MedicationRecord>
     public MedicationRecord Copy()
     {
         var crec = new MedicationRecord();
-        Sql.copy(DbValues, crec.DbValues, null);
+        copy(DbValues, crec.DbValues, null);
         return crec;
     }
 

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using Sql;
 using System.Linq;
 using System.Data;
-using KDC.DomainModel.Clinical;
-using KDCDataLib;
 
 public class PharmacyOld : IdObject<PharmacyOld>
 {
@@ -52,7 +50,7 @@ public class PharmacyOld : IdObject<PharmacyOld>
         // A new list replaces the old one before loading, so a reload never appends to earlier
         // rows.
         pharmacy_ = new BaseObject<PharmacyOld>.List_t();
-        return Sql.LoadList<PharmacyOld>("select * from pharmacy", pharmacy_);
+        return LoadList<PharmacyOld>("select * from pharmacy", pharmacy_);
     }
     public override bool InitMembers(IDbConnection conn, IDbTransaction tran)
     {

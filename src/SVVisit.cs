@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TELBELIADataLib;
 using System.Data;
-using TELBELIA.DomainModel;
 using Common;
-using TELBELIA.Persistence;
 using Newtonsoft.Json;
 
-using CMN = TELBELIA.DomainModel;
-using DBO = TELBELIA.Persistence;
 
 /// <summary>
 /// A supervision visit of one client on one date, with checklist answers kept in two child tables:
@@ -663,7 +658,7 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
             uint visit, ref string err)
         {
             string sql = "delete from " + CMN.DBItem<DField>.DBTable + " where visit = " + visit;
-            int res = Sql.DeleteRows(SqlMacros.QueryCommand(sql, conn, tran), ref err);
+            int res = DeleteRows(SqlMacros.QueryCommand(sql, conn, tran), ref err);
             // Deleting zero rows still counts as success, because only a negative count means an
             // error.
             return res >= 0;
@@ -717,7 +712,7 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
         public static bool DeleteByVisit(IDbConnection conn, IDbTransaction tran, uint visit, ref string err)
         {
             string sql = "delete from " + CMN.DBItem<SField>.DBTable + " where visit = " + visit;
-            int res = Sql.DeleteRows(SqlMacros.QueryCommand(sql, conn, tran), ref err);
+            int res = DeleteRows(SqlMacros.QueryCommand(sql, conn, tran), ref err);
             return res >= 0;
         }
 

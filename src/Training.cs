@@ -37,7 +37,7 @@ public class Training : DBItem<Training>
         // changed.
         var sql = "update personal__dep_application set training_date = {0},changed=1 where department=3 and employee={1}";
         sql = string.Format(sql, SqlMacros.SqlValue(date), employee);
-        return Sql.ExecuteOnRow(SqlMacros.QueryCommand(sql, conn, tran), ref err);
+        return ExecuteOnRow(SqlMacros.QueryCommand(sql, conn, tran), ref err);
     }
     /// <summary>
     /// Stores the training id, for example the one returned by CreateInitial, on the same
@@ -48,6 +48,6 @@ public class Training : DBItem<Training>
         init();
         var sql = "update personal__dep_application set training = {0},changed=1 where department=3 and employee={1}";
         sql = string.Format(sql, training, employee);
-        return Sql.ExecuteOnRow(SqlMacros.QueryCommand(sql, conn, tran), ref err);
+        return ExecuteOnRow(SqlMacros.QueryCommand(sql, conn, tran), ref err);
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Data;
 
-using KDBaseSql;
 using Sql;
 
 public class	WebRobotRequest
@@ -138,7 +137,7 @@ public class	WebRobotRequest
 		IDbConnection conn = BillingDBUtils.OpenBillingConnection;
 		IDbTransaction tran = conn.BeginTransaction();
 
-		bool ret = Sql.ExecuteOnRow(SqlMacros.QueryCommand(cmd, conn, tran), ref errs);
+		bool ret = Record.ExecuteOnRow(SqlMacros.QueryCommand(cmd, conn, tran), ref errs);
 
 		if (ret)
 			tran.Commit();

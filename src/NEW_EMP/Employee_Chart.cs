@@ -7,12 +7,7 @@ using System.Data;
 using Drawing = System.Drawing;
 
 using CMN;
-using CSSTypes;
-using Settings = Utils.Settings;
-using EDI.Constants;
-using Utils;
 
-using A=Account_Books.Transaction;
 
 namespace NEW_EMP
 {
@@ -90,7 +85,7 @@ namespace NEW_EMP
         public static bool Load(System.Data.IDbConnection conn, List<IEmployeeItem> items)
         {
             List_t registered = new List_t();
-            var bRes = LoadList(sql.database.Command(conn, null, "select * from " + DBTable, null), registered);
+            var bRes = LoadList(SqlMacros.QueryCommand("select * from " + DBTable, conn, null), registered);
             if (bRes)
                 foreach (var reg in registered)
                     items.Add(reg);

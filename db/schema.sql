@@ -1,0 +1,170 @@
+-- The program's database: the tables and columns that the joined code reads and writes.
+-- Loaded by db/start.sh into the database named in config.cfg.
+
+create table users (
+  id int unsigned not null auto_increment primary key,
+  name varchar(64) not null,
+  roles varchar(255) not null default '',
+  developer tinyint(1) not null default 0
+);
+
+create table history (
+  id int unsigned not null auto_increment primary key,
+  obj_id int unsigned not null default 0,
+  obj_type int unsigned not null default 0,
+  obj_value text,
+  ref_value int not null default 0,
+  user_id int unsigned not null default 0,
+  date datetime,
+  key (obj_type, obj_id)
+);
+
+create table clients (
+  id int unsigned not null auto_increment primary key,
+  firstName varchar(64), lastName varchar(64), midName varchar(64),
+  d_referral date, d_contact date, d_admission date, d_sof date, d_discharge date, d_birth date,
+  real_birthday tinyint(1) not null default 1,
+  address varchar(128), city varchar(64), room varchar(32), state varchar(16), zip varchar(16),
+  phone1 varchar(32), phone2 varchar(32), phoneext1 varchar(16), phoneext2 varchar(16),
+  county int unsigned, sex varchar(8), marital int unsigned, race int unsigned, culture int unsigned,
+  language varchar(255), doctor int unsigned, nurse int unsigned, nurse1 int unsigned, pharmacy int unsigned,
+  ssn varchar(11), medicaid varchar(32) not null default '', medicare varchar(32),
+  medicaidA tinyint(1) not null default 0, medicaidB tinyint(1) not null default 0,
+  medicaidC tinyint(1) not null default 0, medicaidD tinyint(1) not null default 0,
+  privInsurance varchar(128), indigent tinyint(1) not null default 0, privpay tinyint(1) not null default 0,
+  casemanager int unsigned, hospital1 int unsigned, hospital2 int unsigned,
+  emname1 varchar(128), emphone1h varchar(32), emphone1w varchar(32), emphoneext1h varchar(16), emphoneext1w varchar(16), emrel1 varchar(64),
+  emname2 varchar(128), emphone2h varchar(32), emphone2w varchar(32), emphoneext2h varchar(16), emphoneext2w varchar(16), emrel2 varchar(64),
+  allergies text, advDir tinyint(1) not null default 0, livWill tinyint(1) not null default 0, admission text,
+  r_address varchar(128), r_city varchar(64), r_room varchar(32), r_state varchar(16), r_zip varchar(16), r_county int unsigned,
+  mapaddress varchar(255) not null default '',
+  group_1 tinyint(1) not null default 0,
+  codes varchar(255), specmark int unsigned
+);
+
+create table client_filters (
+  id int unsigned not null auto_increment primary key,
+  userId int unsigned not null, name varchar(16), program varchar(255)
+);
+
+create table client_notes (
+  id int unsigned not null auto_increment primary key,
+  uid int unsigned not null default 0, client int unsigned not null, date datetime, text text
+);
+
+create table client_tbtest (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, xray tinyint(1) not null default 0, result int unsigned not null default 0
+);
+
+create table client_emroom (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, hospital varchar(128), notes text
+);
+
+create table client_enroll (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, value int unsigned not null, date date, dateto date
+);
+
+create table client_programs (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, program int unsigned not null, date date, dateto date
+);
+
+create table client_diagnosis (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, icd10 text, date date, dateto date
+);
+
+create table client_diagnosis_entry (
+  id int unsigned not null auto_increment primary key,
+  owner int unsigned not null, code varchar(16), billing tinyint(1) not null default 0, sort int not null default 0
+);
+
+create table client_medprofile (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, dateto date
+);
+
+create table client_medprofile_entry (
+  id int unsigned not null auto_increment primary key,
+  owner int unsigned not null, name varchar(128), dose varchar(64), route varchar(64), comment varchar(255),
+  control tinyint(1) not null default 0
+);
+
+create table medication (id int unsigned not null auto_increment primary key, name varchar(128));
+create table drugdose (id int unsigned not null auto_increment primary key, name varchar(64));
+create table frequency (id int unsigned not null auto_increment primary key, name varchar(64));
+
+create table client_ccp (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, dateto date, smi varchar(255), symp varchar(255)
+);
+
+create table client_ccp_records (
+  id int unsigned not null auto_increment primary key,
+  owner int unsigned not null, code varchar(32) not null, value text
+);
+
+create table client_schedule (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, dateto date
+);
+
+create table client_schedule_lines (
+  id int unsigned not null auto_increment primary key,
+  owner int unsigned not null, sort int not null default 0, totallen int unsigned not null default 0,
+  monthlimit int unsigned not null default 0, start datetime, weekplan char(7), employee int unsigned not null default 0,
+  code varchar(8)
+);
+
+create table county (id int unsigned not null auto_increment primary key, name varchar(64));
+create table marital (id int unsigned not null auto_increment primary key, name varchar(64));
+create table hospital (id int unsigned not null auto_increment primary key, name varchar(128));
+create table cultures (id int unsigned not null auto_increment primary key, name varchar(64));
+create table races (id int unsigned not null auto_increment primary key, name varchar(64), q varchar(16));
+create table spec_marks (id int unsigned not null auto_increment primary key, name varchar(64));
+
+create table cancel_reasons (
+  id int unsigned not null auto_increment primary key,
+  code varchar(16), name varchar(128), mcode int not null default 0
+);
+
+create table doctors (
+  id int unsigned not null auto_increment primary key,
+  name varchar(128), phone varchar(32), fax varchar(32), phoneext varchar(16), faxext varchar(16), upin varchar(32), address varchar(255)
+);
+
+create table nurse (
+  id int unsigned not null auto_increment primary key,
+  name varchar(128), userId int unsigned not null default 0
+);
+
+create table pharmacy (
+  id int unsigned not null auto_increment primary key,
+  name varchar(128), phone varchar(32), fax varchar(32), phoneext varchar(16), faxext varchar(16)
+);
+
+create table icd9 (code varchar(16) not null primary key, description varchar(255));
+
+create table case_managers (
+  id int unsigned not null auto_increment primary key,
+  name varchar(128), phone varchar(32), fax varchar(32), email varchar(128)
+);
+
+create table medicaid_providers (
+  id int unsigned not null auto_increment primary key,
+  alias varchar(32), provider_id varchar(32), name varchar(128), city varchar(64), type int not null default 0
+);
+
+create table personal__trainings (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned not null, date date, title varchar(128), initial tinyint(1) not null default 0, changed tinyint(1) not null default 0
+);
+
+create table personal__dep_application (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned not null, department int unsigned not null, training_date date, training int unsigned,
+  changed tinyint(1) not null default 0
+);

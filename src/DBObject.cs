@@ -1,0 +1,6 @@
+/*
+ * A row of any query, read by column name.
+ */
+public class DBObject : Sql.BaseObject<DBObject>
+{
+}

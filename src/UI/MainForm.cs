@@ -1,0 +1,28 @@
+/*
+ * The main window: a menu with an item for each screen of the program.
+ */
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace UI
+{
+    public class MainForm : Form
+    {
+        private MenuStrip menu = new MenuStrip();
+
+        public MainForm()
+        {
+            Text = "Day Care - " + CMN.User.Current.Name;
+            ClientSize = new Size(640, 400);
+            StartPosition = FormStartPosition.CenterScreen;
+            MainMenuStrip = menu;
+            Controls.Add(menu);
+        }
+
+        private void add(string text, EventHandler click)
+        {
+            menu.Items.Add(new ToolStripMenuItem(text, null, click));
+        }
+    }
+}

@@ -1,0 +1,56 @@
+/*
+ * The test database: daycare_test (and daycare_test_billing) on the local server that db/start.sh
+ * runs, made anew from db/schema.sql and db/seed.sql for each test class that asks for it.
+ */
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using MySqlConnector;
+
+public static class TestDb
+{
+    static TestDb()
+    {
+        Global.Config.Path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../config.cfg");
+        Global.Config.Reconfig();
+        DBUtils.DataBase = "daycare_test";
+        Client.Init();
+    }
+
+    /// <summary>
+    /// Makes the test database anew, signs in the seed user and loads the lists.
+    /// </summary>
+    public static IDbConnection Reset(params string[] extraSql)
+    {
+        DBUtils.Close();
+        using (MySqlConnection c = new MySqlConnection(DBUtils.ConnectionString("")))
+        {
+            c.Open();
+            Run(c, "drop database if exists daycare_test; create database daycare_test; use daycare_test;");
+            Run(c, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db/schema.sql")));
+            Run(c, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db/seed.sql")));
+            foreach (string sql in extraSql) Run(c, sql);
+        }
+        IDbConnection conn = DBUtils.OpenConnection;
+        CMN.User.LoadUsers("select * from users", conn, null);
+        CMN.User.Current = CMN.User.Find("admin");
+        Billing.MedicaidProvider.Load(conn, null);
+        if (!Global.InitDictionaries(conn, null)) throw new Exception(Sql.Record.LastError);
+        return conn;
+    }
+
+    public static void Run(IDbConnection c, string sql)
+    {
+        IDbCommand cmd = c.CreateCommand();
+        cmd.CommandText = sql;
+        cmd.ExecuteNonQuery();
+    }
+
+    public static object Scalar(string sql)
+    {
+        IDbCommand cmd = DBUtils.OpenConnection.CreateCommand();
+        cmd.CommandText = sql;
+        return cmd.ExecuteScalar();
+    }
+}
