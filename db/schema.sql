@@ -115,7 +115,7 @@ create table client_schedule (
 create table client_schedule_lines (
   id int unsigned not null auto_increment primary key,
   owner int unsigned not null, sort int not null default 0, totallen int unsigned not null default 0,
-  monthlimit int unsigned not null default 0, start datetime, weekplan char(7), employee int unsigned not null default 0,
+  monthlimit int unsigned not null default 0, start datetime, weekplan varchar(7), employee int unsigned not null default 0,
   code varchar(8)
 );
 

@@ -6,7 +6,7 @@ using Common;
 using TELBELIA;
 using TELBELIA.DomainModel;
 
-using RepTable = Report.Table;
+using RepTable;
 
 namespace Reports {
 

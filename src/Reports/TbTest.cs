@@ -9,9 +9,7 @@ using Common;
 using Util;
 using TELBELIA;
 using TELBELIA.DomainModel;
-using RepTable = Report.Table;
-using RepPageSettings = Report.PageSettings;
-using RepColumn = Report.Column;
+using RepTable;
 
 namespace Reports {
     /// <summary>

@@ -37,7 +37,7 @@ public class StartTests
         {
             Global.Config.Path = old;
             Global.Config.Reconfig();
-            DBUtils.DataBase = "daycare_test";
+            DBUtils.DataBase = TestDb.Name;
         }
     }
 

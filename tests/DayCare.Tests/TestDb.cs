@@ -1,6 +1,6 @@
 /*
- * The test database: daycare_test (and daycare_test_billing) on the local server that db/start.sh
- * runs, made anew from db/schema.sql and db/seed.sql for each test class that asks for it.
+ * The test database: daycare_test (or the name in DAYCARE_TEST_DB) on the local server that
+ * db/start.sh runs, made anew from db/schema.sql and db/seed.sql for each test that asks for it.
  */
 using System;
 using System.Collections.Generic;
@@ -14,9 +14,11 @@ public static class TestDb
     {
         Global.Config.Path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../config.cfg");
         Global.Config.Reconfig();
-        DBUtils.DataBase = "daycare_test";
+        DBUtils.DataBase = Name;
         Client.Init();
     }
+
+    public static readonly string Name = Environment.GetEnvironmentVariable("DAYCARE_TEST_DB") ?? "daycare_test";
 
     /// <summary>
     /// Makes the test database anew, signs in the seed user and loads the lists.
@@ -27,7 +29,7 @@ public static class TestDb
         using (MySqlConnection c = new MySqlConnection(DBUtils.ConnectionString("")))
         {
             c.Open();
-            Run(c, "drop database if exists daycare_test; create database daycare_test; use daycare_test;");
+            Run(c, string.Format("drop database if exists {0}; create database {0}; use {0};", Name));
             Run(c, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db/schema.sql")));
             Run(c, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db/seed.sql")));
             foreach (string sql in extraSql) Run(c, sql);
