@@ -25,6 +25,10 @@ insert into client_schedule_lines(owner,sort,totallen,monthlimit,start,weekplan,
  (2,0,1,0,'2016-01-04 09:00:00',' HHHHH ','S5100');
 insert into client_tbtest(client,date,xray,result) values (1,'2016-02-01',0,1),(1,'2016-02-01',1,0);
 insert into client_emroom(client,date,hospital,notes) values (1,'2016-04-02','Grady','fall');
+insert into client_medprofile(id,client,date) values (1,1,'2015-01-05');
+insert into client_medprofile_entry(owner,name,dose,route,comment,control) values (1,'Metformin','500mg','oral','',0);
+insert into client_ccp(id,client,date,dateto) values (1,1,'2015-01-05','2015-12-31');
+insert into client_ccp_records(owner,code,value) values (1,'goal','Walk daily');
 ";
 
     [Fact]
@@ -43,6 +47,10 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2016-04-02','Gr
         Assert.Equal("5 Oak St, Macon, GA 31201", Client.Get(1).MapAddress);
         Assert.Equal("02/01/2016 TB-TEST[+], X-RAY[-]", Client.Get(1).getValue("tbtestinfo"));
         Assert.Equal("Grady[04/02/2016]", Client.Get(1).getValue("emroominfo"));
+        Assert.Equal("Metformin", Client.MedProfile.ItemOnDate(new DateTime(2016, 1, 1), Client.Get(1).Profile).Records[0].Name);
+        Client.CCP ccp = Client.CCP.ItemOnDate(new DateTime(2015, 6, 1), Client.Get(1).Profile, false);
+        Assert.Equal("Walk daily", ccp.RecordValue("goal"));
+        Assert.Equal("Adams, Ann", ccp.getValue("l1"));
     }
 
     [Fact]
