@@ -18,6 +18,7 @@ namespace UI
             StartPosition = FormStartPosition.CenterScreen;
             MainMenuStrip = menu;
             Controls.Add(menu);
+            add("Clients", (s, e) => new ClientsForm().Show());
         }
 
         private void add(string text, EventHandler click)
