@@ -168,3 +168,9 @@ create table personal__dep_application (
   employee int unsigned not null, department int unsigned not null, training_date date, training int unsigned,
   changed tinyint(1) not null default 0
 );
+
+create table billing__refferals (id int unsigned not null auto_increment primary key, name varchar(128));
+create table billing__screeningforms (
+  id int unsigned not null auto_increment primary key,
+  lastname varchar(64), firstname varchar(64), ssn varchar(11), refferal int unsigned, username varchar(64)
+);

@@ -64,4 +64,23 @@ public class CCPRecordManager
         }
         return true;
     }
+
+    /// <summary>
+    /// Replaces the stored coded records of the care plan with these.
+    /// </summary>
+    public bool Save(uint ccpId, IDbConnection conn, IDbTransaction tran, DataRecord.CodeDict_t records, ref string err)
+    {
+        if (Record.DeleteRows(SqlMacros.QueryCommand("delete from client_ccp_records where owner = @owner", conn, tran).With("@owner", ccpId), ref err) < 0)
+            return false;
+        foreach (DataRecord rec in records.Values)
+        {
+            long id = 0;
+            IDbCommand cmd = SqlMacros.QueryCommand("insert into client_ccp_records(owner,code,value) values(@owner,@code,@value);SELECT LAST_INSERT_ID();", conn, tran);
+            if (!Record.InsertRow(cmd.With("@owner", ccpId).With("@code", rec.Code).With("@value", rec.Value), ref id, ref err))
+                return false;
+            rec.Id = (uint)id;
+            rec.Owner = ccpId;
+        }
+        return true;
+    }
 }

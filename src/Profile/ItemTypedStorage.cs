@@ -37,6 +37,15 @@ namespace Profile
             items_[d].Add(item);
         }
 
+        public void Remove(IDateItem item)
+        {
+            foreach (KeyValuePair<DateTime, List<IDateItem>> p in items_.ToList())
+            {
+                p.Value.Remove(item);
+                if (p.Value.Count == 0) items_.Remove(p.Key);
+            }
+        }
+
         /// <summary>
         /// The days from..to that hold items, with their items.
         /// </summary>

@@ -24,7 +24,7 @@ namespace Ref
             init();
             refs_ = new Dict_t();
             string sql = " select * from " + DBTable;
-            using (IDataReader r = SqlMacros.QueryCommand(sql, DBUtils.OpenConnection, null))
+            using (IDbCommand r = SqlMacros.QueryCommand(sql, DBUtils.OpenConnection, null))
             {
                 return LoadDict(r, refs_);
             }

@@ -480,7 +480,7 @@ namespace UI
                 // Refreshes every member after the program history dialog, as with enrollment.
                 tbl.FillMembers();
             }
-            else if (e.Member == "CCPFrom" || e.Member == "CCPUntil")
+            else if (e.Member == "CCPFrom" || e.Member == "CCPTo")
             {
                 // Guarded against no client being loaded yet.
                 if (client != null)

@@ -1,0 +1,69 @@
+/*
+ * EmRoomForm: a client's emergency-room visits.
+ */
+using System;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace UI
+{
+    public class EmRoomForm : DatedRecordsForm
+    {
+        private Client client_;
+        private ComboBox hospital = new ComboBox { Width = 250 };
+        private TextBox notes = new TextBox { Multiline = true, Width = 400, Height = 120, ScrollBars = ScrollBars.Vertical };
+
+        public EmRoomForm(Client client)
+            : base("Emergency room visits: " + client.FullName)
+        {
+            client_ = client;
+            hospital.Items.AddRange(Hospital.Items.Select(h => (object)h.Name).ToArray());
+            Add("Hospital", hospital);
+            Add("Notes", notes);
+        }
+
+        protected override IEnumerable Items()
+        {
+            return Client.EmergencyRoom.GetSorted(client_.Storage);
+        }
+
+        protected override string ItemText(object item)
+        {
+            Client.EmergencyRoom r = (Client.EmergencyRoom)item;
+            return DTime.ToMMddyyyy(r.Date, "/") + "  " + r.Hospital;
+        }
+
+        protected override void ShowItem(object item)
+        {
+            Client.EmergencyRoom r = item as Client.EmergencyRoom;
+            ShowDate(r == null ? null : new DTime(r.Date));
+            hospital.Text = r == null ? "" : r.Hospital;
+            notes.Text = r == null ? "" : r.Notes;
+        }
+
+        protected override object Build(object item, DTime date, ref string err)
+        {
+            Client.EmergencyRoom r = new Client.EmergencyRoom(client_.Id, date.Date, hospital.Text.Trim(), notes.Text);
+            if (item != null) r.Id = ((Client.EmergencyRoom)item).Id;
+            return r;
+        }
+
+        protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
+            return ((Client.EmergencyRoom)copy).DBSave(conn, tran, ref err);
+        }
+
+        protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
+            return ((Client.EmergencyRoom)item).DBDelete(conn, tran, ref err);
+        }
+
+        protected override void Keep(object old, object copy)
+        {
+            if (old != null) client_.Storage.Get(typeof(Client.EmergencyRoom)).DateItems.Remove((Client.EmergencyRoom)old);
+            if (copy != null) client_.Storage.AddItem(copy);
+        }
+    }
+}
