@@ -18,7 +18,7 @@ namespace Common
         private Type type_;
         private Dictionary<uint, string> titles_;
         private Sql.Factory<DataItem> factory_;
-        private ComboBox state = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 420 };
+        private ComboBox state = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 340 };
 
         public StateDataItemForm(uint owner, DataItemMultiStorage storage, Type type, Dictionary<uint, string> titles, Sql.Factory<DataItem> factory)
             : base("History")

@@ -584,12 +584,19 @@ public class DateFieldTable
     }
 
     /// <summary>
-    /// Dates as MM/dd/yyyy (with the time when there is one), null as "".
+    /// Dates as MM/dd/yyyy (with the time when there is one), lists one item a line, null as "".
     /// </summary>
     private static string Format(object value)
     {
         if (value == null || value is DBNull)
             return "";
+        if (value is System.Collections.IEnumerable && !(value is string) && !(value is byte[]))
+        {
+            List<string> lines = new List<string>();
+            foreach (object v in (System.Collections.IEnumerable)value)
+                lines.Add(Format(v));
+            return string.Join(Environment.NewLine, lines.ToArray());
+        }
         if (value is DTime)
             value = (value as DTime).Value;
         if (value is DateTime)

@@ -24,11 +24,11 @@ namespace SELRABEX
             : base("Diagnosis: " + client.FullName)
         {
             client_ = client;
-            FlowLayoutPanel kind = new FlowLayoutPanel { AutoSize = true };
+            FlowLayoutPanel kind = new FlowLayoutPanel { Width = 200, Height = 26 };
             kind.Controls.Add(icd9);
             kind.Controls.Add(icd10);
             Add("Codes", kind);
-            Add("One a line,\n* for billing", codes);
+            Add("One a line, * bills", codes);
         }
 
         protected override IEnumerable Items()
@@ -86,7 +86,14 @@ namespace SELRABEX
 
         protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.Diagnosis d = (Client.Diagnosis)copy;
+            return SaveRecord((Client.Diagnosis)copy, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Saves the diagnosis with its ICD-9 entries.
+        /// </summary>
+        public static bool SaveRecord(Client.Diagnosis d, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             if (!d.DBSave(conn, tran, ref err) || !DiagnosisRecord.DeleteByOwner(d.Id, conn, tran, ref err))
                 return false;
             for (int i = 0; i < d.Codes9.Count; i++)
@@ -100,7 +107,14 @@ namespace SELRABEX
 
         protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.Diagnosis d = (Client.Diagnosis)item;
+            return DeleteRecord((Client.Diagnosis)item, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Deletes the diagnosis with its ICD-9 entries.
+        /// </summary>
+        public static bool DeleteRecord(Client.Diagnosis d, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             return DiagnosisRecord.DeleteByOwner(d.Id, conn, tran, ref err) && d.DBDelete(conn, tran, ref err);
         }
 

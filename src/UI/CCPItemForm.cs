@@ -26,8 +26,8 @@ namespace UI
             records.Columns.Add("code", "Code");
             records.Columns.Add("value", "Value");
             records.Columns[1].Width = 290;
-            Add("Until (MM/dd/yyyy)", until);
-            Add("Specific medical information", smi);
+            Add("Until", until);
+            Add("Medical information", smi);
             Add("Symptoms", symp);
             Add("Coded records", records);
         }
@@ -82,13 +82,27 @@ namespace UI
 
         protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.CCP c = (Client.CCP)copy;
+            return SaveRecord((Client.CCP)copy, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Saves the care plan with its coded records.
+        /// </summary>
+        public static bool SaveRecord(Client.CCP c, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             return c.DBSave(conn, tran, ref err) && CCPRecordManager.Manager.Save(c.Id, conn, tran, c.Records, ref err);
         }
 
         protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.CCP c = (Client.CCP)item;
+            return DeleteRecord((Client.CCP)item, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Deletes the care plan with its coded records.
+        /// </summary>
+        public static bool DeleteRecord(Client.CCP c, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             return CCPRecordManager.Manager.Save(c.Id, conn, tran, new DataRecord.CodeDict_t(), ref err) && c.DBDelete(conn, tran, ref err);
         }
 

@@ -15,7 +15,8 @@ namespace UI
     {
         protected ListBox list = new ListBox();
         protected TextBox date = new TextBox();
-        protected TableLayoutPanel editor = new TableLayoutPanel();
+        protected Panel editor = new Panel();
+        private int y_ = 8;
         private Button btnNew = new Button { Text = "New" };
         private Button btnSave = new Button { Text = "Save" };
         private Button btnDelete = new Button { Text = "Delete" };
@@ -35,12 +36,11 @@ namespace UI
             StartPosition = FormStartPosition.CenterParent;
 
             list.Dock = DockStyle.Left;
-            list.Width = 260;
+            list.Width = 200;
             list.IntegralHeight = false;
             list.SelectedIndexChanged += (s, e) => ShowItem(Selected);
 
             editor.Dock = DockStyle.Fill;
-            editor.ColumnCount = 2;
             editor.AutoScroll = true;
             date.Width = 90;
             Add("Date (MM/dd/yyyy)", date);
@@ -78,8 +78,10 @@ namespace UI
         /// </summary>
         protected void Add(string caption, Control c)
         {
-            editor.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
+            editor.Controls.Add(new Label { Text = caption, AutoSize = true, Location = new System.Drawing.Point(8, y_ + 3) });
+            c.Location = new System.Drawing.Point(120, y_);
             editor.Controls.Add(c);
+            y_ += c.Height + 8;
         }
 
         protected object Selected

@@ -96,7 +96,14 @@ namespace UI
 
         protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.MedProfile p = (Client.MedProfile)copy;
+            return SaveRecord((Client.MedProfile)copy, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Saves the profile with its medications.
+        /// </summary>
+        public static bool SaveRecord(Client.MedProfile p, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             if (!p.DBSave(conn, tran, ref err) || !MedicationRecord.DeleteByOwner(p.Id, conn, tran, ref err))
                 return false;
             foreach (MedicationRecord r in p.Records)
@@ -109,7 +116,14 @@ namespace UI
 
         protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.MedProfile p = (Client.MedProfile)item;
+            return DeleteRecord((Client.MedProfile)item, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Deletes the profile with its medications.
+        /// </summary>
+        public static bool DeleteRecord(Client.MedProfile p, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             return MedicationRecord.DeleteByOwner(p.Id, conn, tran, ref err) && p.DBDelete(conn, tran, ref err);
         }
 

@@ -105,7 +105,14 @@ namespace UI
 
         protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.Schedule s = (Client.Schedule)copy;
+            return SaveRecord((Client.Schedule)copy, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Saves the schedule with its lines.
+        /// </summary>
+        public static bool SaveRecord(Client.Schedule s, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             if (!s.DBSave(conn, tran, ref err) || !Client.Schedule.Line.DeleteLines(s.Id, conn, tran, ref err))
                 return false;
             for (int i = 0; i < s.Lines.Count; i++)
@@ -119,7 +126,14 @@ namespace UI
 
         protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
         {
-            Client.Schedule s = (Client.Schedule)item;
+            return DeleteRecord((Client.Schedule)item, conn, tran, ref err);
+        }
+
+        /// <summary>
+        /// Deletes the schedule with its lines.
+        /// </summary>
+        public static bool DeleteRecord(Client.Schedule s, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
             return Client.Schedule.Line.DeleteLines(s.Id, conn, tran, ref err) && s.DBDelete(conn, tran, ref err);
         }
 
