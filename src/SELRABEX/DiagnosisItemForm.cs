@@ -94,6 +94,8 @@ namespace SELRABEX
         /// </summary>
         public static bool SaveRecord(Client.Diagnosis d, IDbConnection conn, IDbTransaction tran, ref string err)
         {
+            // ICD-10 text or ICD-9 entries, never both
+            if (d.HasICD10) d.Codes9.Clear();
             if (!d.DBSave(conn, tran, ref err) || !DiagnosisRecord.DeleteByOwner(d.Id, conn, tran, ref err))
                 return false;
             for (int i = 0; i < d.Codes9.Count; i++)
