@@ -323,6 +323,7 @@ namespace PrintVersion1
             float used = 0;
             List<int> shared = new List<int>();
             float[] coef = new float[columns_.Count];
+            bool[] fitted = new bool[columns_.Count];
             for (int c = 0; c < columns_.Count; c++)
             {
                 Column col = columns_[c];
@@ -338,7 +339,10 @@ namespace PrintVersion1
                 else if ((col.policy == Column.SizePolicy.SET || col.policy == Column.SizePolicy.PercentPage) && col.widthSet_)
                     rc.Width = col.policy == Column.SizePolicy.SET ? col.Width : total * col.Width / 100f;
                 else if (col.policy == Column.SizePolicy.SET || col.policy == Column.SizePolicy.MinimumSize)
+                {
                     Fit(rt, c, g);
+                    fitted[c] = true;
+                }
                 else if (col.policy == Column.SizePolicy.WidthCoefficient)
                 {
                     if (col.widthSet_) coef[c] = col.Width;
@@ -353,6 +357,28 @@ namespace PrintVersion1
                 else
                     continue;  // PercentPage without a percent: an equal share of what is left
                 used += rc.width_;
+            }
+            // A cell spanning only content-sized columns widens the last of them if it needs to.
+            for (int r = 0; r < rows_.Count; r++)
+            {
+                for (int c = 0; c < columns_.Count; c++)
+                {
+                    Item it = rows_[r].Get(c);
+                    if (it == null || it.ColSpan <= 1) continue;
+                    int last = Math.Min(c + it.ColSpan, columns_.Count) - 1;
+                    float have = 0;
+                    bool all = true;
+                    for (int i = c; i <= last; i++)
+                    {
+                        all &= fitted[i];
+                        have += rt.Columns[i].width_;
+                    }
+                    RepTable.BaseElement e = rt.GetCell(c, r).Element;
+                    float need = e.HintSize(g, new SizeF(100000f, 100000f)).Width + 2 * rt.margin;
+                    if (!all || need <= have) continue;
+                    rt.Columns[last].Width = rt.Columns[last].width_ + need - have;
+                    used += need - have;
+                }
             }
             if (shared.Count > 0)
             {

@@ -12,8 +12,8 @@ namespace RepTable
 {
     public class LineString
     {
-        public const string DefaultFamily = "Arial";
-        public const float DefaultSize = 10f;
+        private const string DefaultFamily = "Arial";
+        private const float DefaultSize = 10f;
 
         private static readonly Dictionary<string, Font> fonts_ = new Dictionary<string, Font>();
         private readonly Dictionary<string, string> values_ = new Dictionary<string, string>();

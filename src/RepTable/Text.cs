@@ -2,6 +2,7 @@
 // crossed when checked) and Picture (an image of a given size), and the shared measuring helpers.
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 
 namespace RepTable
 {
@@ -77,7 +78,7 @@ namespace RepTable
 
         public override void Print(Graphics g, RectangleF rect, ref RectangleF bounds)
         {
-            g.DrawString(value_, style_.Font, style_.DrawBrush, rect, Measure.Format(style_.Alignment));
+            Measure.DrawText(g, value_, style_.Font, style_.DrawBrush, rect, Measure.Format(style_.Alignment));
             SizeF s = HintSize(g, rect.Size);
             bounds = new RectangleF(Measure.AlignX(rect, s.Width, style_.Alignment), rect.Y, s.Width, s.Height);
         }
@@ -206,7 +207,7 @@ namespace RepTable
         {
             float line = font.GetHeight(g);
             if (string.IsNullOrEmpty(text)) return new SizeF(0, line);
-            SizeF s = g.MeasureString(text, font, new PointF(), Format(StringAlignment.Near));
+            SizeF s = MeasureText(g, text, font, 0, Format(StringAlignment.Near));
             return new SizeF(s.Width, Math.Max(s.Height, line));
         }
 
@@ -214,8 +215,70 @@ namespace RepTable
         {
             float line = font.GetHeight(g);
             if (string.IsNullOrEmpty(text)) return new SizeF(0, line);
-            SizeF s = g.MeasureString(text, font, new SizeF(Math.Max(width, Slack), Big), Format(align));
+            SizeF s = MeasureText(g, text, font, Math.Max(width, Slack), Format(align));
             return new SizeF(Math.Min(s.Width + Slack, Math.Max(width, Slack)), Math.Max(s.Height, line));
+        }
+
+        // Text is measured and drawn in device pixels: libgdiplus (Mono) ignores the page unit
+        // in MeasureString and DrawString, while lines, rectangles and images follow it.
+
+        /// <summary>Text size in page units; width 0 measures without wrapping.</summary>
+        private static SizeF MeasureText(Graphics g, string text, Font font, float width, StringFormat format)
+        {
+            SizeF k = PixelsPerUnit(g);
+            GraphicsState state = g.Save();
+            try
+            {
+                ToPixels(g);
+                SizeF s = width > 0
+                    ? g.MeasureString(text, font, new SizeF(Math.Min(width * k.Width, Big), Big), format)
+                    : g.MeasureString(text, font, new PointF(), format);
+                return new SizeF(s.Width / k.Width, s.Height / k.Height);
+            }
+            finally
+            {
+                g.Restore(state);
+            }
+        }
+
+        internal static void DrawText(Graphics g, string text, Font font, Brush brush, RectangleF rect, StringFormat format)
+        {
+            PointF[] corners = { rect.Location, new PointF(rect.Right, rect.Bottom) };
+            using (Matrix m = g.Transform) m.TransformPoints(corners);
+            SizeF k = PixelsPerUnit(g);
+            GraphicsState state = g.Save();
+            try
+            {
+                ToPixels(g);
+                g.DrawString(text, font, brush, RectangleF.FromLTRB(corners[0].X * k.Width, corners[0].Y * k.Height,
+                    corners[1].X * k.Width, corners[1].Y * k.Height), format);
+            }
+            finally
+            {
+                g.Restore(state);
+            }
+        }
+
+        private static void ToPixels(Graphics g)
+        {
+            g.ResetTransform();
+            g.PageUnit = GraphicsUnit.Pixel;
+            g.PageScale = 1;
+        }
+
+        private static SizeF PixelsPerUnit(Graphics g)
+        {
+            float perInch;
+            switch (g.PageUnit)
+            {
+                case GraphicsUnit.Inch: perInch = 1f; break;
+                case GraphicsUnit.Point: perInch = 72f; break;
+                case GraphicsUnit.Document: perInch = 300f; break;
+                case GraphicsUnit.Millimeter: perInch = 25.4f; break;
+                case GraphicsUnit.Display: perInch = 100f; break;
+                default: return new SizeF(g.PageScale, g.PageScale);
+            }
+            return new SizeF(g.DpiX / perInch * g.PageScale, g.DpiY / perInch * g.PageScale);
         }
 
         internal static float AlignX(RectangleF rect, float width, StringAlignment align)
