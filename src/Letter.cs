@@ -13,7 +13,7 @@ using Sql;
 using System.Data;
 using Common;
 using Billing;
-using KDC.DomainModel.Billing;
+using TELBELIA.DomainModel.Billing;
 using CMN;
 using System.Data.SqlClient;
 

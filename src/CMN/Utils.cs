@@ -54,6 +54,38 @@ namespace CMN
             }
         }
 
+        /// <summary>
+        /// Values (for instance alternating names and values) as bytes.
+        /// </summary>
+        public static byte[] PackTypeObjectList(object[] list)
+        {
+            MemoryStream ms = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(ms, Encoding.UTF8);
+            w.Write(list.Length);
+            foreach (object o in list) write(w, o);
+            w.Flush();
+            return ms.ToArray();
+        }
+
+        /// <summary>
+        /// The values packed by PackTypeObjectList; null when there are no bytes or they are not such a list.
+        /// </summary>
+        public static object[] UnpackTypeObjectList(byte[] data)
+        {
+            if (data == null) return null;
+            try
+            {
+                BinaryReader r = new BinaryReader(new MemoryStream(data), Encoding.UTF8);
+                object[] list = new object[r.ReadInt32()];
+                for (int i = 0; i < list.Length; i++) list[i] = read(r);
+                return list;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         private static void write(BinaryWriter w, object v)
         {
             if (v == null) w.Write((byte)Kind.Null);

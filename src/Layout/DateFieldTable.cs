@@ -27,7 +27,7 @@
  *           one raises SetValueMember with the item's Id (uint), or the item when it has no Id.
  *   idlist  CheckedListBox with the same items; the items whose Id is in GetIdListMember's list
  *           are checked. Checking raises SetIdListMember with a new list of the checked Ids.
- *   list    ListBox; never bound, the form fills it.
+ *   list    ListBox; never bound, the form fills it (display names the items' shown property).
  */
 using System;
 using System.Collections.Generic;
@@ -399,6 +399,8 @@ public class DateFieldTable
             case "list":
                 ListBox list = new ListBox();
                 list.Size = new System.Drawing.Size(200, 100);
+                if (!string.IsNullOrEmpty(cell.Display))
+                    list.DisplayMember = cell.Display;
                 control = list;
                 break;
             case "idlist":

@@ -25,7 +25,7 @@
  *   style    "readonly": shown but not editable.
  *   query    combo and idlist: SQL run once by Make; each row is an id (first column) and the
  *            text shown for it (second column).
- *   display  combo and idlist: the property of the items shown, for items the owner supplies.
+ *   display  combo, idlist and list: the property of the items shown, for items the owner supplies.
  */
 using System;
 using System.Collections.Generic;

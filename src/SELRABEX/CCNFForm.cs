@@ -312,18 +312,21 @@ namespace SELRABEX
         private void AddComment(object sender, EventArgs e)
         {
             (tbl.get("teComment") as TextBox).Text += (tbl.get("cobComments") as ComboBox).Text;
+            tbl.CaptureText(tbl.get("teComment") as TextBox);
             changed_ = true;
         }
 
         private void AddExplain(object sender, EventArgs e)
         {
             (tbl.get("teExplain") as TextBox).Text = (tbl.get("cobComments") as ComboBox).Text;
+            tbl.CaptureText(tbl.get("teExplain") as TextBox);
             changed_ = true;
         }
 
         private void AddDischarge(object sender, EventArgs e)
         {
             (tbl.get("teDischarge") as TextBox).Text = (tbl.get("cobComments") as ComboBox).Text;
+            tbl.CaptureText(tbl.get("teDischarge") as TextBox);
             changed_ = true;
         }
 
