@@ -27,8 +27,8 @@ namespace RegDoc
             if (pages == null || pages.Length == 0) pages = new PageForm[] { null };
             foreach (PageForm p in pages)
             {
-                TabPage tab = new TabPage(p == null ? "Fields" : p.Title);
-                TableLayoutPanel t = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true };
+                TabPage tab = new TabPage(p == null ? "Fields" : p.Title) { AutoScroll = true };
+                TableLayoutPanel t = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2 };
                 t.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
                 t.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
                 foreach (DocTypeField f in fields.Values)

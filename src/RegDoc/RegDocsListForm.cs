@@ -1,5 +1,5 @@
 /*
- * RegDoc.RegDocsListForm: a client's documents in the given packages, one line per document type
+ * RegDoc.RegDocsListForm: a client's documents in the given packages (with the package's state), one line per document type
  * (or per document, when the client has several of a type) with its received date, its values and
  * whether it is complete. Lines that a checker (SELRABEX.RegDocLocal.Checkers) flags are red, with
  * the checker's words. Add, Edit (or double-click) and Delete change the client's documents.
@@ -24,9 +24,9 @@ namespace RegDoc
             client_ = client;
             packages_ = packages;
             Text = (subgroup == DocType.SubGroup.Registration ? "Registration" : "Outcoming Packages") + ": " + clientName;
-            Width = 900; Height = 500;
+            Width = 1000; Height = 500;
             StartPosition = FormStartPosition.CenterParent;
-            foreach (string c in new string[] { "Document", "Received", "Values", "State", "Check" }) list_.Columns.Add(c, c == "Values" || c == "Check" ? 260 : 120);
+            foreach (string c in new string[] { "Package", "Document", "Received", "Values", "State", "Check" }) list_.Columns.Add(c, c == "Values" || c == "Check" ? 240 : 110);
             list_.DoubleClick += (s, e) => Edit();
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
             foreach (KeyValuePair<string, Action> b in new Dictionary<string, Action> { { "Add", Add }, { "Edit", Edit }, { "Delete", Delete }, { "Close", Close } })
@@ -49,24 +49,22 @@ namespace RegDoc
             List<Document> docs = dict.ContainsKey(client_) ? dict[client_].Values.SelectMany(l => l).ToList() : new List<Document>();
             Dictionary<uint, string> flags = Searcher.Run(conn, SELRABEX.RegDocLocal.Checkers(), client_);
             list_.Items.Clear();
-            list_.Groups.Clear();
             foreach (DocType p in packages_)
             {
-                ListViewGroup g = new ListViewGroup(p.Title + (Document.IsPackageComplete(p, docs) ? " (complete)" : " (uncompleted)"));
-                list_.Groups.Add(g);
+                string g = p.Title + (Document.IsPackageComplete(p, docs) ? " (complete)" : " (uncompleted)");
                 foreach (DocType t in p.Members)
                 {
                     List<Document> ofType = docs.Where(d => d.getUInt("type") == t.Id).ToList();
                     if (ofType.Count == 0)
                     {
-                        ListViewItem it = new ListViewItem(new string[] { t.Title, "", "", "missing", "" }, g) { Tag = t };
+                        ListViewItem it = new ListViewItem(new string[] { g, t.Title, "", "", "missing", "" }) { Tag = t };
                         list_.Items.Add(it);
                     }
                     foreach (Document d in ofType)
                     {
                         string values = string.Join(", ", t.FieldTypes.Values.Select(f => f.Title + ": " + show(d.Data.get(f.Name))).ToArray());
                         string flag = flags.ContainsKey(d.Id) ? flags[d.Id] : "";
-                        ListViewItem it = new ListViewItem(new string[] { t.Title, show(d.get("received")), values, d.IsComplete ? "complete" : "incomplete", flag }, g) { Tag = d };
+                        ListViewItem it = new ListViewItem(new string[] { g, t.Title, show(d.get("received")), values, d.IsComplete ? "complete" : "incomplete", flag }) { Tag = d };
                         if (flag.Length > 0) it.ForeColor = Color.Red;
                         list_.Items.Add(it);
                     }

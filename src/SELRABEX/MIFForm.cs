@@ -28,7 +28,7 @@ namespace SELRABEX
             let_ = let;
             mif_ = let.MIF;
             Text = "MIF";
-            Width = 700; Height = 760;
+            Width = 700; Height = 900;
             StartPosition = FormStartPosition.CenterParent;
             table_.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             table_.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
@@ -39,7 +39,7 @@ namespace SELRABEX
             text("member", "Member", mif_.getString("member"), false);
             text("medicaid", "Medicaid", mif_.getString("medicaid"), false);
             text("cmname", "Case manager", mif_.getString("cmname"), false);
-            FlowLayoutPanel flags = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.TopDown };
+            FlowLayoutPanel flags = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.TopDown, WrapContents = false };
             for (int i = 0; i < checks_.Length; i++)
             {
                 checks_[i] = new CheckBox { Text = MIF.CheckTitles[i], AutoSize = true, Checked = mif_.CCheck(i) };

@@ -18,6 +18,7 @@ namespace UI
             StartPosition = FormStartPosition.CenterScreen;
             MainMenuStrip = menu;
             Controls.Add(menu);
+            add("Comments", (s, e) => new CommentsForm(new TableFormat("comments", "Comments", "name:Comment")).ShowDialog());
         }
 
         private void add(string text, EventHandler click)
