@@ -77,6 +77,7 @@ public class ProgressNoteListForm : Form
 
     private void Print()
     {
+        if (Selected != null) new SELRABEX.ProgressNoteReport(Selected).Preview();
     }
 
     /// <summary>

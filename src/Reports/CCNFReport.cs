@@ -1,6 +1,7 @@
 /*
  * Reports.CCNFReport: the printed notice letter of a client, its CCNF or MIF body: the heading,
- * the member, the flags, the dates and texts and the cancelled visits linked to it.
+ * the member, the flags, the dates and texts and the cancelled visits linked to it, laid out in a
+ * RepTable table and shown in a print preview.
  */
 using System;
 using System.Collections.Generic;
@@ -70,30 +71,40 @@ namespace Reports
             dlg.ShowDialog();
         }
 
+        /// <summary>
+        /// The letter as a RepTable table 7.5 inches wide: titles centred, then label and value.
+        /// Flag lines ("[X]" / "[  ]") print as check boxes.
+        /// </summary>
+        public RepTable.Table Build()
+        {
+            RepTable.Table t = new RepTable.Table();
+            t.Location = new PointF(0.5f, 0.5f);
+            t.Width = 7.5f;
+            int row = 0;
+            foreach (string[] line in Lines())
+            {
+                if (line.Length == 1)
+                {
+                    t.Add(0, row, line[0], "fontSize:14;fontStyle:bold;align:center");
+                    t.GetCell(0, row).ColSpan = 2;
+                }
+                else
+                {
+                    if (line[0] == "[X]" || line[0] == "[  ]") t.Add(0, row, line[0] == "[X]", "fontSize:11;align:right");
+                    else t.Add(0, row, line[0], "fontSize:11;fontStyle:bold");
+                    t.Add(1, row, line[1], "fontSize:11");
+                }
+                row++;
+            }
+            t.Columns[0].Width = 1.8f;
+            return t;
+        }
+
         void PrintPage(object sender, PrintPageEventArgs e)
         {
-            Graphics g = e.Graphics;
-            RectangleF page = e.MarginBounds;
-            float y = page.Top;
-            using (Font title = new Font("Arial", 14, FontStyle.Bold))
-            using (Font bold = new Font("Arial", 11, FontStyle.Bold))
-            using (Font text = new Font("Arial", 11))
-            {
-                foreach (string[] line in Lines())
-                {
-                    if (line.Length == 1)
-                    {
-                        StringFormat center = new StringFormat { Alignment = StringAlignment.Center };
-                        g.DrawString(line[0], title, Brushes.Black, new RectangleF(page.Left, y, page.Width, 30), center);
-                        y += 32;
-                        continue;
-                    }
-                    g.DrawString(line[0], bold, Brushes.Black, page.Left, y);
-                    SizeF sz = g.MeasureString(line[1], text, (int)(page.Width - 150));
-                    g.DrawString(line[1], text, Brushes.Black, new RectangleF(page.Left + 150, y, page.Width - 150, sz.Height + 2));
-                    y += Math.Max(sz.Height, 20) + 4;
-                }
-            }
+            e.Graphics.PageUnit = GraphicsUnit.Inch;
+            RectangleF bounds = new RectangleF();
+            Build().Print(e.Graphics, ref bounds);
         }
     }
 }
