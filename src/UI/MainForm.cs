@@ -19,6 +19,7 @@ namespace UI
             MainMenuStrip = menu;
             Controls.Add(menu);
             add("Clients", (s, e) => new ClientsForm().Show());
+            add("Comments", (s, e) => new CommentsForm(new TableFormat("comments", "Comments", "name:Comment")).ShowDialog());
         }
 
         private void add(string text, EventHandler click)
