@@ -168,3 +168,12 @@ create table personal__dep_application (
   employee int unsigned not null, department int unsigned not null, training_date date, training int unsigned,
   changed tinyint(1) not null default 0
 );
+
+-- reports: the case manager phone extension printed on the client information sheet
+alter table case_managers add column phoneext varchar(16);
+
+-- reports: what was printed, by whom and when (PrintRecord)
+create table print_records (
+  id int unsigned not null auto_increment primary key,
+  type varchar(32), printId int unsigned, printCode varchar(64), userId int unsigned, date timestamp not null default current_timestamp
+);

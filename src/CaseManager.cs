@@ -36,6 +36,9 @@ public class CaseManager : IdObject<CaseManager>
     }
 
     public string Name { get { return getString("Name"); } }
+    public string Phone { get { return getString("Phone"); } }
+    public string PhoneExt { get { return getString("PhoneExt"); } }
+    public string Fax { get { return getString("Fax"); } }
 
     public override string ToString()
     {

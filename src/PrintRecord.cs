@@ -107,7 +107,7 @@ public class PrintRecord : IdObject<PrintRecord>
         {
             string s = SqlMacros.InsertQuery("print_records", values_, "id date");
             long Id = 0;
-            if (Sql.InsertRow(SqlMacros.QueryCommand(s, conn, tran), ref Id, ref err))
+            if (InsertRow(SqlMacros.QueryCommand(s, conn, tran), ref Id, ref err))
             {
                 id_ = (uint)Id;
                 return true;

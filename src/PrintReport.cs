@@ -8,7 +8,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using RepTable;
 using Sql;
-using KDC.DataContext;
 using System.Data;
 
 /// <summary>

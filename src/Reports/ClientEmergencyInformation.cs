@@ -17,7 +17,6 @@ using Sql;
 using Reports;
 using RepTable;
 using Common;
-using Form;
 
 namespace Reports
 {

@@ -15,7 +15,6 @@ using Sql;
 using Reports;
 using RepTable;
 using Common;
-using Form;
 
 namespace Reports
 {
