@@ -177,3 +177,6 @@ create table print_records (
   id int unsigned not null auto_increment primary key,
   type varchar(32), printId int unsigned, printCode varchar(64), userId int unsigned, date timestamp not null default current_timestamp
 );
+
+-- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
+alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);

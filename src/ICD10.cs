@@ -14,6 +14,11 @@ namespace TELBELIA.DomainModel.Common
         public string Name;
         public bool Billing;
 
+        public string Code
+        {
+            get { return PointCode; }
+        }
+
         public string FullName
         {
             get { return Name.Length > 0 ? PointCode + " - " + Name : PointCode; }

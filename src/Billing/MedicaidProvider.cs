@@ -63,6 +63,16 @@ namespace Billing
         public string ProviderId { get { return getString("provider_id"); } }
         public string Name { get { return getString("name"); } }
         public string City { get { return getString("city"); } }
+        public string Address { get { return getString("address"); } }
+        public string OldAlias { get { return getString("old_alias"); } }
+        public string[] Phones { get { return List("phones"); } }
+        public string[] Faxes { get { return List("faxes"); } }
+
+        // a column of comma-separated values
+        private string[] List(string column)
+        {
+            return getString(column).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+        }
 
         public TELBELIA.DomainModel.Billing.MedicaidProviderType ProviderType
         {

@@ -6,7 +6,6 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 
 using Common;
-using Util;
 using TELBELIA;
 using TELBELIA.DomainModel;
 using RepTable;
@@ -20,7 +19,7 @@ namespace Reports {
         /// <summary>
         /// Holds the clients picked in the filter; each one gets a page of its own.
         /// </summary>
-        List_t clients_ = new List_t();   // client list
+        Client.List_t clients_ = new Client.List_t();   // client list
         string styleTitle = "fontFamily:Arial;fontSize:13;fontStyle:bold";
         string style = "fontFamily:Arial;fontSize:11";
         string styleSmall = "fontFamily:Arial;fontSize:9;align:center";

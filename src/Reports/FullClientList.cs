@@ -17,7 +17,7 @@ namespace Reports {
     public class FullClientList : PrintReport {
 
         System.DateTime dt_;
-        List_t clients_ = new List_t();   // client list
+        Client.List_t clients_ = new Client.List_t();   // client list
         string styleTitle = "fontFamily:Arial;fontSize:12;fontStyle:bold;align:center";
         string style = "fontFamily:Arial;fontSize:10";
         string styleSmall = "fontFamily:Arial;fontSize:8;align:center";
