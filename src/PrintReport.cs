@@ -281,7 +281,7 @@ public class PrintReport
     {
         LineString ls = new LineString(text, style);
         StringFormat nf = new StringFormat();
-        return e.Graphics.MeasureString(ls.Text, ls.Font, new PointF(), nf);
+        return Text.MeasureString(e.Graphics, ls.Text, ls.Font, new PointF(), nf);
     }
 
     public virtual void PrintString(PrintPageEventArgs e, string text, string style, RectangleF rect, ref SizeF size)
@@ -366,10 +366,10 @@ public class PrintReport
             }
         }
         // The size is measured inside rect, so wrapped text reports its wrapped height.
-        size = e.Graphics.MeasureString(ls.Text, ls.Font, rect.Size, nf);
+        size = Text.MeasureString(e.Graphics, ls.Text, ls.Font, rect.Size, nf);
         if (!onlysize)
         {
-            e.Graphics.DrawString(ls.Text, ls.Font, ls.DrawBrush, rect, nf);
+            Text.DrawString(e.Graphics, ls.Text, ls.Font, ls.DrawBrush, rect, nf);
         }
     }
 

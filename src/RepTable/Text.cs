@@ -33,6 +33,28 @@ namespace RepTable
         }
 
         /// <summary>
+        /// Graphics.MeasureString in the page units of g, also where libgdiplus measures in pixels
+        /// (PrintReport's own text goes through these two).
+        /// </summary>
+        public static SizeF MeasureString(Graphics g, string text, Font font, SizeF layout, StringFormat format)
+        {
+            return Measure.MeasureText(g, text, font, layout.Width, format);
+        }
+
+        public static SizeF MeasureString(Graphics g, string text, Font font, PointF origin, StringFormat format)
+        {
+            return Measure.MeasureText(g, text, font, 0, format);
+        }
+
+        /// <summary>
+        /// Graphics.DrawString in the page units of g.
+        /// </summary>
+        public static void DrawString(Graphics g, string text, Font font, Brush brush, RectangleF rect, StringFormat format)
+        {
+            Measure.DrawText(g, text, font, brush, rect, format);
+        }
+
+        /// <summary>
         /// Keeps in Value the part of the text that fits on one line of the given width (cut at a
         /// space, or inside a word too long for the line) and returns the rest.
         /// </summary>
@@ -223,7 +245,7 @@ namespace RepTable
         // in MeasureString and DrawString, while lines, rectangles and images follow it.
 
         /// <summary>Text size in page units; width 0 measures without wrapping.</summary>
-        private static SizeF MeasureText(Graphics g, string text, Font font, float width, StringFormat format)
+        internal static SizeF MeasureText(Graphics g, string text, Font font, float width, StringFormat format)
         {
             SizeF k = PixelsPerUnit(g);
             GraphicsState state = g.Save();

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using RepTable;
 using System.Data;
-using UTILS;
-using Data;
 using Sql;
 
 namespace Reports

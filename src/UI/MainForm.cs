@@ -18,6 +18,7 @@ namespace UI
             StartPosition = FormStartPosition.CenterScreen;
             MainMenuStrip = menu;
             Controls.Add(menu);
+            add("Reports", (s, e) => new ReportsForm().ShowDialog(this));
         }
 
         private void add(string text, EventHandler click)
