@@ -90,7 +90,7 @@ namespace Reports
                         }
                     }
                 }
-                if (!added)
+                if (!added && diag.HasICD10)
                 {
                     foreach (var icd10 in diag.Codes10)
                     {

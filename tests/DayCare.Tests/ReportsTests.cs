@@ -1,0 +1,360 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Reports;
+using Xunit;
+
+[Collection("db")]
+public class ReportsTests
+{
+    // Hill (Macon, doctor 1, ICD-10 I10, Metformin, December birthday, case manager 1, eligible),
+    // Irwin (Athens, doctor 2, ICD-9 401.9 and 250.00, Lisinopril, May birthday, not eligible),
+    // Jones (May birthday, discharged in 2021). Report day: 2024-06-03.
+    const string Data = @"
+insert into medicaid_providers(id,alias,name,city,type,address,old_alias,phones,faxes) values (1,'SA1','Sunrise','Macon',4,'1 Main St','OLD1','555-4001,555-4002','555-4003'),(2,'AG','Agency','Macon',0,'','','','');
+insert into doctors(id,name,phone) values (1,'Dr. Stone','555-3001'),(2,'Dr. Moss','555-3101');
+insert into nurse(id,name) values (1,'Rose Reed');
+insert into pharmacy(id,name,phone) values (1,'Corner Drugs','555-3201');
+insert into case_managers(id,name,phone,phoneext,fax) values (1,'Mary Case','555-1010','7','555-1011');
+insert into icd9(code,description) values ('250.00','Diabetes'),('401.9','Hypertension');
+insert into clients(id,firstName,lastName,d_birth,city,phone1,phone2,doctor,nurse,pharmacy,medicaid,casemanager,emname1,emphone1h,allergies,r_address,r_city,r_state,r_zip) values
+ (1,'Hank','Hill','1940-12-03','Macon','478-555-0301','','1','1','1','HH1',1,'Peggy Hill','555-0391','Penicillin','12 Oak Ave','Macon','GA','31201'),
+ (2,'Iris','Irwin','1938-05-20','Athens','706-555-0302','','2',null,null,'II2',null,'','','','44 Bay St','Athens','GA','30601'),
+ (3,'Jack','Jones','1941-05-02','Macon','','','1',null,null,'JJ3',1,'','','','','','','');
+insert into client_enroll(client,value,date) values (1,1,'2020-01-06'),(2,1,'2021-03-01'),(3,1,'2020-01-06'),(3,0,'2021-01-06');
+insert into client_programs(client,program,date) values (1,1,'2020-01-06'),(2,1,'2021-03-01'),(3,1,'2020-01-06');
+insert into client_diagnosis(id,client,icd10,date) values (1,1,'*I10 - Hypertension','2020-01-06'),(2,2,null,'2021-03-01');
+insert into client_diagnosis_entry(owner,code,billing,sort) values (2,'401.9',1,0),(2,'250.00',0,1);
+insert into client_medprofile(id,client,date) values (1,1,'2020-01-06'),(2,2,'2021-03-01');
+insert into client_medprofile_entry(owner,name,dose) values (1,'Metformin','500mg'),(2,'Lisinopril','10mg');
+insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Grady','fall'),(2,'2024-07-01','Piedmont','later');
+";
+    static readonly DateTime Day = new DateTime(2024, 6, 3);
+
+    static void Reset(params string[] extra)
+    {
+        Display();
+        TestDb.Reset(new[] { Data }.Concat(extra).ToArray());
+    }
+
+    /// <summary>
+    /// Draws every page of the report on bitmaps, as a preview does, and returns their number.
+    /// </summary>
+    static int Pages(PrintReport r)
+    {
+        PrintDocument doc = (PrintDocument)typeof(PrintReport).GetField("doc_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(r);
+        if (!doc.PrinterSettings.IsValid) doc.DefaultPageSettings.PaperSize = new PaperSize("Letter", 850, 1100);
+        BitmapController c = new BitmapController();
+        doc.PrintController = c;
+        doc.Print();
+        return c.Pages;
+    }
+
+    class BitmapController : PrintController
+    {
+        public int Pages;
+        public override bool IsPreview { get { return true; } }
+        public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+        {
+            Pages++;
+            Bitmap b = new Bitmap(1100, 1100);
+            b.SetResolution(100, 100);
+            return Graphics.FromImage(b);
+        }
+    }
+
+    static T Field<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    static string[] Names(IEnumerable clients)
+    {
+        return clients.Cast<Client>().Where(c => c != null).Select(c => c.LastName).ToArray();
+    }
+
+    static T Wire<T>(T r, DateTime? day = null, DateTime? month = null) where T : PrintReport
+    {
+        if (day != null) r.Filter.SetTimeDepend(ReportFilter.TimeDepend.Day, new DateTimePicker { Value = day.Value });
+        if (month != null) r.Filter.SetTimeDepend(ReportFilter.TimeDepend.Month, new DateTimePicker { Value = month.Value });
+        return r;
+    }
+
+    static T Chosen<T>(T r, params uint[] ids) where T : PrintReport
+    {
+        ListBox l = new ListBox();
+        foreach (uint id in ids) l.Items.Add(Client.Get(id));
+        r.Filter.SetClientDepend(l);
+        return r;
+    }
+
+    /// <summary>
+    /// Answers the next modal dialog of type F with act, then OK.
+    /// </summary>
+    static void Answer<F>(Action<F> act) where F : Form
+    {
+        EventHandler h = null;
+        h = delegate
+        {
+            F f = Application.OpenForms.OfType<F>().FirstOrDefault();
+            if (f == null) return;
+            Application.Idle -= h;
+            act(f);
+            f.DialogResult = DialogResult.OK;
+        };
+        Application.Idle += h;
+    }
+
+    static void Display()
+    {
+        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))) return;
+        string sh = "Xvfb -displayfd 3 -nolisten tcp 3>&1 >/dev/null 2>&1 & x=$!; while kill -0 "
+            + Process.GetCurrentProcess().Id + " 2>/dev/null; do sleep 1; done; kill $x";
+        Process p = Process.Start(new ProcessStartInfo("sh", "-c '" + sh + "'") { UseShellExecute = false, RedirectStandardOutput = true });
+        Environment.SetEnvironmentVariable("DISPLAY", ":" + p.StandardOutput.ReadLine().Trim());
+    }
+
+    //------------------------------------------------------------------ client lists (issue 6)
+    [Fact]
+    public void AllergiesListsTheActiveClients()
+    {
+        Reset();
+        AllergiesReport r = new AllergiesReport();
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Hill", "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void BirthdaysOfTheChosenMonth()
+    {
+        Reset();
+        ClientsBirthdays r = Wire(new ClientsBirthdays(true), month: new DateTime(2024, 5, 17));
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void ClientsGroupedByCity()
+    {
+        Reset();
+        ClientsByCity r = new ClientsByCity();
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Hill", "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void ClientsOfTheChosenDoctor()
+    {
+        Reset();
+        ClientsByDoctor r = Wire(new ClientsByDoctor(), Day);
+        ComboBox doctors = new ComboBox();
+        doctors.Items.Add(DataModel.DictItem.Special(1, "Dr. Stone"));
+        doctors.SelectedIndex = 0;
+        r.Filter.SetDoctorDepend(doctors);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Hill" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void ClientsByTheCodesPickedSkipOtherICD9Clients()
+    {
+        Reset();
+        ClientsByICD r = Wire(new ClientsByICD(), Day);
+        // Hill has only ICD-10 codes; Irwin's ICD-9 codes do not hold the one picked
+        Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "250.00 - Diabetes" }));
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Irwin, Iris|250.00" }, Field<List<List<string>>>(r, "clients_").Select(l => string.Join("|", l)));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void ClientsByTheMedicationPicked()
+    {
+        Reset();
+        ClientsByMedication r = Wire(new ClientsByMedication(), Day);
+        Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "metformin 500mg" }));
+        Assert.True(r.PreloadData());
+        Assert.Equal("Hill, Hank", Field<List<List<string>>>(r, "clients_").Single()[0]);
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void DiagnosisListOfTheActiveClients()
+    {
+        Reset();
+        ClientsDiagnosisList r = Wire(new ClientsDiagnosisList(), Day);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Hill", "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void EligibilityFromTheBillingDatabase()
+    {
+        string billing = TestDb.Name + "_billing";
+        Reset(string.Format("drop database if exists {0}; create database {0}; use {0};", billing)
+            + File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db/billing.sql"))
+            + "insert into eligibility(medicaid,eligible,date,provider_name) values ('HH1',0,'2024-05-01','Old'),('HH1',1,'2024-06-01','Sunrise'),('II2',0,'2024-06-01','Sunrise');"
+            + "use " + TestDb.Name + ";");
+        ClientsEligibility r = Wire(new ClientsEligibility(), Day);
+        Assert.True(r.PreloadData());
+        Dictionary<string, GHP.Eligibility> el = Field<Dictionary<string, GHP.Eligibility>>(r, "eligibilities_");
+        Assert.True(el["HH1"].IsEligible);
+        Assert.Equal("Sunrise", el["HH1"].getString("provider_name"));
+        Assert.False(el["II2"].IsEligible);
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void PhoneListOfTheChosenCultures()
+    {
+        Reset("insert into cultures(id,name) values (1,'Korean');", "update clients set culture=1 where id=2;");
+        ClientsPhoneList r = Wire(new ClientsPhoneList(), Day);
+        Answer<SELRABEX.ClientSearchFilterForm>(f => ((ComboBox)f.Controls.Find("cobCultures", true)[0]).SelectedIndex = 1);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void FullClientListOfTheDay()
+    {
+        Reset();
+        FullClientList r = Wire(new FullClientList(), Day);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Hill", "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void EmergencyRoomVisitsInTheInterval()
+    {
+        Reset();
+        EmergencyRoomReport r = new EmergencyRoomReport();
+        r.Filter.SetTimeDepend(new DateTimePicker { Value = new DateTime(2024, 5, 1) }, new DateTimePicker { Value = Day });
+        Assert.True(r.PreloadData());
+        List<List<string>> rows = Field<List<List<string>>>(r, "records");
+        Assert.Equal("Hill, Hank", rows.Single()[0]);
+        Assert.Contains("Grady", rows.Single());
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void ProvidersBesideAgencies()
+    {
+        Reset();
+        Billing.MedicaidProvider.Load(DBUtils.OpenConnection, null);
+        ProvidersReport r = new ProvidersReport();
+        r.Create();
+        PrintVersion1.Table t = r.Pages[0].Table;
+        Assert.Equal(2, t.Rows.Count);
+        Bitmap b = new Bitmap(1100, 850);
+        b.SetResolution(100, 100);
+        r.Pages[0].PrintPage(Graphics.FromImage(b));
+    }
+
+    //------------------------------------------------------------------ per-client forms (issue 7)
+    [Fact]
+    public void ClientInformationSheet()
+    {
+        Reset();
+        Assert.Equal(1, Pages(new ClientInformation(Client.Get(1), Day)));
+    }
+
+    [Fact]
+    public void ClientEmergencyInformationHasTwoPages()
+    {
+        Reset();
+        Assert.Equal(2, Pages(new ClientEmergencyInformation(Client.Get(1), Day)));
+    }
+
+    [Fact]
+    public void ConsentToPhotographAPagePerChosenClient()
+    {
+        Reset();
+        ConsentPhotograph r = Chosen(new ConsentPhotograph(), 2, 1);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Irwin", "Hill" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(2, Pages(r));
+    }
+
+    [Fact]
+    public void ConsentTreatmentAPagePerChosenClient()
+    {
+        Reset();
+        ConsentTreatmentReport r = Chosen(new ConsentTreatmentReport(), 1, 2);
+        Assert.True(r.PreloadData());
+        Assert.Equal(2, Pages(r));
+    }
+
+    [Fact]
+    public void ParticipantConsentAPagePerChosenClient()
+    {
+        Reset();
+        ParticipantConsentForm r = Chosen(new ParticipantConsentForm(2), 1, 2);
+        Assert.True(r.PreloadData());
+        Assert.Equal(2, Pages(r));
+    }
+
+    [Fact]
+    public void TbTestRequestAPagePerChosenClient()
+    {
+        Reset();
+        TbTest r = Chosen(new TbTest(), 1, 2);
+        Assert.True(r.PreloadData());
+        Assert.Equal(2, Pages(r));
+    }
+
+    [Fact]
+    public void LetterToEachActiveClient()
+    {
+        Reset();
+        BraraniaLetter r = Wire(new BraraniaLetter(), Day);
+        Assert.True(r.PreloadData());
+        Assert.Equal(2, Pages(r));
+    }
+
+    //------------------------------------------------------------------ Excel exports (issue 9)
+    static string[] Export(PrintReport r)
+    {
+        Assert.True(r.ExternalExport);
+        Assert.True(r.PreloadData());
+        TextWriter old = Console.Out;
+        StringWriter w = new StringWriter();
+        Console.SetOut(w);
+        try { r.Export(); }
+        finally { Console.SetOut(old); }
+        string path = w.ToString().Trim().Replace("Excel workbook saved to ", "");
+        return File.ReadAllLines(path);
+    }
+
+    [Fact]
+    public void ClientsByCaseManagerToExcel()
+    {
+        Reset();
+        Assert.Equal(new[] { ",Provider\\Client,Case Manager", ", SA1 ,", " 1 ,\" Irwin, Iris \",  ", " 2 ,\" Hill, Hank \", Mary Case " },
+            Export(new ClientsByCM()));
+    }
+
+    [Fact]
+    public void ClientsToExcel()
+    {
+        Reset();
+        string[] rows = Export(new ClientsExcel());
+        // the header "Medicaid\nNumber" takes two lines of the file
+        Assert.Equal(4, rows.Length);
+        Assert.Equal(" 1 ,\" Hill, Hank \", HH1 , 01/06/2020 , 478-555-0301 ,\" 12 Oak Ave, Macon GA 31201 \"", rows[2]);
+        Assert.StartsWith(" 2 ,\" Irwin, Iris \", II2 ", rows[3]);
+    }
+}
