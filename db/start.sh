@@ -34,4 +34,8 @@ if [ -z "$($SQL -N -e "show databases like '$DB'")" ]; then
   $SQL "$DB" < "$ROOT/db/schema.sql"
   $SQL "$DB" < "$ROOT/db/seed.sql"
 fi
+if [ -z "$($SQL -N -e "show databases like '${DB}_billing'")" ]; then
+  $SQL -e "create database \`${DB}_billing\`"
+  $SQL "${DB}_billing" < "$ROOT/db/billing.sql"
+fi
 echo "MariaDB on 127.0.0.1:3306, database $DB"
