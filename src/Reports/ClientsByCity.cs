@@ -108,7 +108,7 @@ namespace Reports
             name = name.Replace(", ", "\n");
           ot.Add(1, i + 1, name, styleTitle + ";align:center");
           ot.Add(2, i + 1, cl.City, styleTitle + ";align:center");
-          string phone = (cl.getString("Phone1") + ", " + cl.getString("Phone2")).Trim(new char[] { ',',' ','-', '(', ')' });
+          string phone = (cl.getString("Phone1") + ", " + cl.getString("Phone2")).Trim(new char[] { ',',' ','-' });
           ot.Add(3, i + 1, phone, styleTitle + ";align:center");
           ot.Rows[i + 1].Height = rowHeight * 2;
           for (int j = 0; j < ot.Columns.Count; j++)

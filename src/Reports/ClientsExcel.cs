@@ -77,9 +77,9 @@ namespace Reports
         // The enrollment date is taken relative to the moment of export.
         DTime d = cl.EnrollDate(DateTime.Now, true);
         excelWorkSheet.Cells[i + 2, 4] = " " + DTime.ToMMddyyyy(d, "/") + " ";
-        // Trimming strips separators and bracket or dash characters from the ends, so an empty
+        // Trimming strips separators and dashes from the ends, so an empty
         // phone leaves no stray ", ".
-        string phone = (cl.getString("Phone1") + ", " + cl.getString("Phone2")).Trim( new char[]{',',' ','-','(',')'});
+        string phone = (cl.getString("Phone1") + ", " + cl.getString("Phone2")).Trim( new char[]{',',' ','-'});
         excelWorkSheet.Cells[i + 2, 5] = " " + phone + " ";
         excelWorkSheet.Cells[i + 2, 6] = " " + cl.FullRealAddress + " ";
       }

@@ -112,9 +112,9 @@ namespace Reports {
                 tname.Add(1, j + 1, name, styleTitle + ";align:center");
 
                 string phone = cl.getString("Phone1") + ", " + cl.getString("Phone2");
-                // Trimming removes the ", " left over when the second phone is empty, and also any
-                // stray punctuation at the ends.
-                phone = phone.Trim(new char[] { ',', ' ', '-', '(', ')' });
+                // Trimming removes the ", " left over when the second phone is empty, and any
+                // stray dash at the ends.
+                phone = phone.Trim(new char[] { ',', ' ', '-' });
                 phone = phone.Replace(", ", "\n");
                 tname.Add(2, j + 1, phone, style + ";align:center");
 

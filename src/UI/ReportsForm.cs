@@ -92,6 +92,7 @@ namespace UI
             lstPrograms.Height = 80;
             group(Depend.Programs, ref y, "Programs:", lstPrograms);
             cobClients.DropDownStyle = ComboBoxStyle.DropDownList;
+            cobClients.DisplayMember = lstClients.DisplayMember = "FullName";
             foreach (Client c in Client.AllClients()) cobClients.Items.Add(c);
             Button btnAdd = new Button { Text = "Add" };
             btnAdd.Click += delegate { if (cobClients.SelectedItem != null && !lstClients.Items.Contains(cobClients.SelectedItem)) lstClients.Items.Add(cobClients.SelectedItem); };

@@ -25,7 +25,7 @@ insert into pharmacy(id,name,phone) values (1,'Corner Drugs','555-3201');
 insert into case_managers(id,name,phone,phoneext,fax) values (1,'Mary Case','555-1010','7','555-1011');
 insert into icd9(code,description) values ('250.00','Diabetes'),('401.9','Hypertension');
 insert into clients(id,firstName,lastName,d_birth,city,phone1,phone2,doctor,nurse,pharmacy,medicaid,casemanager,emname1,emphone1h,allergies,r_address,r_city,r_state,r_zip) values
- (1,'Hank','Hill','1940-12-03','Macon','478-555-0301','','1','1','1','HH1',1,'Peggy Hill','555-0391','Penicillin','12 Oak Ave','Macon','GA','31201'),
+ (1,'Hank','Hill','1940-12-03','Macon','(478)555-0301','','1','1','1','HH1',1,'Peggy Hill','555-0391','Penicillin','12 Oak Ave','Macon','GA','31201'),
  (2,'Iris','Irwin','1938-05-20','Athens','706-555-0302','','2',null,null,'II2',null,'','','','44 Bay St','Athens','GA','30601'),
  (3,'Jack','Jones','1941-05-02','Macon','','','1',null,null,'JJ3',1,'','','','','','','');
 insert into client_enroll(client,value,date) values (1,1,'2020-01-06'),(2,1,'2021-03-01'),(3,1,'2020-01-06'),(3,0,'2021-01-06');
@@ -354,7 +354,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         string[] rows = Export(new ClientsExcel());
         // the header "Medicaid\nNumber" takes two lines of the file
         Assert.Equal(4, rows.Length);
-        Assert.Equal(" 1 ,\" Hill, Hank \", HH1 , 01/06/2020 , 478-555-0301 ,\" 12 Oak Ave, Macon GA 31201 \"", rows[2]);
+        Assert.Equal(" 1 ,\" Hill, Hank \", HH1 , 01/06/2020 , (478)555-0301 ,\" 12 Oak Ave, Macon GA 31201 \"", rows[2]);
         Assert.StartsWith(" 2 ,\" Irwin, Iris \", II2 ", rows[3]);
     }
 }
