@@ -222,3 +222,12 @@ create table progress_notes (
   v_center tinyint(1) not null default 0, v_home tinyint(1) not null default 0, v_phone tinyint(1) not null default 0,
   key (client)
 );
+-- reports: the case manager phone extension printed on the client information sheet
+alter table case_managers add column phoneext varchar(16);
+
+-- reports: what was printed, by whom and when (PrintRecord)
+create table print_records (
+  type varchar(32), printId int unsigned, printCode varchar(64), userId int unsigned, date timestamp not null default current_timestamp
+
+-- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
+alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
