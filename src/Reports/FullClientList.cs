@@ -17,7 +17,7 @@ namespace Reports {
     public class FullClientList : PrintReport {
 
         System.DateTime dt_;
-        List_t clients_ = new List_t();   // client list
+        Client.List_t clients_ = new Client.List_t();   // client list
         string styleTitle = "fontFamily:Arial;fontSize:12;fontStyle:bold;align:center";
         string style = "fontFamily:Arial;fontSize:10";
         string styleSmall = "fontFamily:Arial;fontSize:8;align:center";
@@ -112,9 +112,9 @@ namespace Reports {
                 tname.Add(1, j + 1, name, styleTitle + ";align:center");
 
                 string phone = cl.getString("Phone1") + ", " + cl.getString("Phone2");
-                // Trimming removes the ", " left over when the second phone is empty, and also any
-                // stray punctuation at the ends.
-                phone = phone.Trim(new char[] { ',', ' ', '-', '(', ')' });
+                // Trimming removes the ", " left over when the second phone is empty, and any
+                // stray dash at the ends.
+                phone = phone.Trim(new char[] { ',', ' ', '-' });
                 phone = phone.Replace(", ", "\n");
                 tname.Add(2, j + 1, phone, style + ";align:center");
 
