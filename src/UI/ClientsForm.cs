@@ -10,7 +10,7 @@ using System.Windows.Forms;
 
 namespace UI
 {
-    public partial class ClientsForm : Form
+    public class ClientsForm : Form
     {
         private ListView list = new ListView();
         private Button btnOK = new Button();
@@ -82,8 +82,17 @@ namespace UI
         }
 
         /// <summary>
-        /// Opens the client's edit form (ClientsForm.Open.cs).
+        /// Opens the client's edit form; Prior and Next step through the listed clients.
         /// </summary>
-        partial void OpenClientForm(List<uint> ids, uint id);
+        private void OpenClientForm(List<uint> ids, uint id)
+        {
+            ClientForm f = new ClientForm();
+            foreach (uint i in ids)
+                f.AddClient(i);
+            if (f.LoadClient(id))
+                f.Show();
+            else
+                MessageBox.Show("The client form cannot be opened (clientform.xml).");
+        }
     }
 }

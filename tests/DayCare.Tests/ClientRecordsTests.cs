@@ -81,7 +81,8 @@ insert into clients(id,firstName,lastName,ssn,medicaid,group_1) values (1,'Ann',
         p.State = 2;
         Client c = Saved((IDbConnection conn, IDbTransaction tran, ref string err) => e.DBSave(conn, tran, ref err) && p.DBSave(conn, tran, ref err));
         Assert.Equal(new DateTime(2020, 2, 3), ((DTime)c.getValue("EnrollDate")).Date);
-        Assert.Equal("ICF", c.getValue("Program"));
+        Assert.Equal(2u, c.Program(DateTime.Today));
+        Assert.Equal(Client.ProgramItem.GetAlias(2), c.getValue("Program"));
 
         e = Only<Client.EnrollItem>(c);
         e.Date = new DTime(new DateTime(2020, 2, 10));
