@@ -38,6 +38,9 @@ public static class TestDb
         CMN.User.LoadUsers("select * from users", conn, null);
         CMN.User.Current = CMN.User.Find("admin");
         Billing.MedicaidProvider.Load(conn, null);
+        // Client.ProgramItem keeps the providers it has seen for the life of the program.
+        foreach (string f in new[] { "all_", "providers_" })
+            typeof(Client.ProgramItem).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         if (!Global.InitDictionaries(conn, null)) throw new Exception(Sql.Record.LastError);
         return conn;
     }
