@@ -32,8 +32,6 @@ namespace UI
     public class DictionaryForm : Form
     {
         private TableFormat format_;
-        private DataTable data_ = null;
-        private bool saving_ = false;
 
         public TableLayoutPanel TableLayout { get; private set; }
         public DataGridView Grid { get; private set; }
@@ -47,9 +45,10 @@ namespace UI
             TableLayout = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 1, RowCount = 2 };
             TableLayout.RowStyles.Add(new RowStyle(SizeType.Absolute, 0));
             TableLayout.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
-            Grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = true, AllowUserToDeleteRows = true, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill };
-            Grid.DefaultValuesNeeded += (s, e) => InitValues(e.Row.Index);
-            Grid.DataError += (s, e) => { MessageBox.Show(e.Exception.Message); e.ThrowException = false; };
+            Grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = true, AllowUserToDeleteRows = false, };
+            // saved once the edit has ended, when a new row is a row of the grid
+            Grid.CellEndEdit += (s, e) => BeginInvoke(new Action<int>(save), e.RowIndex);
+            Grid.KeyDown += grid_KeyDown;
             TableLayout.Controls.Add(Grid, 0, 1);
             Controls.Add(TableLayout);
             Load += (s, e) => RefreshDictionary();
@@ -69,62 +68,70 @@ namespace UI
 
         public void RefreshDictionary()
         {
-            DataTable t = new DataTable();
+            Grid.Rows.Clear();
+            Grid.Columns.Clear();
             try
             {
-                using (IDataReader r = SqlMacros.QueryCommand(LoadQuery(format_), DBUtils.OpenConnection).ExecuteReader()) t.Load(r);
+                using (IDataReader r = SqlMacros.QueryCommand(LoadQuery(format_), DBUtils.OpenConnection).ExecuteReader())
+                {
+                    for (int i = 0; i < r.FieldCount; i++)
+                    {
+                        string n = r.GetName(i);
+                        int c = Grid.Columns.Add(n, format_.Columns.ContainsKey(n) ? format_.Columns[n] : n);
+                        Grid.Columns[c].Visible = format_.Columns.ContainsKey(n);
+                        if (Grid.Columns[c].Visible) Grid.Columns[c].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                    }
+                    while (r.Read())
+                    {
+                        object[] v = new object[r.FieldCount];
+                        r.GetValues(v);
+                        Grid.Rows.Add(v.Select(o => o is DBNull ? null : o).ToArray());
+                    }
+                }
             }
             catch (Exception e)
             {
                 MessageBox.Show(e.Message);
-                return;
-            }
-            t.PrimaryKey = null;
-            foreach (DataColumn c in t.Columns) { c.ReadOnly = false; c.AutoIncrement = false; c.AllowDBNull = true; c.Unique = false; }
-            t.RowChanged += row_Changed;
-            t.RowDeleting += row_Deleting;
-            data_ = t;
-            Grid.DataSource = t;
-            foreach (DataGridViewColumn c in Grid.Columns)
-            {
-                c.Visible = format_.Columns.ContainsKey(c.DataPropertyName);
-                if (c.Visible) c.HeaderText = format_.Columns[c.DataPropertyName];
             }
         }
 
-        private List<string> ValueColumns
+        /// <summary>
+        /// An edited row is inserted (no id yet) or updated.
+        /// </summary>
+        private void save(int index)
         {
-            get { return data_.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(n => n != "id").ToList(); }
-        }
-
-        private void row_Changed(object sender, DataRowChangeEventArgs e)
-        {
-            if (saving_ || (e.Action != DataRowAction.Add && e.Action != DataRowAction.Change)) return;
-            List<string> cols = ValueColumns;
-            bool add = e.Row["id"] is DBNull;
+            if (index < 0 || index >= Grid.Rows.Count || Grid.Rows[index].IsNewRow) return;
+            DataGridViewRow row = Grid.Rows[index];
+            List<string> cols = Grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name).Where(n => n != "id").ToList();
+            bool add = row.Cells["id"].Value == null;
+            if (add) InitValues(index);
             string sql = add
                 ? string.Format("insert into {0}({1}) values({2});SELECT LAST_INSERT_ID();", format_.Name, string.Join(",", cols.Select(c => "`" + c + "`").ToArray()), string.Join(",", cols.Select((c, i) => "@p" + i).ToArray()))
                 : string.Format("update {0} set {1} where id = @id", format_.Name, string.Join(",", cols.Select((c, i) => "`" + c + "` = @p" + i).ToArray()));
             IDbCommand cmd = SqlMacros.QueryCommand(sql, DBUtils.OpenConnection);
-            for (int i = 0; i < cols.Count; i++) cmd.With("@p" + i, e.Row[cols[i]] is DBNull ? null : e.Row[cols[i]]);
+            for (int i = 0; i < cols.Count; i++) cmd.With("@p" + i, row.Cells[cols[i]].Value);
             string err = "";
-            saving_ = true;
             if (add)
             {
                 long id = 0;
-                if (Sql.Record.InsertRow(cmd, ref id, ref err)) e.Row["id"] = id;
+                if (Sql.Record.InsertRow(cmd, ref id, ref err)) row.Cells["id"].Value = (uint)id;
                 else MessageBox.Show(err);
             }
-            else if (!Sql.Record.ExecuteOnRow(cmd.With("@id", e.Row["id"]), ref err)) MessageBox.Show(err);
-            saving_ = false;
+            else if (!Sql.Record.ExecuteOnRow(cmd.With("@id", row.Cells["id"].Value), ref err)) MessageBox.Show(err);
         }
 
-        private void row_Deleting(object sender, DataRowChangeEventArgs e)
+        /// <summary>
+        /// The Delete key removes the current row.
+        /// </summary>
+        private void grid_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Row["id"] is DBNull) return;
+            DataGridViewRow row = Grid.CurrentRow;
+            if (e.KeyCode != Keys.Delete || Grid.IsCurrentCellInEditMode || row == null || row.IsNewRow) return;
+            object id = row.Cells["id"].Value;
             string err = "";
-            IDbCommand cmd = SqlMacros.QueryCommand("delete from " + format_.Name + " where id = @id", DBUtils.OpenConnection).With("@id", e.Row["id"]);
-            if (Sql.Record.DeleteRows(cmd, ref err) < 0) MessageBox.Show(err);
+            IDbCommand cmd = SqlMacros.QueryCommand("delete from " + format_.Name + " where id = @id", DBUtils.OpenConnection).With("@id", id);
+            if (id != null && Sql.Record.DeleteRows(cmd, ref err) < 0) MessageBox.Show(err);
+            else Grid.Rows.Remove(row);
         }
     }
 }
