@@ -18,7 +18,9 @@ namespace UI
             StartPosition = FormStartPosition.CenterScreen;
             MainMenuStrip = menu;
             Controls.Add(menu);
+            add("Clients", (s, e) => new ClientsForm().Show());
             add("Comments", (s, e) => new CommentsForm(new TableFormat("comments", "Comments", "name:Comment")).ShowDialog());
+            add("Reports", (s, e) => new ReportsForm().ShowDialog(this));
         }
 
         private void add(string text, EventHandler click)
