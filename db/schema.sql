@@ -173,23 +173,30 @@ create table billing__refferals (id int unsigned not null auto_increment primary
 create table billing__screeningforms (
   id int unsigned not null auto_increment primary key,
   lastname varchar(64), firstname varchar(64), ssn varchar(11), refferal int unsigned, username varchar(64)
+);
+
 -- Notice letters (Letter.cs, MIF.cs, CCNF.cs) and the stock comments (DataModel.Comment).
 create table letters (
+  id int unsigned not null auto_increment primary key,
   date date, type int unsigned not null default 0, client int unsigned not null default 0, key (client)
 );
 create table mif (
+  id int unsigned not null auto_increment primary key,
   letter int unsigned, date date, client int unsigned, member varchar(128), medicaid varchar(32), cmname varchar(128),
   type int unsigned, serviceType int, direction int, resp int, c_checks varchar(32), provider varchar(128),
   c_date date, d_date date, c_text text, d_text text, comment text, key (letter)
 );
 create table ccnf (
+  id int unsigned not null auto_increment primary key,
   letter int unsigned, date date, client int unsigned, type int unsigned, version int not null default 0,
   c_checks varchar(32), c_date date, d_date date, comment text, e_text text, d_text text, data blob, key (letter)
 );
 create table comments (
+  id int unsigned not null auto_increment primary key,
   type int not null default 0, name varchar(255)
 );
 create table if not exists selrabex_visits (
+  id int unsigned not null auto_increment primary key,
   date date, client int unsigned, employee int unsigned, status int unsigned not null default 0,
   step int not null default 0, start time, len int unsigned not null default 0, warning tinyint(1) not null default 0,
   billingrate float, creason int unsigned, letter int unsigned, userId int unsigned, key (client, date)
@@ -198,24 +205,30 @@ create table if not exists selrabex_visits (
 -- Client documents (RegDoc): a package is a type whose member types name it in package; a
 -- document of a type holds its received date and its dated fields (packed in data).
 create table regdoc_types (
+  id int unsigned not null auto_increment primary key,
   code varchar(32) not null, title varchar(128), subgroup int not null default 0, package int unsigned, sort int not null default 0
 );
 create table regdoc_fields (
+  id int unsigned not null auto_increment primary key,
   type varchar(32) not null, name varchar(64) not null, title varchar(128), fieldtype varchar(16) not null default 'date',
   required tinyint(1) not null default 0, sort int not null default 0
 );
 create table regdoc_pages (
+  id int unsigned not null auto_increment primary key,
   type varchar(32) not null, page int not null default 0, title varchar(128)
 );
 create table regdoc_mappings (
+  id int unsigned not null auto_increment primary key,
   type varchar(32) not null, page int not null default 0, field varchar(64) not null
 );
 create table regdoc_documents (
+  id int unsigned not null auto_increment primary key,
   client int unsigned not null, type int unsigned not null, received date, data blob, key (client)
 );
 
 -- Progress notes of a client (ProgressNote.cs).
 create table progress_notes (
+  id int unsigned not null auto_increment primary key,
   client int unsigned not null, date date, note text,
   f_health tinyint(1) not null default 0, f_behavior tinyint(1) not null default 0, f_social tinyint(1) not null default 0,
   f_nutrition tinyint(1) not null default 0, f_other tinyint(1) not null default 0,
@@ -227,7 +240,9 @@ alter table case_managers add column phoneext varchar(16);
 
 -- reports: what was printed, by whom and when (PrintRecord)
 create table print_records (
+  id int unsigned not null auto_increment primary key,
   type varchar(32), printId int unsigned, printCode varchar(64), userId int unsigned, date timestamp not null default current_timestamp
+);
 
 -- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
 alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
