@@ -168,3 +168,8 @@ create table personal__dep_application (
   employee int unsigned not null, department int unsigned not null, training_date date, training int unsigned,
   changed tinyint(1) not null default 0
 );
+
+create table outbox (
+  id int unsigned not null auto_increment primary key,
+  destination varchar(32) not null, type varchar(64) not null, data text, created datetime
+);
