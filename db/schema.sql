@@ -173,3 +173,58 @@ create table outbox (
   id int unsigned not null auto_increment primary key,
   destination varchar(32) not null, type varchar(64) not null, data text, created datetime
 );
+
+create table employees (
+  id int unsigned not null auto_increment primary key,
+  ssn varchar(11), firstname varchar(64), lastname varchar(64), mapaddress varchar(255),
+  selrabex_visit tinyint(1) not null default 0, supervisory_visit tinyint(1) not null default 0, admin tinyint(1) not null default 0
+);
+
+create table personal__employees (
+  id int unsigned not null auto_increment primary key,
+  ssn varchar(11), comment text, firstname varchar(64), lastname varchar(64), midname varchar(64),
+  address varchar(128), room varchar(16), city varchar(64), state varchar(2), zip varchar(10),
+  phone1 varchar(20), phone2 varchar(20), phoneext1 varchar(8), phoneext2 varchar(8), birthday date,
+  county int unsigned, sex varchar(1), marital int unsigned, race int unsigned, privInsurance varchar(64),
+  privPay tinyint(1) not null default 0, indigent tinyint(1) not null default 0, language varchar(64), culture int unsigned,
+  EmName1 varchar(64), EmName2 varchar(64), EmPhone1H varchar(20), EmPhone1W varchar(20), EmPhone2H varchar(20),
+  EmPhone2W varchar(20), EmRel1 varchar(32), EmRel2 varchar(32), EmPhoneExt1H varchar(8), EmPhoneExt1W varchar(8),
+  EmPhoneExt2H varchar(8), EmPhoneExt2W varchar(8), EmEmail1 varchar(64), EmEmail2 varchar(64), Email varchar(64),
+  app_changed datetime
+);
+
+alter table personal__dep_application add column date date;
+
+create table personal__dep_enroll (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned not null, department int unsigned not null, date date, dateto date, daterecord datetime
+);
+
+create table personal__languages (id int unsigned not null auto_increment primary key, name varchar(64));
+
+create table employee_expired_format (
+  id int unsigned not null auto_increment primary key,
+  title varchar(64), has_value tinyint(1) not null default 0, has_expire tinyint(1) not null default 0,
+  expire_period int unsigned not null default 0
+);
+
+create table employee_expired_values (
+  id int unsigned not null auto_increment primary key,
+  type int unsigned not null, employee int unsigned not null, date date, value varchar(128), expired date,
+  userrecord int unsigned
+);
+
+create table personal__chart_types (
+  id int unsigned not null auto_increment primary key,
+  title varchar(128), text_value tinyint(1) not null default 0, expire_date tinyint(1) not null default 0,
+  expire_period int unsigned not null default 0, optional tinyint(1) not null default 0,
+  reminder tinyint(1) not null default 0, sort int not null default 0
+);
+
+create table personal__chart_items (
+  id int unsigned not null auto_increment primary key,
+  type int unsigned not null, employee int unsigned not null, date date, value varchar(128), expired date,
+  required int not null default 0, userrecord int unsigned
+);
+
+create table employee_pictures (employee int unsigned not null primary key, picture mediumblob);

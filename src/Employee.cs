@@ -294,6 +294,8 @@ using Common;
         {
             // The new value is written to the table first. The in-memory field changes only after
             // that succeeds, and a history record is then written with the same transaction.
+            if (member == "training_date" || member == "training")
+                return UpdateTraining(conn, tran, member, newValue, ref err);
             string query = String.Format("update employees set {0} = {1} where id = {2}", member, SqlMacros.SqlValue(newValue), id_);
 
             if (ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err))
@@ -302,6 +304,34 @@ using Common;
                 return HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)HistoryRecord.Record_t.UserRecord.Update, member+"<=>"+SqlMacros.SqlValue(newValue) , 0);
             }
             return false;            
+        }
+
+        /// <summary>
+        /// The training date and training live on the department-3 application: a set training
+        /// (non-zero) creates the initial training, dated the training date or today.
+        /// </summary>
+        bool UpdateTraining(IDbConnection conn, IDbTransaction tran, string member, object newValue, ref string err)
+        {
+            if (member == "training_date")
+            {
+                if (!Training.SetTrainingDate(conn, tran, PersonalId, newValue as DTime, ref err))
+                    return false;
+            }
+            else
+            {
+                uint training = 0;
+                if (Convert.ToUInt32(newValue ?? 0) != 0)
+                {
+                    training = Training.CreateInitial(conn, tran, PersonalId, TrainingDate != null ? TrainingDate.Date : DateTime.Now.Date, ref err);
+                    if (training == 0)
+                        return false;
+                }
+                if (!Training.SetTrainingId(conn, tran, PersonalId, training, ref err))
+                    return false;
+                newValue = training;
+            }
+            set(member, newValue);
+            return true;
         }
 
         public bool IsActive(DateTime from, DateTime to)

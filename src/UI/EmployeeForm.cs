@@ -15,7 +15,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Xml;
 using System.IO;
-using Excel = Microsoft.Office.Interop.Excel;
 using Sql;
 
 using Common;
