@@ -301,7 +301,7 @@ using Common;
             if (ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err))
             {
                 set(member, newValue);
-                return HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)HistoryRecord.Record_t.UserRecord.Update, member+"<=>"+SqlMacros.SqlValue(newValue) , 0);
+                return HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)History.Types.Employee, member+"<=>"+SqlMacros.SqlValue(newValue) , 0);
             }
             return false;            
         }

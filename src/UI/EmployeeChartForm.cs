@@ -21,6 +21,7 @@ namespace UI
                 gv.Columns.Add(c[0], c[1]);
             Controls.Add(gv);
             new NEW_EMP.EmployeeChartWidget(gv).SetEmployee(employee);
+            gv.AutoResizeColumns();
         }
     }
 }
