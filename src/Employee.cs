@@ -935,6 +935,9 @@ using Common;
                 bool res = LoadList(SqlMacros.QueryCommand(query, conn, tran), list, new EnrollItem.Factory());
                 if (res)
                 {
+                    // A reload (after an applicant's enrollment) replaces the items already held.
+                    foreach (Employee e in Employees.Values)
+                        e.Profile.ClearItems(typeof(EnrollItem));
                     foreach (EnrollItem child in list)
                     {
                         // Rows for SSNs with no loaded employee are dropped without notice.

@@ -107,6 +107,7 @@ insert into personal__chart_items(type,employee,date,value,required) values (1,1
 
         Assert.True(Employee.EnrollItem.Load(conn, null));
         Assert.True(Employee.Get(2).Active(today.Date));
+        Assert.Single(Employee.Get(1).Profile.GetItems(typeof(Employee.EnrollItem)));
         Assert.True(Employee.LoadEmployees(conn));
         Assert.Null(Employee.Get(2).ApplicationDate);
         Assert.Equal(today.Date, Employee.Get(2).EnrollDate().Date);
