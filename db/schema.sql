@@ -232,6 +232,8 @@ create table billing__refferals (id int unsigned not null auto_increment primary
 create table billing__screeningforms (
   id int unsigned not null auto_increment primary key,
   lastname varchar(64), firstname varchar(64), ssn varchar(11), refferal int unsigned, username varchar(64)
+);
+
 -- Notice letters (Letter.cs, MIF.cs, CCNF.cs) and the stock comments (DataModel.Comment).
 create table letters (
   date date, type int unsigned not null default 0, client int unsigned not null default 0, key (client)

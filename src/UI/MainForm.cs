@@ -20,6 +20,7 @@ namespace UI
             Controls.Add(menu);
             add("Clients", (s, e) => new ClientsForm().Show());
             add("Comments", (s, e) => new CommentsForm(new TableFormat("comments", "Comments", "name:Comment")).ShowDialog());
+            add("Employees", (s, e) => { Employee.List_t l = Employee.NameOrdered(Employee.ActiveEmployees()); Utils.Dialog.AskItemList a = new Utils.Dialog.AskItemList(l.ToArray(), "Id", "FullName"); if (a.ShowDialog() != DialogResult.OK || a.Values.Length == 0) return; EmployeeForm f = new EmployeeForm(); l.ForEach(x => f.AddEmployee(x.Id)); f.LoadEmployee((a.Values[0] as Employee).Id); f.Show(); });
         }
 
         private void add(string text, EventHandler click)
