@@ -312,6 +312,11 @@ using Common;
         /// </summary>
         bool UpdateTraining(IDbConnection conn, IDbTransaction tran, string member, object newValue, ref string err)
         {
+            if (ApplicationDate == null)
+            {
+                err = "The employee has no application to keep the training in.";
+                return false;
+            }
             if (member == "training_date")
             {
                 if (!Training.SetTrainingDate(conn, tran, PersonalId, newValue as DTime, ref err))

@@ -71,6 +71,7 @@ insert into personal__chart_items(type,employee,date,value,required) values (1,1
         Assert.True(Save(Employee.Get(2), "training_date", new DTime(new DateTime(2026, 12, 1)), ref err), err);
         Assert.True(Save(Employee.Get(2), "training", (uint)1, ref err), err);
         Assert.False(Save(Employee.Get(1), "nosuch", "x", ref err));
+        Assert.False(Save(Employee.Get(1), "training", (uint)1, ref err));
         Assert.Null(Employee.Get(1).get("nosuch"));
 
         Assert.True(Employee.LoadEmployees(conn));
@@ -78,6 +79,7 @@ insert into personal__chart_items(type,employee,date,value,required) values (1,1
         Assert.True(Employee.Get(1).getBool("admin"));
         Assert.Equal("12/01/2026", Employee.Get(2).TrainingDateInfo);
         Assert.Equal("DONE", Employee.Get(2).TrainingInfo);
+        Assert.Equal("", Employee.Get(1).TrainingInfo);
         Assert.Equal(Employee.Get(2).TrainingId, Convert.ToUInt32(TestDb.Scalar(
             "select id from personal__trainings where employee = 11 and initial = 1 and date = '2026-12-01'")));
         Assert.Equal(2L, Convert.ToInt64(TestDb.Scalar("select count(*) from history where obj_type = 3 and obj_id = 1")));
