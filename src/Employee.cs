@@ -294,14 +294,49 @@ using Common;
         {
             // The new value is written to the table first. The in-memory field changes only after
             // that succeeds, and a history record is then written with the same transaction.
+            if (member == "training_date" || member == "training")
+                return UpdateTraining(conn, tran, member, newValue, ref err);
             string query = String.Format("update employees set {0} = {1} where id = {2}", member, SqlMacros.SqlValue(newValue), id_);
 
             if (ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err))
             {
                 set(member, newValue);
-                return HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)HistoryRecord.Record_t.UserRecord.Update, member+"<=>"+SqlMacros.SqlValue(newValue) , 0);
+                return HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)History.Types.Employee, member+"<=>"+SqlMacros.SqlValue(newValue) , 0);
             }
             return false;            
+        }
+
+        /// <summary>
+        /// The training date and training live on the department-3 application: a set training
+        /// (non-zero) creates the initial training, dated the training date or today.
+        /// </summary>
+        bool UpdateTraining(IDbConnection conn, IDbTransaction tran, string member, object newValue, ref string err)
+        {
+            if (ApplicationDate == null)
+            {
+                err = "The employee has no application to keep the training in.";
+                return false;
+            }
+            if (member == "training_date")
+            {
+                if (!Training.SetTrainingDate(conn, tran, PersonalId, newValue as DTime, ref err))
+                    return false;
+            }
+            else
+            {
+                uint training = 0;
+                if (Convert.ToUInt32(newValue ?? 0) != 0)
+                {
+                    training = Training.CreateInitial(conn, tran, PersonalId, TrainingDate != null ? TrainingDate.Date : DateTime.Now.Date, ref err);
+                    if (training == 0)
+                        return false;
+                }
+                if (!Training.SetTrainingId(conn, tran, PersonalId, training, ref err))
+                    return false;
+                newValue = training;
+            }
+            set(member, newValue);
+            return true;
         }
 
         public bool IsActive(DateTime from, DateTime to)
@@ -905,6 +940,9 @@ using Common;
                 bool res = LoadList(SqlMacros.QueryCommand(query, conn, tran), list, new EnrollItem.Factory());
                 if (res)
                 {
+                    // A reload (after an applicant's enrollment) replaces the items already held.
+                    foreach (Employee e in Employees.Values)
+                        e.Profile.ClearItems(typeof(EnrollItem));
                     foreach (EnrollItem child in list)
                     {
                         // Rows for SSNs with no loaded employee are dropped without notice.
