@@ -180,3 +180,8 @@ create table print_records (
 
 -- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
 alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
+create table billing__refferals (id int unsigned not null auto_increment primary key, name varchar(128));
+create table billing__screeningforms (
+  id int unsigned not null auto_increment primary key,
+  lastname varchar(64), firstname varchar(64), ssn varchar(11), refferal int unsigned, username varchar(64)
+);

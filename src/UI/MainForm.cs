@@ -19,6 +19,7 @@ namespace UI
             MainMenuStrip = menu;
             Controls.Add(menu);
             add("Reports", (s, e) => new ReportsForm().ShowDialog(this));
+            add("Clients", (s, e) => new ClientsForm().Show());
         }
 
         private void add(string text, EventHandler click)

@@ -18,7 +18,7 @@ public class ReportsTests
     // Irwin (Athens, doctor 2, ICD-9 401.9 and 250.00, Lisinopril, May birthday, not eligible),
     // Jones (May birthday, discharged in 2021). Report day: 2024-06-03.
     const string Data = @"
-insert into medicaid_providers(id,alias,name,city,type,address,old_alias,phones,faxes) values (1,'SA1','Sunrise','Macon',4,'1 Main St','OLD1','555-4001,555-4002','555-4003'),(2,'AG','Agency','Macon',0,'','','','');
+insert into medicaid_providers(id,alias,provider_id,name,city,type,address,old_alias,phones,faxes) values (1,'SA1','111','Sunrise','Macon',4,'1 Main St','OLD1','555-4001,555-4002','555-4003'),(2,'ICF','222','Oaks','Athens',5,'','','',''),(3,'AG','333','Agency','Macon',0,'','','','');
 insert into doctors(id,name,phone) values (1,'Dr. Stone','555-3001'),(2,'Dr. Moss','555-3101');
 insert into nurse(id,name) values (1,'Rose Reed');
 insert into pharmacy(id,name,phone) values (1,'Corner Drugs','555-3201');
@@ -258,7 +258,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         ProvidersReport r = new ProvidersReport();
         r.Create();
         PrintVersion1.Table t = r.Pages[0].Table;
-        Assert.Equal(2, t.Rows.Count);
+        Assert.Equal(3, t.Rows.Count);
         Bitmap b = new Bitmap(1100, 850);
         b.SetResolution(100, 100);
         r.Pages[0].PrintPage(Graphics.FromImage(b));
