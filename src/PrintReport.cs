@@ -98,6 +98,7 @@ public class PrintReport
         doc_.PrintPage += new PrintPageEventHandler(doc__PrintPage);
         doc_.BeginPrint += new PrintEventHandler(doc__BeginPrint);
         doc_.EndPrint += new PrintEventHandler(doc__EndPrint);
+        doc_.QueryPageSettings += PrintVersion1.Document.UprightLandscape;
         dialog_.PrinterSettings.PrintToFile = false;
         doc_.DefaultPageSettings.Margins.Left = 50;
         doc_.DefaultPageSettings.Margins.Top = 50;

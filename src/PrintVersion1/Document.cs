@@ -1,6 +1,7 @@
 // PrintVersion1: a document of pages built by Create (overridden by each report), shown by
 // Preview in a WinForms print preview whose PrintDocument draws the pages in turn. A Page holds
 // one root Table; PrintPage lays it out for a Graphics into a PreparedPrint.Page that draws it.
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -34,6 +35,19 @@ namespace PrintVersion1
         {
         }
 
+        /// <summary>
+        /// QueryPageSettings handler for Mono, whose print preview draws each page on a bitmap of
+        /// the paper's portrait size and so cuts a landscape page: the page is made an upright one
+        /// of the turned paper size (same bounds for the drawing).
+        /// </summary>
+        public static void UprightLandscape(object sender, QueryPageSettingsEventArgs e)
+        {
+            if (Type.GetType("Mono.Runtime") == null || !e.PageSettings.Landscape) return;
+            PaperSize p = e.PageSettings.PaperSize;
+            e.PageSettings.Landscape = false;
+            e.PageSettings.PaperSize = new PaperSize(p.PaperName, p.Height, p.Width);
+        }
+
         /// <summary>Rebuilds the pages with Create and shows them in a print preview dialog.</summary>
         public void Preview()
         {
@@ -43,6 +57,7 @@ namespace PrintVersion1
             {
                 doc.DefaultPageSettings.Landscape = Landscape;
                 doc.DefaultPageSettings.Margins = new Margins(50, 50, 50, 50);
+                doc.QueryPageSettings += UprightLandscape;
                 if (AskPage)
                 {
                     using (PageSetupDialog dlg = new PageSetupDialog())
