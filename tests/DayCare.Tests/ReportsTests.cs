@@ -264,6 +264,21 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         r.Pages[0].PrintPage(Graphics.FromImage(b));
     }
 
+    [Fact]
+    public void WindowWiresTheProgramsCheckedAndTheDay()
+    {
+        Reset();
+        UI.ReportsForm f = new UI.ReportsForm();
+        CheckedListBox programs = Field<CheckedListBox>(f, "lstPrograms");
+        programs.SetItemChecked(programs.Items.IndexOf(Billing.MedicaidProvider.FindByDBId(2)), true);
+        Field<DateTimePicker>(f, "dtDay").Value = Day;
+        ReportFilter filter = new ReportFilter();
+        f.SetFilter(filter, UI.ReportsForm.Depend.Programs | UI.ReportsForm.Depend.Day);
+        Assert.Equal(new uint[] { 2 }, filter.SeveralPrograms);
+        Assert.Equal(Day, filter.Day.Date);
+        Assert.Null(filter.Month);
+    }
+
     //------------------------------------------------------------------ per-client forms (issue 7)
     [Fact]
     public void ClientInformationSheet()
