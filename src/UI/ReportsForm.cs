@@ -20,8 +20,8 @@ namespace UI
         {
             public string Name;
             public Depend Depends;
-            public Func<object> Make;                    // a PrintReport or a PrintVersion1.Document
-            public Func<Client, DateTime, object> MakeFor; // a form printed for each chosen client
+            public Func<object> Make;                    // a PrintReport, a PrintVersion1.Document or a CCNFReport
+            public Func<Client, DateTime, object> MakeFor; // a form printed for each chosen client (null: none)
 
             public override string ToString()
             {
@@ -71,6 +71,8 @@ namespace UI
             add("Participant consent form (version 2)", Depend.Clients, () => new ParticipantConsentForm(2));
             add("Request for the result of TB tests", Depend.Clients, () => new TbTest());
             add("Brarania letter", Depend.Day, () => new BraraniaLetter());
+            add("Latest notice letter (CCNF/MIF)", (c, d) => { Letter.List_t l = new Letter.List_t(); Letter.Load(DBUtils.OpenConnection, c.Id, l); return l.Count == 0 ? null : new CCNFReport(l[0]); });
+            add("Latest progress note", (c, d) => { ProgressNote.List_t l = new ProgressNote.List_t(); ProgressNote.Load(DBUtils.OpenConnection, c.Id, l); return l.Count == 0 ? null : new SELRABEX.ProgressNoteReport(l[0]); });
 
             lstReports.SetBounds(10, 10, 250, 400);
             lstReports.SelectedIndexChanged += delegate { ShowFilter(); };
@@ -176,11 +178,11 @@ namespace UI
         private void Show(object report, Depend depends)
         {
             PrintReport pr = report as PrintReport;
-            if (pr == null)
-            {
+            if (report is CCNFReport)
+                ((CCNFReport)report).Preview();
+            else if (report is PrintVersion1.Document)
                 ((PrintVersion1.Document)report).Preview();
-                return;
-            }
+            if (pr == null) return;
             SetFilter(pr.Filter, depends);
             if (!pr.PreloadData()) return;
             if (pr.ExternalExport)
