@@ -251,6 +251,21 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     }
 
     [Fact]
+    public void EmployeesPhoneListOfTheChosenCultures()
+    {
+        Reset("insert into cultures(id,name) values (1,'Korean');",
+            "insert into personal__employees(id,ssn,firstname,lastname,phone1,culture) values (10,'111-22-3333','John','Smith','555-0001',1),(11,'222-33-4444','Jane','Doe','555-0002',null);",
+            "insert into employees(id,ssn,firstname,lastname) values (1,'111-22-3333','John','Smith'),(2,'222-33-4444','Jane','Doe');",
+            "insert into personal__dep_enroll(employee,department,date) values (10,3,'2024-01-10'),(11,3,'2024-01-10');");
+        Assert.True(Employee.LoadEmployees(DBUtils.OpenConnection));
+        EmployeesPhoneList r = Wire(new EmployeesPhoneList(), Day);
+        Answer<SELRABEX.EmployeeSearchFilterForm>(f => f.Controls.OfType<ComboBox>().Single().SelectedIndex = 1);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Smith, John" }, Field<IEnumerable>(r, "clients_").Cast<Employee>().Select(e => e.FullName));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
     public void ProvidersBesideAgencies()
     {
         Reset();
