@@ -235,7 +235,7 @@ namespace Reports
                 // trailing space.
                 tb = table.AddObjectRow(0, table.Rows.Count,
                     new object[]{"PHONE:", styleSimple,
-								    client_.getValue("Doctor.Phone") + " " + client_.getString("Doctor.PhoneExt"), styleData,
+								    client_.getValue("Doctor.Phone") + " " + client_.getValue("Doctor.PhoneExt"), styleData,
 								    " ", "",
 								    "FAX:", styleSimple,
 								    client_.getValue("Doctor.Fax") + " " + client_.getValue("Doctor.FaxExt"), styleData,
