@@ -168,3 +168,38 @@ create table personal__dep_application (
   employee int unsigned not null, department int unsigned not null, training_date date, training int unsigned,
   changed tinyint(1) not null default 0
 );
+
+create table selrabex_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null default 0, employee int unsigned, date date,
+  step int unsigned, start datetime, len int unsigned not null default 0,
+  status int unsigned not null default 0, warning tinyint(1) not null default 0,
+  billingrate float not null default 0, letter int unsigned, creason int unsigned,
+  key (date)
+);
+
+create table rn_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null default 0, employee int unsigned, date date,
+  step int unsigned, start datetime, len int unsigned not null default 0, spec_step int unsigned not null default 0,
+  status int unsigned not null default 0, adm int unsigned not null default 0, warning tinyint(1) not null default 0,
+  letter int unsigned, creason int unsigned, comment text,
+  key (date)
+);
+
+create table emp_visits (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned, date date, step int unsigned, start datetime, len int unsigned not null default 0,
+  status int unsigned not null default 0, warning tinyint(1) not null default 0
+);
+
+create table visits_custom (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, userId int unsigned not null default 0
+);
+
+create table secured_docs (
+  id int unsigned not null auto_increment primary key,
+  medicaid varchar(32) not null default '', kind varchar(64) not null default '', title varchar(255),
+  received datetime, rnvisit int unsigned, text text
+);

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DbTypes;
 using Common;
 using CMN;
-using DBM;
-using CDI;
 using System.Data;
 #pragma warning disable 659
 
@@ -239,7 +236,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
         string select = "select * from rn_visits where client = {0} and date < {1} order by date desc limit 1";
         select = string.Format(select, visit.ClientId, DB.Format.Value(visit.Date));
         var visits = new RNVisit.List_t();
-        bool loaded = Sql.LoadList<RNVisit>(SqlMacros.QueryCommand(select, conn, null), visits);
+        bool loaded = LoadList<RNVisit>(SqlMacros.QueryCommand(select, conn, null), visits);
         prevVisit = loaded && visits.Any() ? visits.First() : null;
         return loaded;
     }
@@ -257,7 +254,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
         if (args.Count > 0)
             select += " where " + string.Join(" and ", args.ToArray());
         select  += " order by date ";
-        res = Sql.LoadList<RNVisit>(SqlMacros.QueryCommand(select, conn, null), visits);
+        res = LoadList<RNVisit>(SqlMacros.QueryCommand(select, conn, null), visits);
         return res;
     }
 
@@ -673,7 +670,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
     {
         RNVisit visit = new RNVisit();
         //оставляем db-данные без изменений
-        Sql.copy(this.DbValues, visit.DbValues);
+        copy(this.DbValues, visit.DbValues);
         //явно назначенные данные
         visit.id_ = Id;
         return visit;
