@@ -203,3 +203,21 @@ create table secured_docs (
   medicaid varchar(32) not null default '', kind varchar(64) not null default '', title varchar(255),
   received datetime, rnvisit int unsigned, text text
 );
+
+create table sv_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, userrecord int unsigned not null default 0, daterecord datetime, nurse int unsigned,
+  vital1 varchar(16), vital2 varchar(16), vital3 varchar(16), vital4 varchar(16), vital5 varchar(16), vital6 varchar(16), vital7 varchar(16),
+  general int unsigned not null default 0, activityLevel int unsigned not null default 0, assistanceNeeded int unsigned not null default 0,
+  datePCP date, dateSV date, comments text, signature mediumtext, signDate varchar(16)
+);
+
+create table sv_visits_d (
+  id int unsigned not null auto_increment primary key,
+  visit int unsigned not null, member varchar(32) not null, value int unsigned not null default 0
+);
+
+create table sv_visits_s (
+  id int unsigned not null auto_increment primary key,
+  visit int unsigned not null, member varchar(32) not null, value text
+);

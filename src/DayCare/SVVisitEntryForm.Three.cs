@@ -5,11 +5,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using Sql;
-using ReportTableClass;
 using CMN;
-using CMN.ScreenMapper;
     using System.Xml;
-    using Utils.DCMonths;
 using System.Linq;
 
 namespace DayCare

@@ -14,13 +14,11 @@ using System.Linq;
 using System.Windows.Forms;
 using CMN;
 using Common;
-using KDC;
 using RegDoc;
 using Utils;
 using Utils.UI;
 using Utils.Dialog;
-using SELRABEX.Reports;
-using SQLGenerator;
+using Reports;
 
 namespace SELRABEX
 {
@@ -156,6 +154,8 @@ namespace SELRABEX
 			{
 				cobStatuses.Items.Add( status );
 			}
+			cobCancel.DisplayMember = "FullName";
+			cobCancel.Items.AddRange( CancelReason.Items.ToArray() );
 
 			// Fill selects items from the combo lists, so the lists are filled first.
 			Fill();
@@ -234,7 +234,7 @@ namespace SELRABEX
 		private void cobStatuses_SelectedIndexChanged( object sender, EventArgs e )
 		{
 			// The cancel-reason combo shows only while the Cancelled status is selected.
-			cobCancel.Visible = ( SELRABEX.SELRABEXVisit.Statuses )cobStatuses.SelectedItem == SELRABEX.SELRABEXVisit.Statuses.Cancelled;
+			cobCancel.Visible = ( RNVisit.Statuses )cobStatuses.SelectedItem == RNVisit.Statuses.Cancelled;
 		}
 
 		private void gvDocs_CellMouseDoubleClick( object sender, DataGridViewCellMouseEventArgs e )
