@@ -221,3 +221,8 @@ create table sv_visits_s (
   id int unsigned not null auto_increment primary key,
   visit int unsigned not null, member varchar(32) not null, value text
 );
+
+create table report_notes (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, dateto date, text text
+);

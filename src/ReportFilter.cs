@@ -212,6 +212,12 @@ public class ReportFilter
         programs_ = ProgramDepend.Several;
     }
 
+    public void           SetProgramsDepend(CheckedListBox programs)
+    {
+        SeveralPrograms_ = programs;
+        programs_ = ProgramDepend.Several;
+    }
+
     public void           SetProgramsDepend(ComboBox program)
     {
         ProgramSingle_combo = program;
@@ -297,8 +303,7 @@ public class ReportFilter
         get
         {
             List<uint> result = new List<uint>();
-            // No setter in this class assigns this list, so the result stays empty unless the
-            // field is set elsewhere in this class.
+            // The programs checked in the list given to SetProgramsDepend.
             if (SeveralPrograms_ != null)
             {
                 foreach (Billing.MedicaidProvider p in SeveralPrograms_.CheckedItems)

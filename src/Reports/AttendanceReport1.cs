@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Data;
-using TELBELIADataLib;
 
 namespace Reports 
 {
@@ -74,7 +73,7 @@ namespace Reports
                 notes_ = new ReportNote.ClientDict_t();
                 Sql.BaseObject<ReportNote>.List_t notes = new Sql.BaseObject<ReportNote>.List_t();
                 // The notes are grouped by client and then by date.
-                ReportNote.Load(dt, dt.AddMonths(1).AddDays(-1), 0, TELBELIADataLib.DBUtils.OpenConnection, notes);
+                ReportNote.Load(dt, dt.AddMonths(1).AddDays(-1), 0, DBUtils.OpenConnection, notes);
                 foreach (ReportNote n in notes)
                 {
                     if (!notes_.ContainsKey(n.ClientId)) notes_[n.ClientId] = new SortedList<DateTime, Sql.BaseObject<ReportNote>.List_t>();
@@ -104,11 +103,11 @@ namespace Reports
             
             Sql.BaseObject<SELRABEXVisit>.List_t pssvisits = new Sql.BaseObject<SELRABEXVisit>.List_t();
             Sql.BaseObject<RNVisit>.List_t rnvisits = new Sql.BaseObject<RNVisit>.List_t();
-            bool res = SELRABEXVisit.LoadList(TELBELIADataLib.DBUtils.OpenConnection, new DTime(dt),
+            bool res = SELRABEXVisit.LoadList(DBUtils.OpenConnection, new DTime(dt),
                 new DTime(dt.AddMonths(1).AddDays(-1)), pssvisits);
             // RN visits are loaded only if the SELRABEX visits loaded, and neither list is stored
             // unless both succeed.
-            res = res ? RNVisit.LoadList(TELBELIADataLib.DBUtils.OpenConnection, new DTime(dt), new DTime(dt.AddMonths(1).AddDays(-1)), rnvisits) : res;
+            res = res ? RNVisit.LoadList(DBUtils.OpenConnection, new DTime(dt), new DTime(dt.AddMonths(1).AddDays(-1)), rnvisits) : res;
             
             if (res)
             {

@@ -1,5 +1,3 @@
-using Data;
-using TELBELIADataLib;
 using Sql;
 using System;
 using System.Collections.Generic;

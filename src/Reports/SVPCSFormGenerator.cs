@@ -5,7 +5,6 @@ using System.Drawing.Printing;
 using System.Drawing;
 using System.Linq;
 using RepTable;
-using CommonReports;
 using Common;
 
 namespace Reports

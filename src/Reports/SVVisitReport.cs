@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 
-using TELBELIADataLib;
 
 namespace Reports
 {

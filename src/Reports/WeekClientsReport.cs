@@ -40,10 +40,10 @@ namespace Reports
                 Billing.MedicaidProvider provider = Billing.MedicaidProvider.FindByDBId(program);
                 // Clients whose provider is neither HHA nor OP are dropped from the report
                 // entirely.
-                if (provider.ProviderType == KDC.DomainModel.Billing.MedicaidProviderType.HHA) {
+                if (provider.ProviderType == TELBELIA.DomainModel.Billing.MedicaidProviderType.HHA) {
                     hh.Add(cl);
                 }
-                else if (provider.ProviderType == KDC.DomainModel.Billing.MedicaidProviderType.OP) {
+                else if (provider.ProviderType == TELBELIA.DomainModel.Billing.MedicaidProviderType.OP) {
                     tfc.Add(cl);
                 }
             }

@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Data;
 
-using KDC.DomainModel.Billing;
-using Persistence;
 
 using EmployeesT = Sql.BaseObject<Employee>.List_t;
 
