@@ -233,7 +233,7 @@ namespace Reports
                 if (client == null)
                 {
                     currentClient++;
-                    e.HasMorePages = true;
+                    e.HasMorePages = currentClient < clients_.Count;
                     break;
                 }
                 // A header entry only renames the page title and prints no row. Because it is

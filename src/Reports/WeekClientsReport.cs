@@ -160,11 +160,11 @@ namespace Reports
 
             while (currentHeight > 0f && currentClient < clients_.Count) {
                 Client cl = clients_[currentClient];
-                // Reaching the separator ends this page even if space remains; the flag makes the
-                // printer request another page.
+                // Reaching the separator ends this page even if space remains; another page
+                // follows when clients remain.
                 if (cl == null) {
                         currentClient++;
-                        e.HasMorePages = true;
+                        e.HasMorePages = currentClient < clients_.Count;
                         break;
                 }
                 int height = 1;

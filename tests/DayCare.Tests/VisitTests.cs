@@ -25,7 +25,7 @@ create table if not exists employee_expired_values (id int unsigned not null aut
     // Monday 9-11 by Ruiz, of Brown on Monday 12-13 by Ruiz and on Tuesday (cancelled, reason 1);
     // an RN visit of Adams by Nash on Monday 11-12; a note of Adams on Monday.
     public const string Week = EmployeeTables + @"
-insert into medicaid_providers(id,alias,provider_id,name,city,type) values (1,'SA1','111','Sunrise','Macon',4);
+insert into medicaid_providers(id,alias,provider_id,name,city,type) values (1,'OP1','111','Sunrise','Macon',3);
 insert into cancel_reasons(id,code,name) values (1,'H','In hospital');
 insert into clients(id,firstName,lastName,medicaid,phone1,nurse) values (1,'Ann','Adams','M1','555-0101',1),(2,'Bob','Brown','M2','555-0102',null);
 insert into nurse(id,name) values (1,'Nora Nurse');
