@@ -303,7 +303,7 @@ public class ReportFilter
         get
         {
             List<uint> result = new List<uint>();
-            // The programs checked in the list given to SetProgramsDepend.
+            // The programs checked in the list given to SetProgramsDepend(CheckedListBox).
             if (SeveralPrograms_ != null)
             {
                 foreach (Billing.MedicaidProvider p in SeveralPrograms_.CheckedItems)
