@@ -71,6 +71,14 @@ namespace UI
             add("Participant consent form (version 2)", Depend.Clients, () => new ParticipantConsentForm(2));
             add("Request for the result of TB tests", Depend.Clients, () => new TbTest());
             add("Brarania letter", Depend.Day, () => new BraraniaLetter());
+            add("Monthly attendance", Depend.Month | Depend.Programs, () => new AttendanceReport(null));
+            add("Monthly attendance sheets", Depend.Month | Depend.Programs, () => new AttendanceReport1(null));
+            add("Week schedule of an employee", Depend.Day, () => EmployeeWeek(dtDay.Value.Date));
+            add("Weekly client attendance", Depend.Day, () => new WeekClientsReport());
+            add("Weekly employees attendance", Depend.Day, () => new WeekEmployeesReport());
+            add("RN schedule (by name)", Depend.Day, () => RNSchedule("NAME", dtDay.Value.Date));
+            add("RN schedule (by zip)", Depend.Day, () => RNSchedule("ZIP", dtDay.Value.Date));
+            add("Supervisory visit form (blank)", Depend.None, () => new SVPCSFormGenerator.BlankReport());
 
             lstReports.SetBounds(10, 10, 250, 400);
             lstReports.SelectedIndexChanged += delegate { ShowFilter(); };
@@ -106,6 +114,38 @@ namespace UI
             Controls.Add(lstReports);
             Controls.Add(btnRun);
             ShowFilter();
+        }
+
+        /// <summary>
+        /// Asks for an employee active on the day (a nurse: one who makes supervisory visits);
+        /// null when none is chosen.
+        /// </summary>
+        private Employee AskEmployee(DateTime day, bool nurse)
+        {
+            List<object> list = new List<object>();
+            foreach (Employee e in Employee.NameOrdered(Employee.ActiveEmployees(day)))
+                if (!nurse || e.IsSupervisor) list.Add(e);
+            Utils.Dialog.AskItem dlg = new Utils.Dialog.AskItem(list.ToArray(), "Id", "FullName");
+            dlg.Text = nurse ? "Nurse" : "Employee";
+            return dlg.ShowDialog(this) == DialogResult.OK ? dlg.Value as Employee : null;
+        }
+
+        // the week (Sunday to Saturday) of the day, for the chosen employee
+        private object EmployeeWeek(DateTime day)
+        {
+            Employee e = AskEmployee(day, false);
+            if (e == null) return null;
+            WeekAttendance week = new WeekAttendance();
+            week.SetDate(day);
+            week.EmployeeId = e.Id;
+            return week.Load(DBUtils.OpenConnection) ? new WeekEmployeeReport(week) : null;
+        }
+
+        private object RNSchedule(string sort, DateTime day)
+        {
+            Employee e = AskEmployee(day, true);
+            RNScheduleReport r = new RNScheduleReport(sort);
+            return e != null && r.Load(DBUtils.OpenConnection, day, e.Id) ? r : null;
         }
 
         private void add(string name, Depend depends, Func<object> make)
@@ -175,6 +215,7 @@ namespace UI
 
         private void Show(object report, Depend depends)
         {
+            if (report == null) return;
             PrintReport pr = report as PrintReport;
             if (pr == null)
             {

@@ -1,0 +1,150 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Reports;
+using Xunit;
+
+// The attendance, week and schedule reports over VisitTests.Week (the week of 2016-03-06).
+[Collection("db")]
+public class VisitReportsTests
+{
+    static readonly DateTime Sunday = new DateTime(2016, 3, 6);
+
+    public static IDbConnection Reset(params string[] more)
+    {
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+        {
+            string sh = "Xvfb -displayfd 3 -nolisten tcp 3>&1 >/dev/null 2>&1 & x=$!; while kill -0 "
+                + Process.GetCurrentProcess().Id + " 2>/dev/null; do sleep 1; done; kill $x";
+            Process p = Process.Start(new ProcessStartInfo("sh", "-c '" + sh + "'") { UseShellExecute = false, RedirectStandardOutput = true });
+            Environment.SetEnvironmentVariable("DISPLAY", ":" + p.StandardOutput.ReadLine().Trim());
+        }
+        return VisitTests.Reset(more);
+    }
+
+    public static T Field<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    /// <summary>
+    /// Draws every page on bitmaps, as the preview does; the number of pages.
+    /// </summary>
+    public static int Pages(PrintReport r)
+    {
+        PrintDocument doc = Field<PrintDocument>(r, "doc_");
+        if (!doc.PrinterSettings.IsValid) doc.DefaultPageSettings.PaperSize = new PaperSize("Letter", 850, 1100);
+        Bitmaps c = new Bitmaps();
+        doc.PrintController = c;
+        doc.Print();
+        return c.Pages;
+    }
+
+    class Bitmaps : PrintController
+    {
+        public int Pages;
+        public override bool IsPreview { get { return true; } }
+        public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+        {
+            Pages++;
+            Bitmap b = new Bitmap(1100, 1100);
+            b.SetResolution(100, 100);
+            return Graphics.FromImage(b);
+        }
+    }
+
+    static string[] Names(IEnumerable people)
+    {
+        return people.Cast<object>().Select(o => o == null ? "-" : o is Client ? ((Client)o).FullName : ((Employee)o).FullName).ToArray();
+    }
+
+    [Fact]
+    public void MonthlyAttendanceOfTheProgramsCheckedInTheReportsWindow()
+    {
+        Reset("insert into report_notes(client,date,dateto,text) values (1,'2016-03-07','2016-03-07','Late start');");
+        AttendanceReport r = new AttendanceReport(null);
+        DateTimePicker month = new DateTimePicker { Value = new DateTime(2016, 3, 17) };
+        CheckedListBox programs = new CheckedListBox();
+        programs.Items.Add(Billing.MedicaidProvider.FindByDBId(1), true);
+        r.Filter.SetTimeDepend(ReportFilter.TimeDepend.Month, month);
+        r.Filter.SetProgramsDepend(programs);
+        Assert.Equal(new uint[] { 1 }, r.Filter.SeveralPrograms);
+        Assert.True(r.PreloadData());
+        // the program's header, its clients, and the end of the program
+        Assert.Equal(new[] { "OP Sunrise, ", "Adams, Ann", "Brown, Bob", "-" }, Names(Field<IEnumerable>(r, "clients_")));
+        SELRABEXVisit.PersonDict_t visits = Field<SELRABEXVisit.PersonDict_t>(r, "pssvisits_");
+        Assert.Equal(3, visits.ClientVisits.Count);
+        Assert.Equal("Late start", ReportNote.Get(1, new DateTime(2016, 3, 7), Field<ReportNote.ClientDict_t>(r, "notes_")).Text);
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void MonthlyAttendanceSheetsPerProgram()
+    {
+        Reset();
+        AttendanceReport1 r = new AttendanceReport1(null);
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, new DateTime(2016, 3, 1), new List<uint> { 1 }));
+        Assert.Equal(new[] { "Adams, Ann", "Brown, Bob" }, Names(Field<Dictionary<uint, Sql.BaseObject<Client>.List_t>>(r, "pclients_")[1]));
+        Assert.Single(Field<PrintVersion1.Document>(r, "pdoc_").Pages);
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void OneEmployeesWeekSchedule()
+    {
+        Reset();
+        WeekAttendance week = new WeekAttendance();
+        week.SetDate(Sunday);
+        week.Load(DBUtils.OpenConnection);
+        week.EmployeeId = 1;
+        Assert.Equal(1, Pages(new WeekEmployeeReport(week)));
+    }
+
+    [Fact]
+    public void WeekOfTheClientsByProgramGroup()
+    {
+        Reset();
+        WeekClientsReport r = new WeekClientsReport();
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, Sunday));
+        // the OP group, then the separator before the (empty) home-health group
+        Assert.Equal(new[] { "Adams, Ann", "Brown, Bob", "-" }, Names(Field<IEnumerable>(r, "clients_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void WeekOfTheEmployeesWithVisits()
+    {
+        Reset();
+        WeekEmployeesReport r = new WeekEmployeesReport();
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, Sunday));
+        Assert.Equal(new[] { "Nash, Nell", "Ruiz, Rita" }, Names(Field<IEnumerable>(r, "employees_")));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void ANursesWeek()
+    {
+        Reset();
+        RNScheduleReport r = new RNScheduleReport("NAME");
+        Assert.True(r.Load(DBUtils.OpenConnection, Sunday, 2));
+        List<List<string>> records = Field<List<List<string>>>(r, "records");
+        Assert.Single(records);
+        Assert.Contains("Adams", string.Join("|", records[0]));
+        r.Create();
+        Assert.Single(r.Pages);
+    }
+
+    [Fact]
+    public void TheBlankSupervisoryVisitForm()
+    {
+        Reset();
+        Assert.Equal(1, Pages(new SVPCSFormGenerator.BlankReport()));
+    }
+}
