@@ -169,27 +169,93 @@ create table personal__dep_application (
   changed tinyint(1) not null default 0
 );
 
+create table outbox (
+  id int unsigned not null auto_increment primary key,
+  destination varchar(32) not null, type varchar(64) not null, data text, created datetime
+);
+
+create table employees (
+  id int unsigned not null auto_increment primary key,
+  ssn varchar(11), firstname varchar(64), lastname varchar(64), mapaddress varchar(255),
+  selrabex_visit tinyint(1) not null default 0, supervisory_visit tinyint(1) not null default 0, admin tinyint(1) not null default 0
+);
+
+create table personal__employees (
+  id int unsigned not null auto_increment primary key,
+  ssn varchar(11), comment text, firstname varchar(64), lastname varchar(64), midname varchar(64),
+  address varchar(128), room varchar(16), city varchar(64), state varchar(2), zip varchar(10),
+  phone1 varchar(20), phone2 varchar(20), phoneext1 varchar(8), phoneext2 varchar(8), birthday date,
+  county int unsigned, sex varchar(1), marital int unsigned, race int unsigned, privInsurance varchar(64),
+  privPay tinyint(1) not null default 0, indigent tinyint(1) not null default 0, language varchar(64), culture int unsigned,
+  EmName1 varchar(64), EmName2 varchar(64), EmPhone1H varchar(20), EmPhone1W varchar(20), EmPhone2H varchar(20),
+  EmPhone2W varchar(20), EmRel1 varchar(32), EmRel2 varchar(32), EmPhoneExt1H varchar(8), EmPhoneExt1W varchar(8),
+  EmPhoneExt2H varchar(8), EmPhoneExt2W varchar(8), EmEmail1 varchar(64), EmEmail2 varchar(64), Email varchar(64),
+  app_changed datetime
+);
+
+alter table personal__dep_application add column date date;
+
+create table personal__dep_enroll (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned not null, department int unsigned not null, date date, dateto date, daterecord datetime
+);
+
+create table personal__languages (id int unsigned not null auto_increment primary key, name varchar(64));
+
+create table employee_expired_format (
+  id int unsigned not null auto_increment primary key,
+  title varchar(64), has_value tinyint(1) not null default 0, has_expire tinyint(1) not null default 0,
+  expire_period int unsigned not null default 0
+);
+
+create table employee_expired_values (
+  id int unsigned not null auto_increment primary key,
+  type int unsigned not null, employee int unsigned not null, date date, value varchar(128), expired date,
+  userrecord int unsigned
+);
+
+create table personal__chart_types (
+  id int unsigned not null auto_increment primary key,
+  title varchar(128), text_value tinyint(1) not null default 0, expire_date tinyint(1) not null default 0,
+  expire_period int unsigned not null default 0, optional tinyint(1) not null default 0,
+  reminder tinyint(1) not null default 0, sort int not null default 0
+);
+
+create table personal__chart_items (
+  id int unsigned not null auto_increment primary key,
+  type int unsigned not null, employee int unsigned not null, date date, value varchar(128), expired date,
+  required int not null default 0, userrecord int unsigned
+);
+
+create table employee_pictures (employee int unsigned not null primary key, picture mediumblob);
 create table billing__refferals (id int unsigned not null auto_increment primary key, name varchar(128));
 create table billing__screeningforms (
   id int unsigned not null auto_increment primary key,
   lastname varchar(64), firstname varchar(64), ssn varchar(11), refferal int unsigned, username varchar(64)
+);
+
 -- Notice letters (Letter.cs, MIF.cs, CCNF.cs) and the stock comments (DataModel.Comment).
 create table letters (
+  id int unsigned not null auto_increment primary key,
   date date, type int unsigned not null default 0, client int unsigned not null default 0, key (client)
 );
 create table mif (
+  id int unsigned not null auto_increment primary key,
   letter int unsigned, date date, client int unsigned, member varchar(128), medicaid varchar(32), cmname varchar(128),
   type int unsigned, serviceType int, direction int, resp int, c_checks varchar(32), provider varchar(128),
   c_date date, d_date date, c_text text, d_text text, comment text, key (letter)
 );
 create table ccnf (
+  id int unsigned not null auto_increment primary key,
   letter int unsigned, date date, client int unsigned, type int unsigned, version int not null default 0,
   c_checks varchar(32), c_date date, d_date date, comment text, e_text text, d_text text, data blob, key (letter)
 );
 create table comments (
+  id int unsigned not null auto_increment primary key,
   type int not null default 0, name varchar(255)
 );
 create table if not exists selrabex_visits (
+  id int unsigned not null auto_increment primary key,
   date date, client int unsigned, employee int unsigned, status int unsigned not null default 0,
   step int not null default 0, start time, len int unsigned not null default 0, warning tinyint(1) not null default 0,
   billingrate float, creason int unsigned, letter int unsigned, userId int unsigned, key (client, date)
@@ -198,36 +264,45 @@ create table if not exists selrabex_visits (
 -- Client documents (RegDoc): a package is a type whose member types name it in package; a
 -- document of a type holds its received date and its dated fields (packed in data).
 create table regdoc_types (
+  id int unsigned not null auto_increment primary key,
   code varchar(32) not null, title varchar(128), subgroup int not null default 0, package int unsigned, sort int not null default 0
 );
 create table regdoc_fields (
+  id int unsigned not null auto_increment primary key,
   type varchar(32) not null, name varchar(64) not null, title varchar(128), fieldtype varchar(16) not null default 'date',
   required tinyint(1) not null default 0, sort int not null default 0
 );
 create table regdoc_pages (
+  id int unsigned not null auto_increment primary key,
   type varchar(32) not null, page int not null default 0, title varchar(128)
 );
 create table regdoc_mappings (
+  id int unsigned not null auto_increment primary key,
   type varchar(32) not null, page int not null default 0, field varchar(64) not null
 );
 create table regdoc_documents (
+  id int unsigned not null auto_increment primary key,
   client int unsigned not null, type int unsigned not null, received date, data blob, key (client)
 );
 
 -- Progress notes of a client (ProgressNote.cs).
 create table progress_notes (
+  id int unsigned not null auto_increment primary key,
   client int unsigned not null, date date, note text,
   f_health tinyint(1) not null default 0, f_behavior tinyint(1) not null default 0, f_social tinyint(1) not null default 0,
   f_nutrition tinyint(1) not null default 0, f_other tinyint(1) not null default 0,
   v_center tinyint(1) not null default 0, v_home tinyint(1) not null default 0, v_phone tinyint(1) not null default 0,
   key (client)
 );
+
 -- reports: the case manager phone extension printed on the client information sheet
 alter table case_managers add column phoneext varchar(16);
 
 -- reports: what was printed, by whom and when (PrintRecord)
 create table print_records (
+  id int unsigned not null auto_increment primary key,
   type varchar(32), printId int unsigned, printCode varchar(64), userId int unsigned, date timestamp not null default current_timestamp
+);
 
 -- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
 alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
