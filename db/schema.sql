@@ -254,12 +254,6 @@ create table comments (
   id int unsigned not null auto_increment primary key,
   type int not null default 0, name varchar(255)
 );
-create table if not exists selrabex_visits (
-  id int unsigned not null auto_increment primary key,
-  date date, client int unsigned, employee int unsigned, status int unsigned not null default 0,
-  step int not null default 0, start time, len int unsigned not null default 0, warning tinyint(1) not null default 0,
-  billingrate float, creason int unsigned, letter int unsigned, userId int unsigned, key (client, date)
-);
 
 -- Client documents (RegDoc): a package is a type whose member types name it in package; a
 -- document of a type holds its received date and its dated fields (packed in data).

@@ -22,6 +22,7 @@ namespace UI
             add("Comments", (s, e) => new CommentsForm(new TableFormat("comments", "Comments", "name:Comment")).ShowDialog());
             add("Reports", (s, e) => new ReportsForm().ShowDialog(this));
             add("Employees", (s, e) => { Employee.List_t l = Employee.NameOrdered(Employee.ActiveEmployees()); Utils.Dialog.AskItemList a = new Utils.Dialog.AskItemList(l.ToArray(), "Id", "FullName"); if (a.ShowDialog() != DialogResult.OK || a.Values.Length == 0) return; EmployeeForm f = new EmployeeForm(); l.ForEach(x => f.AddEmployee(x.Id)); f.LoadEmployee((a.Values[0] as Employee).Id); f.Show(); });
+            add("Notebook", (s, e) => new SELRABEX.ClientNoteBookForm(DateTime.Today, null).Show());
         }
 
         private void add(string text, EventHandler click)

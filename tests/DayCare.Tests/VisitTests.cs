@@ -6,25 +6,11 @@ using Xunit;
 [Collection("db")]
 public class VisitTests
 {
-    // The employee tables, if the schema does not have them yet.
-    public const string EmployeeTables = @"
-create table if not exists employees (id int unsigned not null auto_increment primary key, ssn varchar(11), firstname varchar(64), lastname varchar(64),
- selrabex_visit tinyint(1) not null default 0, supervisory_visit tinyint(1) not null default 0, admin tinyint(1) not null default 0, mapaddress varchar(255) not null default '');
-create table if not exists personal__employees (id int unsigned not null auto_increment primary key, ssn varchar(11), firstname varchar(64), lastname varchar(64), midname varchar(64),
- comment text, address varchar(128), room varchar(32), city varchar(64), state varchar(16), zip varchar(16), phone1 varchar(32), phone2 varchar(32), phoneext1 varchar(16), phoneext2 varchar(16),
- birthday date, county int unsigned, sex varchar(8), marital int unsigned, race int unsigned, privInsurance varchar(128), privPay tinyint(1) not null default 0, indigent tinyint(1) not null default 0,
- language varchar(255), culture int unsigned, EmName1 varchar(128), EmName2 varchar(128), EmPhone1H varchar(32), EmPhone1W varchar(32), EmPhone2H varchar(32), EmPhone2W varchar(32),
- EmRel1 varchar(64), EmRel2 varchar(64), EmPhoneExt1H varchar(16), EmPhoneExt1W varchar(16), EmPhoneExt2H varchar(16), EmPhoneExt2W varchar(16), EmEmail1 varchar(128), EmEmail2 varchar(128), Email varchar(128));
-create table if not exists personal__dep_enroll (id int unsigned not null auto_increment primary key, employee int unsigned not null, department int unsigned not null, date date, dateto date, daterecord datetime);
-alter table personal__dep_application add column if not exists date date;
-create table if not exists employee_expired_values (id int unsigned not null auto_increment primary key, type int unsigned, employee int unsigned, date date, userrecord int unsigned);
-";
-
     // Clients Adams (1) and Brown (2) in the SA program from 2016; aides Ruiz (1, PCS) and
     // Nash (2, RN, supervisory visits). The week of Sunday 2016-03-06: PCS visits of Adams on
     // Monday 9-11 by Ruiz, of Brown on Monday 12-13 by Ruiz and on Tuesday (cancelled, reason 1);
     // an RN visit of Adams by Nash on Monday 11-12; a note of Adams on Monday.
-    public const string Week = EmployeeTables + @"
+    public const string Week = @"
 insert into medicaid_providers(id,alias,provider_id,name,city,type) values (1,'OP1','111','Sunrise','Macon',3);
 insert into cancel_reasons(id,code,name) values (1,'H','In hospital');
 insert into clients(id,firstName,lastName,medicaid,phone1,nurse) values (1,'Ann','Adams','M1','555-0101',1),(2,'Bob','Brown','M2','555-0102',null);
