@@ -1,9 +1,7 @@
 using System;
 using System.Xml;
 using System.Data;
-using KDBaseSql;
 using Sql;
-using WebRobotConfig;
 
 public class DistanceRequest
 {

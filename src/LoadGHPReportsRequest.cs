@@ -6,11 +6,9 @@
 using System;
 using System.Xml;
 using System.Data;
-using KDBaseSql;
 using GHP;
 using Sql;
 using System.Xml.XPath;
-using WebRobotConfig;
 
 public class LoadGHPReportsRequest
 {

@@ -14,7 +14,7 @@ public static class SqlMacros
         return QueryCommand(sql, conn, null);
     }
 
-    public static IDbCommand QueryCommand(string sql, IDbConnection conn, IDbTransaction tran)
+    public static IDbCommand QueryCommand(this string sql, IDbConnection conn, IDbTransaction tran)
     {
         IDbCommand cmd = conn.CreateCommand();
         cmd.CommandText = sql;
@@ -47,7 +47,7 @@ public static class SqlMacros
     /// <summary>
     /// The value as an SQL literal: NULL, a number, 1/0 for bool, a quoted date or quoted text.
     /// </summary>
-    public static string SqlValue(object v)
+    public static string SqlValue(this object v)
     {
         if (v == null || v is DBNull) return "NULL";
         if (v is DTime) v = ((DTime)v).Value;

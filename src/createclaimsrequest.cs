@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using KDBaseSql;
 using Sql;
-using WebRobotConfig;
 
 public class CreateClaimsRequest
 {

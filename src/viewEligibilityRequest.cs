@@ -1,10 +1,8 @@
 using System;
 using System.Xml;
 using System.Data;
-using KDBaseSql;
 using GHP;
 using Sql;
-using WebRobotConfig;
 
 public class ViewEligibilityRequest
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
-using KDBaseSql;
 using Sql;
-using WebRobotConfig;
 
 public class ViewClaimsRequest
 {

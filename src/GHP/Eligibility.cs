@@ -17,6 +17,12 @@ namespace GHP
 
         public bool IsEligible { get { return getBool("eligible"); } }
 
+        public bool Save(IDbConnection conn, IDbTransaction tran)
+        {
+            string err = "";
+            return DBSave(conn, tran, ref err);
+        }
+
         /// <summary>
         /// The latest check of each member, keyed by Medicaid number.
         /// </summary>

@@ -397,6 +397,58 @@ namespace Sql
             return -1;
         }
 
+        //---------------------------------------------- reading one column into a field
+        /// <summary>
+        /// The column's value, or null when it is NULL (a missing column throws).
+        /// </summary>
+        private static object column(IDataReader r, string name)
+        {
+            object v = r.GetValue(r.GetOrdinal(name));
+            return v is DBNull ? null : v;
+        }
+
+        public static void ReadUInt(IDataReader r, string name, ref uint v)
+        {
+            object o = column(r, name);
+            if (o != null) v = Convert.ToUInt32(o);
+        }
+
+        public static void ReadULong(IDataReader r, string name, ref ulong v)
+        {
+            object o = column(r, name);
+            if (o != null) v = Convert.ToUInt64(o);
+        }
+
+        public static void ReadFloat(IDataReader r, string name, ref float v)
+        {
+            object o = column(r, name);
+            if (o != null) v = Convert.ToSingle(o);
+        }
+
+        /// <summary>
+        /// NULL gives dflt when one is given, otherwise leaves the field.
+        /// </summary>
+        public static void ReadString(IDataReader r, string name, ref string v, string dflt = null)
+        {
+            object o = column(r, name);
+            if (o != null) v = Convert.ToString(o, CultureInfo.InvariantCulture);
+            else if (dflt != null) v = dflt;
+        }
+
+        /// <summary>
+        /// NULL or a zero date gives null.
+        /// </summary>
+        public static void ReadDTime(IDataReader r, string name, ref DTime v)
+        {
+            v = FromDb(column(r, name)) as DTime;
+        }
+
+        public static void ReadDateTime(IDataReader r, string name, ref DateTime v)
+        {
+            object o = column(r, name);
+            if (o != null) v = Convert.ToDateTime(o);
+        }
+
         /// <summary>
         /// Copies the values, leaving out the names listed in exclude (separated by spaces or commas).
         /// </summary>

@@ -126,15 +126,15 @@ namespace SYRETIA.CALSAVIA
         {
             try
             {
-                Sql.ReadUInt(r, "id", ref id_);
-                Sql.ReadString(r, "provider", ref provider_, "");
-                Sql.ReadULong(r, "tcn", ref tcn_);
-                Sql.ReadString(r, "member", ref memberID_);
-                Sql.ReadDTime(r, "startDate", ref startDate_);
-                Sql.ReadDTime(r, "throughDate", ref throughDate_);
-                Sql.ReadString(r, "status", ref status_);
-                Sql.ReadFloat(r, "amount", ref amount_);
-                Sql.ReadDateTime(r, "daterecord", ref daterecord_);
+                ReadUInt(r, "id", ref id_);
+                ReadString(r, "provider", ref provider_, "");
+                ReadULong(r, "tcn", ref tcn_);
+                ReadString(r, "member", ref memberID_);
+                ReadDTime(r, "startDate", ref startDate_);
+                ReadDTime(r, "throughDate", ref throughDate_);
+                ReadString(r, "status", ref status_);
+                ReadFloat(r, "amount", ref amount_);
+                ReadDateTime(r, "daterecord", ref daterecord_);
             }
             catch (Exception)
             {

@@ -30,7 +30,7 @@ namespace SYRETIA.CALSAVIA
             {
                 string query = "insert into selrabex_invoice_visits(invoice,visit) values({0},{1})";
                 query = string.Format(query, Id, visitID);
-                success = Sql.ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err);
+                success = ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err);
                 if (!success)
                     break;
             }
@@ -40,7 +40,7 @@ namespace SYRETIA.CALSAVIA
             {
                 string query = "insert into selrabex_invoice_tcn(invoice,tcn) values({0},{1})";
                 query = string.Format(query, Id, tcn.SqlValue());
-                success = Sql.ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err);
+                success = ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err);
                 if (!success)
                     break;
             }
@@ -76,10 +76,10 @@ namespace SYRETIA.CALSAVIA
             string query = "delete from selrabex_invoice_visits where invoice = " + Id;
             // DeleteRows returns a negative count on failure. Zero rows deleted still counts as
             // success, so an invoice with no children can still be updated or deleted.
-            int count = Sql.DeleteRows (query.QueryCommand (conn, tran), ref err);
+            int count = DeleteRows (query.QueryCommand (conn, tran), ref err);
 
             query = "delete from selrabex_invoice_tcn where invoice = " + Id;
-            count = count >= 0 ? Sql.DeleteRows (query.QueryCommand (conn, tran), ref err) : count;
+            count = count >= 0 ? DeleteRows (query.QueryCommand (conn, tran), ref err) : count;
 
             return count >= 0;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CMN;
+using Sql;
 
 namespace SYRETIA.CALSAVIA
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Printing;
 using SYRETIA.CALSAVIA;
-using KMPSystem.Billing;
 
 namespace SYRETIA.Reports
 {
