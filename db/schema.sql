@@ -228,6 +228,22 @@ alter table case_managers add column phoneext varchar(16);
 -- reports: what was printed, by whom and when (PrintRecord)
 create table print_records (
   type varchar(32), printId int unsigned, printCode varchar(64), userId int unsigned, date timestamp not null default current_timestamp
+);
 
 -- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
 alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
+
+-- billing: the invoices of PCS visits (SYRETIA.CALSAVIA.SELRABEXClaim, DBInvoice), their visits
+-- and the TCNs of their claims; the visits they link need an id
+alter table selrabex_visits add column if not exists id int unsigned not null auto_increment primary key first;
+create table selrabex_invoices (
+  id int unsigned not null auto_increment primary key,
+  date datetime, medicaid varchar(32), provider varchar(32), program varchar(32),
+  units int unsigned not null default 0, rate float not null default 0, amount float not null default 0, key (date)
+);
+create table selrabex_invoice_visits (
+  invoice int unsigned not null, visit int unsigned not null, key (invoice)
+);
+create table selrabex_invoice_tcn (
+  invoice int unsigned not null, tcn varchar(32) not null, key (invoice)
+);

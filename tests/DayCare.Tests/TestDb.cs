@@ -1,6 +1,7 @@
 /*
  * The test database: daycare_test (or the name in DAYCARE_TEST_DB) on the local server that
- * db/start.sh runs, made anew from db/schema.sql and db/seed.sql for each test that asks for it.
+ * db/start.sh runs, made anew from db/schema.sql and db/seed.sql for each test that asks for it;
+ * its billing database (the name + "_billing") from db/billing.sql.
  */
 using System;
 using System.Collections.Generic;
@@ -40,6 +41,20 @@ public static class TestDb
         Billing.MedicaidProvider.Load(conn, null);
         if (!Global.InitDictionaries(conn, null)) throw new Exception(Sql.Record.LastError);
         return conn;
+    }
+
+    /// <summary>
+    /// Makes the test's billing database (BillingDBUtils.DataBase) anew from db/billing.sql.
+    /// </summary>
+    public static void ResetBilling(params string[] extraSql)
+    {
+        using (MySqlConnection c = new MySqlConnection(DBUtils.ConnectionString("")))
+        {
+            c.Open();
+            Run(c, string.Format("drop database if exists {0}; create database {0}; use {0};", BillingDBUtils.DataBase));
+            Run(c, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db/billing.sql")));
+            foreach (string sql in extraSql) Run(c, sql);
+        }
     }
 
     public static void Run(IDbConnection c, string sql)
