@@ -102,6 +102,7 @@ public class Client : Sql.IdObject<Client>
 		DBItem<SVVisit>.DBTable = "sv_visits";
 		DBItem<SVVisit.DField>.DBTable = "sv_visits_d";
 		DBItem<SVVisit.SField>.DBTable = "sv_visits_s";
+		DBItem<SYRETIA.CALSAVIA.DBInvoice>.DBTable = "selrabex_invoices";
 	}
 	//----------------------------------------------------
 	public uint SpecialMark

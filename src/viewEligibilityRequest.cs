@@ -28,7 +28,7 @@ public class ViewEligibilityRequest
 				Request.UID = xmlReader.GetAttribute("uid");
 				Request.Type = xmlReader.GetAttribute("type");
 				memberID_ = xmlReader.GetAttribute("memberID");
-				provider_ = xmlReader.GetAttribute("provider");
+				provider_ = xmlReader.GetAttribute("providerID");
 
 				if (request_.Type == "view_eligibility")
 				{

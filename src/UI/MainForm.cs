@@ -21,6 +21,7 @@ namespace UI
             add("Clients", (s, e) => new ClientsForm().Show());
             add("Comments", (s, e) => new CommentsForm(new TableFormat("comments", "Comments", "name:Comment")).ShowDialog());
             add("Reports", (s, e) => new ReportsForm().ShowDialog(this));
+            add("Billing", (s, e) => new SYRETIA.BillingForm().Show());
         }
 
         private void add(string text, EventHandler click)
