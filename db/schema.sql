@@ -234,8 +234,8 @@ create table print_records (
 alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
 
 -- billing: the invoices of PCS visits (SYRETIA.CALSAVIA.SELRABEXClaim, DBInvoice), their visits
--- and the TCNs of their claims; the visits they link need an id
-alter table selrabex_visits add column if not exists id int unsigned not null auto_increment primary key first;
+-- and the TCNs of their claims; the visits they link need an id and a start date-time (Shift)
+alter table selrabex_visits add column if not exists id int unsigned not null auto_increment primary key first, modify column start datetime;
 create table selrabex_invoices (
   id int unsigned not null auto_increment primary key,
   date datetime, medicaid varchar(32), provider varchar(32), program varchar(32),
