@@ -168,3 +168,8 @@ create table personal__dep_application (
   employee int unsigned not null, department int unsigned not null, training_date date, training int unsigned,
   changed tinyint(1) not null default 0
 );
+
+create table member_versions (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, year int unsigned not null, code varchar(16) not null, date date, text varchar(255)
+);

@@ -18,6 +18,7 @@ namespace UI
             StartPosition = FormStartPosition.CenterScreen;
             MainMenuStrip = menu;
             Controls.Add(menu);
+            add("Member Versions", (s, e) => new SELRABEX.MemberVersionsForm().Show());
         }
 
         private void add(string text, EventHandler click)
