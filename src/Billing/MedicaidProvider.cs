@@ -52,6 +52,16 @@ namespace Billing
             return ok;
         }
 
+        /// <summary>
+        /// Replaces the providers with the list (an imported set), by id.
+        /// </summary>
+        public static void init(MedicaidProvider[] list)
+        {
+            Dict_t all = new Dict_t();
+            foreach (MedicaidProvider p in list) all[p.Id] = p;
+            all_ = all;
+        }
+
         public static MedicaidProvider FindByDBId(uint id)
         {
             MedicaidProvider p;

@@ -16,7 +16,7 @@ namespace CMN
         /// <summary>
         /// The values named in fields (separated by spaces or commas; all when null) as bytes.
         /// </summary>
-        public static byte[] PackRecord(Sql.Values values, string fields)
+        public static byte[] PackRecord(Dictionary<string, object> values, string fields = null)
         {
             string[] names = fields == null ? values.Keys.ToArray()
                 : fields.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Where(values.ContainsKey).ToArray();
@@ -35,7 +35,7 @@ namespace CMN
         /// <summary>
         /// Puts the packed values back into values; false when the bytes are not a packed record.
         /// </summary>
-        public static bool UnpackRecord(Sql.Values values, byte[] data)
+        public static bool UnpackRecord(Dictionary<string, object> values, byte[] data)
         {
             try
             {

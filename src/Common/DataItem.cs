@@ -131,6 +131,24 @@ namespace Common
             return list;
         }
 
+        /// <summary>
+        /// The kinds held, each with its records (Items).
+        /// </summary>
+        public IEnumerable<Type> Keys
+        {
+            get { return items_.Keys; }
+        }
+
+        public Kind this[Type type]
+        {
+            get { return new Kind { Items = GetItems(type) }; }
+        }
+
+        public class Kind
+        {
+            public List<DataItem> Items;
+        }
+
         public void AddItem(DataItem item)
         {
             List<DataItem> list = GetItems(item.GetType());

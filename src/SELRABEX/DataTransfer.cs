@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DomainModel;
 using System.Xml;
 using System.IO;
 using Common;
@@ -121,7 +120,7 @@ namespace SELRABEX
              if (reader.Name == "code")
              {
                 ICDCode c = new ICDCode();
-                bool Ok = Decode(reader.ReadString(), c);
+                bool Ok = Decode(reader.ReadString(), c.DbValues);
                 if (!Ok)
                    return false;
                 // Codes are keyed by their code value, so a duplicate code overwrites the earlier
@@ -147,7 +146,8 @@ namespace SELRABEX
              if (reader.Name == "provider")
              {
                 Billing.MedicaidProvider p = new Billing.MedicaidProvider();
-                bool Ok = Decode(reader.ReadString(), p);
+                p.Id = Convert.ToUInt32(reader.GetAttribute("id"));
+                bool Ok = Decode(reader.ReadString(), p.DbValues);
                 if (!Ok)
                    return false;
                 list.Add(p);
@@ -200,7 +200,7 @@ namespace SELRABEX
        /// </summary>
        public static bool PackDB(ref string err, List<string> result)
        {
-          if (!ICDCode.LoadCodes(CMN.Adapt.Open))
+          if (!ICDCode.LoadCodes(CMN.Adapt.Open, null))
                 return false;
 
           if (!MedicationRecord.LoadAll(CMN.Adapt.Open))
@@ -212,11 +212,11 @@ namespace SELRABEX
           string data_base = "<xml>\n";
           data_base += "<icd>\n";
           foreach (ICDCode c in ICDCode.Codes.Values)
-             data_base += "<code>" + DataTransfer.Encode(c) + "</code>\n";
+             data_base += "<code>" + DataTransfer.Encode(c.DbValues) + "</code>\n";
           data_base += "</icd>\n";
           data_base += "<medicaid_providers>\n";
           foreach (Billing.MedicaidProvider p in Billing.MedicaidProvider.All.Values)
-             data_base += "<provider>" + DataTransfer.Encode(p) + "</provider>\n";
+             data_base += "<provider id='" + p.Id + "'>" + DataTransfer.Encode(p.DbValues) + "</provider>\n";
           data_base += "</medicaid_providers>\n";
 
           data_base += PackStringList(MedicationRecord.Medications.ToArray() , "medication");
@@ -329,7 +329,7 @@ namespace SELRABEX
                    rc = DecodeProfile(cl , reader , ref err);
                    break;
                 case "casemanager":
-                   Record r = new Record();
+                   Sql.Values r = new Sql.Values();
                    rc = Decode(reader.ReadString(), r);
                    if ( rc )
                       cl.DbValues["casemanager"] = r;
@@ -354,14 +354,14 @@ namespace SELRABEX
        /// </summary>
        public static string Encode(Dictionary<string, object> rec)
        {
-          return Convert.ToBase64String(Utils.PackRecord(rec));
+          return Convert.ToBase64String(CMN.Utils.PackRecord(rec));
        }
 
        public static bool Decode(string s, Dictionary<string, object> rec)
        {
           // FromBase64String throws on malformed input, so callers must catch the exception or let
           // it propagate.
-          return Utils.UnpackRecord(rec, Convert.FromBase64String(s));
+          return CMN.Utils.UnpackRecord(rec, Convert.FromBase64String(s));
        }
 
        static string EncodeProfile(Client cl)
