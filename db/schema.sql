@@ -169,6 +169,12 @@ create table personal__dep_application (
   changed tinyint(1) not null default 0
 );
 
+create table billing__refferals (id int unsigned not null auto_increment primary key, name varchar(128));
+create table billing__screeningforms (
+  id int unsigned not null auto_increment primary key,
+  lastname varchar(64), firstname varchar(64), ssn varchar(11), refferal int unsigned, username varchar(64)
+);
+
 create table member_versions (
   id int unsigned not null auto_increment primary key,
   client int unsigned not null, year int unsigned not null, code varchar(16) not null, date date, text varchar(255)

@@ -18,6 +18,7 @@ namespace UI
             StartPosition = FormStartPosition.CenterScreen;
             MainMenuStrip = menu;
             Controls.Add(menu);
+            add("Clients", (s, e) => new ClientsForm().Show());
             add("Member Versions", (s, e) => new SELRABEX.MemberVersionsForm().Show());
         }
 
