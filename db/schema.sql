@@ -373,3 +373,8 @@ create table selrabex_invoice_visits (
 create table selrabex_invoice_tcn (
   invoice int unsigned not null, tcn varchar(32) not null, key (invoice)
 );
+
+create table member_versions (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, year int unsigned not null, code varchar(16) not null, date date, text varchar(255)
+);
