@@ -173,6 +173,20 @@ insert into clients(id,firstName,lastName,ssn,medicaid,group_1) values (1,'Ann',
     }
 
     [Fact]
+    public void AProfileWhoseMedicationIsRefusedIsNotSavedAtAll()
+    {
+        IDbConnection conn = TestDb.Reset(Data);
+        Client.MedProfile p = new Client.MedProfile { Owner = 1, Date = new DTime(new DateTime(2020, 1, 1)) };
+        p.Records.Add(new MedicationRecord(new string('x', 300), "", "", "", false));
+        IDbTransaction tran = DBUtils.BeginTransaction(conn);
+        string err = "";
+        Assert.False(UI.MedProfileForm.SaveRecord(p, conn, tran, ref err));
+        tran.Rollback();
+        Assert.NotEqual("", err);
+        Assert.Equal(0L, TestDb.Scalar("select count(*) from client_medprofile"));
+    }
+
+    [Fact]
     public void CarePlanWithItsCodedRecords()
     {
         TestDb.Reset(Data);
