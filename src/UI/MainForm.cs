@@ -14,7 +14,7 @@ namespace UI
         public MainForm()
         {
             Text = "Day Care - " + CMN.User.Current.Name;
-            ClientSize = new Size(640, 400);
+            ClientSize = new Size(960, 400);
             StartPosition = FormStartPosition.CenterScreen;
             MainMenuStrip = menu;
             Controls.Add(menu);
