@@ -16,6 +16,9 @@ using System.Security;
 
 static class WebRobot
 {
+    // BillingPath as written in config.cfg (webrobot\base), with this system's separators
+    static string Folder { get { return WebRobotRequest.BillingPath.Replace('\\', Path.DirectorySeparatorChar); } }
+
     static int Main(string[] args)
     {
         Global.Config.Path = args.Length > 0 ? args[0] : "config.cfg";
@@ -32,9 +35,9 @@ static class WebRobot
             SqlMacros.QueryCommand("update tasks set status = @s where id = @id", conn, tran).With("@s", ok ? 1 : 2).With("@id", t.Key).ExecuteNonQuery();
             tran.Commit();
         }
-        if (Directory.Exists(WebRobotRequest.BillingPath))
+        if (Directory.Exists(Folder))
         {
-            foreach (string req in Directory.GetFiles(WebRobotRequest.BillingPath, "*.req"))
+            foreach (string req in Directory.GetFiles(Folder, "*.req"))
             {
                 if (File.Exists(Path.ChangeExtension(req, ".ans"))) continue;
                 IDbTransaction tran = conn.BeginTransaction();
@@ -99,8 +102,8 @@ static class WebRobot
         Console.WriteLine("{0} {1} {2}: {3}{4}", ok ? "done" : "unreadable", r.Type, r.UID, values, saved ? " (stored)" : "");
         if (r.UID != null)
         {
-            Directory.CreateDirectory(WebRobotRequest.BillingPath);
-            File.WriteAllText(Path.Combine(WebRobotRequest.BillingPath, r.AnswerFileName), string.Format(
+            Directory.CreateDirectory(Folder);
+            File.WriteAllText(Path.Combine(Folder, r.AnswerFileName), string.Format(
                 "<?xml version=\"1.0\"?><ANSWER type='{0}' uid='{1}' parsed='{2}' stored='{3}' robot='stand-in, no portal'>{4}</ANSWER>",
                 SecurityElement.Escape(r.Type), SecurityElement.Escape(r.UID), ok ? 1 : 0, saved ? 1 : 0, SecurityElement.Escape(values)));
         }
