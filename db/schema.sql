@@ -254,12 +254,6 @@ create table comments (
   id int unsigned not null auto_increment primary key,
   type int not null default 0, name varchar(255)
 );
-create table if not exists selrabex_visits (
-  id int unsigned not null auto_increment primary key,
-  date date, client int unsigned, employee int unsigned, status int unsigned not null default 0,
-  step int not null default 0, start time, len int unsigned not null default 0, warning tinyint(1) not null default 0,
-  billingrate float, creason int unsigned, letter int unsigned, userId int unsigned, key (client, date)
-);
 
 -- Client documents (RegDoc): a package is a type whose member types name it in package; a
 -- document of a type holds its received date and its dated fields (packed in data).
@@ -307,8 +301,66 @@ create table print_records (
 -- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
 alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
 
+create table selrabex_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null default 0, employee int unsigned, date date,
+  step int unsigned, start datetime, len int unsigned not null default 0,
+  status int unsigned not null default 0, warning tinyint(1) not null default 0,
+  billingrate float not null default 0, letter int unsigned, creason int unsigned,
+  key (date)
+);
+
+create table rn_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null default 0, employee int unsigned, date date,
+  step int unsigned, start datetime, len int unsigned not null default 0, spec_step int unsigned not null default 0,
+  status int unsigned not null default 0, adm int unsigned not null default 0, warning tinyint(1) not null default 0,
+  letter int unsigned, creason int unsigned, comment text,
+  key (date)
+);
+
+create table emp_visits (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned, date date, step int unsigned, start datetime, len int unsigned not null default 0,
+  status int unsigned not null default 0, warning tinyint(1) not null default 0
+);
+
+create table visits_custom (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, userId int unsigned not null default 0
+);
+
+create table secured_docs (
+  id int unsigned not null auto_increment primary key,
+  medicaid varchar(32) not null default '', kind varchar(64) not null default '', title varchar(255),
+  received datetime, rnvisit int unsigned, text text
+);
+
+create table sv_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, userrecord int unsigned not null default 0, daterecord datetime, nurse int unsigned,
+  vital1 varchar(16), vital2 varchar(16), vital3 varchar(16), vital4 varchar(16), vital5 varchar(16), vital6 varchar(16), vital7 varchar(16),
+  general int unsigned not null default 0, activityLevel int unsigned not null default 0, assistanceNeeded int unsigned not null default 0,
+  datePCP date, dateSV date, comments text, signature mediumtext, signDate varchar(16)
+);
+
+create table sv_visits_d (
+  id int unsigned not null auto_increment primary key,
+  visit int unsigned not null, member varchar(32) not null, value int unsigned not null default 0
+);
+
+create table sv_visits_s (
+  id int unsigned not null auto_increment primary key,
+  visit int unsigned not null, member varchar(32) not null, value text
+);
+
+create table report_notes (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, dateto date, text text
 -- billing: the invoices of PCS visits (SYRETIA.CALSAVIA.SELRABEXClaim, DBInvoice), their visits
 -- and the TCNs of their claims; a visit's Shift reads its start as a date-time
+);
+
 alter table selrabex_visits modify column start datetime;
 create table selrabex_invoices (
   id int unsigned not null auto_increment primary key,
@@ -320,4 +372,9 @@ create table selrabex_invoice_visits (
 );
 create table selrabex_invoice_tcn (
   invoice int unsigned not null, tcn varchar(32) not null, key (invoice)
+);
+
+create table member_versions (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, year int unsigned not null, code varchar(16) not null, date date, text varchar(255)
 );

@@ -1,5 +1,3 @@
-using Data;
-using TELBELIADataLib;
 using Sql;
 using System;
 using System.Collections.Generic;
@@ -251,7 +249,7 @@ namespace Reports
                     data.Add(note);
                     File.AppendAllText(tmpfile, String.Join("\r\n", data.ToArray()));
                 }
-                System.Diagnostics.Process.Start(tmpfile);
+                System.Diagnostics.Process.Start("xdg-open", tmpfile);
                 return false;
             }
 

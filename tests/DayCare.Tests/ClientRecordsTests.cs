@@ -81,7 +81,8 @@ insert into clients(id,firstName,lastName,ssn,medicaid,group_1) values (1,'Ann',
         p.State = 2;
         Client c = Saved((IDbConnection conn, IDbTransaction tran, ref string err) => e.DBSave(conn, tran, ref err) && p.DBSave(conn, tran, ref err));
         Assert.Equal(new DateTime(2020, 2, 3), ((DTime)c.getValue("EnrollDate")).Date);
-        Assert.Equal("ICF", c.getValue("Program"));
+        Assert.Equal(2u, c.Program(DateTime.Today));
+        Assert.Equal(Client.ProgramItem.GetAlias(2), c.getValue("Program"));
 
         e = Only<Client.EnrollItem>(c);
         e.Date = new DTime(new DateTime(2020, 2, 10));
@@ -169,6 +170,20 @@ insert into clients(id,firstName,lastName,ssn,medicaid,group_1) values (1,'Ann',
         c = Saved((IDbConnection conn, IDbTransaction tran, ref string err) => UI.MedProfileForm.DeleteRecord(p, conn, tran, ref err));
         Assert.Empty(c.Profile.GetItems(typeof(Client.MedProfile)));
         Assert.Equal(0L, TestDb.Scalar("select count(*) from client_medprofile_entry"));
+    }
+
+    [Fact]
+    public void AProfileWhoseMedicationIsRefusedIsNotSavedAtAll()
+    {
+        IDbConnection conn = TestDb.Reset(Data);
+        Client.MedProfile p = new Client.MedProfile { Owner = 1, Date = new DTime(new DateTime(2020, 1, 1)) };
+        p.Records.Add(new MedicationRecord(new string('x', 300), "", "", "", false));
+        IDbTransaction tran = DBUtils.BeginTransaction(conn);
+        string err = "";
+        Assert.False(UI.MedProfileForm.SaveRecord(p, conn, tran, ref err));
+        tran.Rollback();
+        Assert.NotEqual("", err);
+        Assert.Equal(0L, TestDb.Scalar("select count(*) from client_medprofile"));
     }
 
     [Fact]
