@@ -357,10 +357,10 @@ create table sv_visits_s (
 create table report_notes (
   id int unsigned not null auto_increment primary key,
   client int unsigned not null, date date, dateto date, text text
--- billing: the invoices of PCS visits (SYRETIA.CALSAVIA.SELRABEXClaim, DBInvoice), their visits
--- and the TCNs of their claims
 );
 
+-- billing: the invoices of PCS visits (SYRETIA.CALSAVIA.SELRABEXClaim, DBInvoice), their visits
+-- and the TCNs of their claims
 create table selrabex_invoices (
   id int unsigned not null auto_increment primary key,
   date datetime, medicaid varchar(32), provider varchar(32), program varchar(32),
