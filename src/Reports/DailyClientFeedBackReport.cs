@@ -249,7 +249,7 @@ namespace Reports
                     data.Add(note);
                     File.AppendAllText(tmpfile, String.Join("\r\n", data.ToArray()));
                 }
-                System.Diagnostics.Process.Start("xdg-open", tmpfile);
+                System.Diagnostics.Process.Start("xdg-open", tmpfile.Replace('\\', '/'));
                 return false;
             }
 

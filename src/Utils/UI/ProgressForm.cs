@@ -36,7 +36,7 @@ namespace Utils.UI
 
         public void Stop()
         {
-            Close();
+            Dispose();
         }
     }
 }
