@@ -357,4 +357,24 @@ create table sv_visits_s (
 create table report_notes (
   id int unsigned not null auto_increment primary key,
   client int unsigned not null, date date, dateto date, text text
+-- billing: the invoices of PCS visits (SYRETIA.CALSAVIA.SELRABEXClaim, DBInvoice), their visits
+-- and the TCNs of their claims; a visit's Shift reads its start as a date-time
+);
+
+alter table selrabex_visits modify column start datetime;
+create table selrabex_invoices (
+  id int unsigned not null auto_increment primary key,
+  date datetime, medicaid varchar(32), provider varchar(32), program varchar(32),
+  units int unsigned not null default 0, rate float not null default 0, amount float not null default 0, key (date)
+);
+create table selrabex_invoice_visits (
+  invoice int unsigned not null, visit int unsigned not null, key (invoice)
+);
+create table selrabex_invoice_tcn (
+  invoice int unsigned not null, tcn varchar(32) not null, key (invoice)
+);
+
+create table member_versions (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, year int unsigned not null, code varchar(16) not null, date date, text varchar(255)
 );

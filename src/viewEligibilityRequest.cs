@@ -1,10 +1,8 @@
 using System;
 using System.Xml;
 using System.Data;
-using KDBaseSql;
 using GHP;
 using Sql;
-using WebRobotConfig;
 
 public class ViewEligibilityRequest
 {
@@ -30,7 +28,7 @@ public class ViewEligibilityRequest
 				Request.UID = xmlReader.GetAttribute("uid");
 				Request.Type = xmlReader.GetAttribute("type");
 				memberID_ = xmlReader.GetAttribute("memberID");
-				provider_ = xmlReader.GetAttribute("provider");
+				provider_ = xmlReader.GetAttribute("providerID");
 
 				if (request_.Type == "view_eligibility")
 				{
