@@ -169,6 +169,65 @@ create table personal__dep_application (
   changed tinyint(1) not null default 0
 );
 
+create table outbox (
+  id int unsigned not null auto_increment primary key,
+  destination varchar(32) not null, type varchar(64) not null, data text, created datetime
+);
+
+create table employees (
+  id int unsigned not null auto_increment primary key,
+  ssn varchar(11), firstname varchar(64), lastname varchar(64), mapaddress varchar(255),
+  selrabex_visit tinyint(1) not null default 0, supervisory_visit tinyint(1) not null default 0, admin tinyint(1) not null default 0
+);
+
+create table personal__employees (
+  id int unsigned not null auto_increment primary key,
+  ssn varchar(11), comment text, firstname varchar(64), lastname varchar(64), midname varchar(64),
+  address varchar(128), room varchar(16), city varchar(64), state varchar(2), zip varchar(10),
+  phone1 varchar(20), phone2 varchar(20), phoneext1 varchar(8), phoneext2 varchar(8), birthday date,
+  county int unsigned, sex varchar(1), marital int unsigned, race int unsigned, privInsurance varchar(64),
+  privPay tinyint(1) not null default 0, indigent tinyint(1) not null default 0, language varchar(64), culture int unsigned,
+  EmName1 varchar(64), EmName2 varchar(64), EmPhone1H varchar(20), EmPhone1W varchar(20), EmPhone2H varchar(20),
+  EmPhone2W varchar(20), EmRel1 varchar(32), EmRel2 varchar(32), EmPhoneExt1H varchar(8), EmPhoneExt1W varchar(8),
+  EmPhoneExt2H varchar(8), EmPhoneExt2W varchar(8), EmEmail1 varchar(64), EmEmail2 varchar(64), Email varchar(64),
+  app_changed datetime
+);
+
+alter table personal__dep_application add column date date;
+
+create table personal__dep_enroll (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned not null, department int unsigned not null, date date, dateto date, daterecord datetime
+);
+
+create table personal__languages (id int unsigned not null auto_increment primary key, name varchar(64));
+
+create table employee_expired_format (
+  id int unsigned not null auto_increment primary key,
+  title varchar(64), has_value tinyint(1) not null default 0, has_expire tinyint(1) not null default 0,
+  expire_period int unsigned not null default 0
+);
+
+create table employee_expired_values (
+  id int unsigned not null auto_increment primary key,
+  type int unsigned not null, employee int unsigned not null, date date, value varchar(128), expired date,
+  userrecord int unsigned
+);
+
+create table personal__chart_types (
+  id int unsigned not null auto_increment primary key,
+  title varchar(128), text_value tinyint(1) not null default 0, expire_date tinyint(1) not null default 0,
+  expire_period int unsigned not null default 0, optional tinyint(1) not null default 0,
+  reminder tinyint(1) not null default 0, sort int not null default 0
+);
+
+create table personal__chart_items (
+  id int unsigned not null auto_increment primary key,
+  type int unsigned not null, employee int unsigned not null, date date, value varchar(128), expired date,
+  required int not null default 0, userrecord int unsigned
+);
+
+create table employee_pictures (employee int unsigned not null primary key, picture mediumblob);
 create table billing__refferals (id int unsigned not null auto_increment primary key, name varchar(128));
 create table billing__screeningforms (
   id int unsigned not null auto_increment primary key,
@@ -194,12 +253,6 @@ create table ccnf (
 create table comments (
   id int unsigned not null auto_increment primary key,
   type int not null default 0, name varchar(255)
-);
-create table if not exists selrabex_visits (
-  id int unsigned not null auto_increment primary key,
-  date date, client int unsigned, employee int unsigned, status int unsigned not null default 0,
-  step int not null default 0, start time, len int unsigned not null default 0, warning tinyint(1) not null default 0,
-  billingrate float, creason int unsigned, letter int unsigned, userId int unsigned, key (client, date)
 );
 
 -- Client documents (RegDoc): a package is a type whose member types name it in package; a
@@ -247,6 +300,64 @@ create table print_records (
 
 -- reports: the providers report prints the address, the old alias, the phones and the faxes (comma-separated)
 alter table medicaid_providers add column address varchar(255), add column old_alias varchar(32), add column phones varchar(128), add column faxes varchar(128);
+
+create table selrabex_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null default 0, employee int unsigned, date date,
+  step int unsigned, start datetime, len int unsigned not null default 0,
+  status int unsigned not null default 0, warning tinyint(1) not null default 0,
+  billingrate float not null default 0, letter int unsigned, creason int unsigned,
+  key (date)
+);
+
+create table rn_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null default 0, employee int unsigned, date date,
+  step int unsigned, start datetime, len int unsigned not null default 0, spec_step int unsigned not null default 0,
+  status int unsigned not null default 0, adm int unsigned not null default 0, warning tinyint(1) not null default 0,
+  letter int unsigned, creason int unsigned, comment text,
+  key (date)
+);
+
+create table emp_visits (
+  id int unsigned not null auto_increment primary key,
+  employee int unsigned, date date, step int unsigned, start datetime, len int unsigned not null default 0,
+  status int unsigned not null default 0, warning tinyint(1) not null default 0
+);
+
+create table visits_custom (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, userId int unsigned not null default 0
+);
+
+create table secured_docs (
+  id int unsigned not null auto_increment primary key,
+  medicaid varchar(32) not null default '', kind varchar(64) not null default '', title varchar(255),
+  received datetime, rnvisit int unsigned, text text
+);
+
+create table sv_visits (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, userrecord int unsigned not null default 0, daterecord datetime, nurse int unsigned,
+  vital1 varchar(16), vital2 varchar(16), vital3 varchar(16), vital4 varchar(16), vital5 varchar(16), vital6 varchar(16), vital7 varchar(16),
+  general int unsigned not null default 0, activityLevel int unsigned not null default 0, assistanceNeeded int unsigned not null default 0,
+  datePCP date, dateSV date, comments text, signature mediumtext, signDate varchar(16)
+);
+
+create table sv_visits_d (
+  id int unsigned not null auto_increment primary key,
+  visit int unsigned not null, member varchar(32) not null, value int unsigned not null default 0
+);
+
+create table sv_visits_s (
+  id int unsigned not null auto_increment primary key,
+  visit int unsigned not null, member varchar(32) not null, value text
+);
+
+create table report_notes (
+  id int unsigned not null auto_increment primary key,
+  client int unsigned not null, date date, dateto date, text text
+);
 
 create table member_versions (
   id int unsigned not null auto_increment primary key,

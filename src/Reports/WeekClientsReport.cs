@@ -40,10 +40,10 @@ namespace Reports
                 Billing.MedicaidProvider provider = Billing.MedicaidProvider.FindByDBId(program);
                 // Clients whose provider is neither HHA nor OP are dropped from the report
                 // entirely.
-                if (provider.ProviderType == KDC.DomainModel.Billing.MedicaidProviderType.HHA) {
+                if (provider.ProviderType == TELBELIA.DomainModel.Billing.MedicaidProviderType.HHA) {
                     hh.Add(cl);
                 }
-                else if (provider.ProviderType == KDC.DomainModel.Billing.MedicaidProviderType.OP) {
+                else if (provider.ProviderType == TELBELIA.DomainModel.Billing.MedicaidProviderType.OP) {
                     tfc.Add(cl);
                 }
             }
@@ -160,11 +160,11 @@ namespace Reports
 
             while (currentHeight > 0f && currentClient < clients_.Count) {
                 Client cl = clients_[currentClient];
-                // Reaching the separator ends this page even if space remains; the flag makes the
-                // printer request another page.
+                // Reaching the separator ends this page even if space remains; another page
+                // follows when clients remain.
                 if (cl == null) {
                         currentClient++;
-                        e.HasMorePages = true;
+                        e.HasMorePages = currentClient < clients_.Count;
                         break;
                 }
                 int height = 1;

@@ -18,7 +18,7 @@ public class ReportsTests
     // Irwin (Athens, doctor 2, ICD-9 401.9 and 250.00, Lisinopril, May birthday, not eligible),
     // Jones (May birthday, discharged in 2021). Report day: 2024-06-03.
     const string Data = @"
-insert into medicaid_providers(id,alias,name,city,type,address,old_alias,phones,faxes) values (1,'SA1','Sunrise','Macon',4,'1 Main St','OLD1','555-4001,555-4002','555-4003'),(2,'AG','Agency','Macon',0,'','','','');
+insert into medicaid_providers(id,alias,provider_id,name,city,type,address,old_alias,phones,faxes) values (1,'SA1','111','Sunrise','Macon',4,'1 Main St','OLD1','555-4001,555-4002','555-4003'),(2,'ICF','222','Oaks','Athens',5,'','','',''),(3,'AG','333','Agency','Macon',0,'','','','');
 insert into doctors(id,name,phone) values (1,'Dr. Stone','555-3001'),(2,'Dr. Moss','555-3101');
 insert into nurse(id,name) values (1,'Rose Reed');
 insert into pharmacy(id,name,phone) values (1,'Corner Drugs','555-3201');
@@ -251,6 +251,21 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     }
 
     [Fact]
+    public void EmployeesPhoneListOfTheChosenCultures()
+    {
+        Reset("insert into cultures(id,name) values (1,'Korean');",
+            "insert into personal__employees(id,ssn,firstname,lastname,phone1,culture) values (10,'111-22-3333','John','Smith','555-0001',1),(11,'222-33-4444','Jane','Doe','555-0002',null);",
+            "insert into employees(id,ssn,firstname,lastname) values (1,'111-22-3333','John','Smith'),(2,'222-33-4444','Jane','Doe');",
+            "insert into personal__dep_enroll(employee,department,date) values (10,3,'2024-01-10'),(11,3,'2024-01-10');");
+        Assert.True(Employee.LoadEmployees(DBUtils.OpenConnection));
+        EmployeesPhoneList r = Wire(new EmployeesPhoneList(), Day);
+        Answer<SELRABEX.EmployeeSearchFilterForm>(f => f.Controls.OfType<ComboBox>().Single().SelectedIndex = 1);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Smith, John" }, Field<IEnumerable>(r, "clients_").Cast<Employee>().Select(e => e.FullName));
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
     public void ProvidersBesideAgencies()
     {
         Reset();
@@ -258,10 +273,25 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         ProvidersReport r = new ProvidersReport();
         r.Create();
         PrintVersion1.Table t = r.Pages[0].Table;
-        Assert.Equal(2, t.Rows.Count);
+        Assert.Equal(3, t.Rows.Count);
         Bitmap b = new Bitmap(1100, 850);
         b.SetResolution(100, 100);
         r.Pages[0].PrintPage(Graphics.FromImage(b));
+    }
+
+    [Fact]
+    public void WindowWiresTheProgramsCheckedAndTheDay()
+    {
+        Reset();
+        UI.ReportsForm f = new UI.ReportsForm();
+        CheckedListBox programs = Field<CheckedListBox>(f, "lstPrograms");
+        programs.SetItemChecked(programs.Items.IndexOf(Billing.MedicaidProvider.FindByDBId(2)), true);
+        Field<DateTimePicker>(f, "dtDay").Value = Day;
+        ReportFilter filter = new ReportFilter();
+        f.SetFilter(filter, UI.ReportsForm.Depend.Programs | UI.ReportsForm.Depend.Day);
+        Assert.Equal(new uint[] { 2 }, filter.SeveralPrograms);
+        Assert.Equal(Day, filter.Day.Date);
+        Assert.Null(filter.Month);
     }
 
     //------------------------------------------------------------------ per-client forms (issue 7)
