@@ -15,7 +15,7 @@ public class NotebookTests
 {
     static readonly DateTime Monday = new DateTime(2016, 3, 7);
 
-    static object Call(object o, string method, params object[] args)
+    public static object Call(object o, string method, params object[] args)
     {
         return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).Invoke(o, args);
     }
@@ -28,7 +28,7 @@ public class NotebookTests
     /// <summary>
     /// Answers the next dialog of type T that opens: act fills it, then it closes with OK.
     /// </summary>
-    static void Answer<T>(Action<T> act) where T : Form
+    public static void Answer<T>(Action<T> act) where T : Form
     {
         EventHandler idle = null;
         idle = (s, e) =>

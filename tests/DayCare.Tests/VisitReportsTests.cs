@@ -68,7 +68,12 @@ public class VisitReportsTests
     [Fact]
     public void MonthlyAttendanceOfTheProgramsCheckedInTheReportsWindow()
     {
-        Reset("insert into report_notes(client,date,dateto,text) values (1,'2016-03-07','2016-03-07','Late start');");
+        Reset("insert into report_notes(client,date,dateto,text) values (1,'2016-03-01','2016-03-09','Old');");
+        // a note on the report, from the main window's Report Notes, in place of the one it overlaps
+        NotebookTests.Answer<UI.ClientsForm>(d => { Field<ListView>(d, "list").Items[0].Selected = true; NotebookTests.Call(d, "choose"); });
+        NotebookTests.Answer<ReportNoteForm>(d => { d.From = d.To = new DateTime(2016, 3, 7); d.Text = "Late start"; });
+        UI.ReportNotes.Edit();
+        Assert.Equal(1L, Convert.ToInt64(TestDb.Scalar("select count(*) from report_notes")));
         AttendanceReport r = new AttendanceReport(null);
         DateTimePicker month = new DateTimePicker { Value = new DateTime(2016, 3, 17) };
         CheckedListBox programs = new CheckedListBox();
