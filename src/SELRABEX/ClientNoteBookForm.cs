@@ -499,8 +499,9 @@ namespace SELRABEX
 
                     gv[cNote.Index, row].Value = cn.Text;
                     // Keeping the note object in the Tag means the next edit of this cell updates
-                    // the same note instead of creating another.
-                    gv[cNote.Index, row].Tag = cn;
+                    // the same note instead of creating another; a deleted note is dropped, so the
+                    // next edit creates a new one.
+                    gv[cNote.Index, row].Tag = cn.Text.Length == 0 ? null : cn;
                 }
                 else
                 {

@@ -104,6 +104,9 @@ public class NotebookTests
             Answer<Utils.Dialog.AskLongText>(d => Field<TextBox>(d, "te").Text = "");
             Call(f, "EditNote", 2, "");
             Assert.Equal("1:Ate well", notes());
+            Answer<Utils.Dialog.AskLongText>(d => Field<TextBox>(d, "te").Text = "Again");
+            Call(f, "EditNote", 2, "");
+            Assert.Equal("1:Ate well|2:Again", notes());
         }
         finally { f.Close(); }
     }
