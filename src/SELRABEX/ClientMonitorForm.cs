@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Sql;
-using Util;
 using Common;
 using TELBELIA.DomainModel;
 
