@@ -301,7 +301,7 @@ using Common;
             if (ExecuteOnRow(SqlMacros.QueryCommand(query, conn, tran), ref err))
             {
                 set(member, newValue);
-                return HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)History.Types.Employee, member+"<=>"+SqlMacros.SqlValue(newValue) , 0);
+                return HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)HistoryRecord.Record_t.UserRecord.Update, member+"<=>"+SqlMacros.SqlValue(newValue) , 0);
             }
             return false;            
         }
@@ -312,11 +312,6 @@ using Common;
         /// </summary>
         bool UpdateTraining(IDbConnection conn, IDbTransaction tran, string member, object newValue, ref string err)
         {
-            if (ApplicationDate == null)
-            {
-                err = "The employee has no application to keep the training in.";
-                return false;
-            }
             if (member == "training_date")
             {
                 if (!Training.SetTrainingDate(conn, tran, PersonalId, newValue as DTime, ref err))

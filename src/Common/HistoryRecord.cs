@@ -14,10 +14,13 @@ namespace Common
     {
         public class Record_t
         {
+            /// <summary>
+            /// The history kind of an employee's (user) record, created or changed.
+            /// </summary>
             public enum UserRecord
             {
-                Create = 1,
-                Update = 2
+                Create = (int)History.Types.Employee,
+                Update = (int)History.Types.Employee
             }
         }
 

@@ -71,7 +71,6 @@ insert into personal__chart_items(type,employee,date,value,required) values (1,1
         Assert.True(Save(Employee.Get(2), "training_date", new DTime(new DateTime(2026, 12, 1)), ref err), err);
         Assert.True(Save(Employee.Get(2), "training", (uint)1, ref err), err);
         Assert.False(Save(Employee.Get(1), "nosuch", "x", ref err));
-        Assert.False(Save(Employee.Get(1), "training", (uint)1, ref err));
         Assert.Null(Employee.Get(1).get("nosuch"));
 
         Assert.True(Employee.LoadEmployees(conn));
