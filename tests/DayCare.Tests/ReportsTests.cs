@@ -44,30 +44,9 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         TestDb.Reset(new[] { Data }.Concat(extra).ToArray());
     }
 
-    /// <summary>
-    /// Draws every page of the report on bitmaps, as a preview does, and returns their number.
-    /// </summary>
     static int Pages(PrintReport r)
     {
-        PrintDocument doc = (PrintDocument)typeof(PrintReport).GetField("doc_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(r);
-        if (!doc.PrinterSettings.IsValid) doc.DefaultPageSettings.PaperSize = new PaperSize("Letter", 850, 1100);
-        BitmapController c = new BitmapController();
-        doc.PrintController = c;
-        doc.Print();
-        return c.Pages;
-    }
-
-    class BitmapController : PrintController
-    {
-        public int Pages;
-        public override bool IsPreview { get { return true; } }
-        public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
-        {
-            Pages++;
-            Bitmap b = new Bitmap(1100, 1100);
-            b.SetResolution(100, 100);
-            return Graphics.FromImage(b);
-        }
+        return VisitReportsTests.Pages(r);
     }
 
     static T Field<T>(object o, string name)
@@ -114,11 +93,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
 
     static void Display()
     {
-        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))) return;
-        string sh = "Xvfb -displayfd 3 -nolisten tcp 3>&1 >/dev/null 2>&1 & x=$!; while kill -0 "
-            + Process.GetCurrentProcess().Id + " 2>/dev/null; do sleep 1; done; kill $x";
-        Process p = Process.Start(new ProcessStartInfo("sh", "-c '" + sh + "'") { UseShellExecute = false, RedirectStandardOutput = true });
-        Environment.SetEnvironmentVariable("DISPLAY", ":" + p.StandardOutput.ReadLine().Trim());
+        TestDisplay.Ensure();
     }
 
     //------------------------------------------------------------------ client lists (issue 6)

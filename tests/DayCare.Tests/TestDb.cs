@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using MySqlConnector;
 
@@ -72,5 +73,23 @@ public static class TestDb
         IDbCommand cmd = DBUtils.OpenConnection.CreateCommand();
         cmd.CommandText = sql;
         return cmd.ExecuteScalar();
+    }
+}
+
+/// <summary>
+/// The forms need an X display: without DISPLAY the tests start an Xvfb of their own (it picks a
+/// free display number) that a shell stops when the test run's process is gone.
+/// </summary>
+public static class TestDisplay
+{
+    static Process xvfb_;
+
+    public static void Ensure()
+    {
+        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))) return;
+        string sh = "Xvfb -displayfd 3 -nolisten tcp 3>&1 >/dev/null 2>&1 & x=$!; while kill -0 "
+            + Process.GetCurrentProcess().Id + " 2>/dev/null; do sleep 1; done; kill $x";
+        xvfb_ = Process.Start(new ProcessStartInfo("sh", "-c '" + sh + "'") { UseShellExecute = false, RedirectStandardOutput = true });
+        Environment.SetEnvironmentVariable("DISPLAY", ":" + xvfb_.StandardOutput.ReadLine().Trim());
     }
 }

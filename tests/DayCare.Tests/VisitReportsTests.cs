@@ -19,13 +19,7 @@ public class VisitReportsTests
 
     public static IDbConnection Reset(params string[] more)
     {
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
-        {
-            string sh = "Xvfb -displayfd 3 -nolisten tcp 3>&1 >/dev/null 2>&1 & x=$!; while kill -0 "
-                + Process.GetCurrentProcess().Id + " 2>/dev/null; do sleep 1; done; kill $x";
-            Process p = Process.Start(new ProcessStartInfo("sh", "-c '" + sh + "'") { UseShellExecute = false, RedirectStandardOutput = true });
-            Environment.SetEnvironmentVariable("DISPLAY", ":" + p.StandardOutput.ReadLine().Trim());
-        }
+        TestDisplay.Ensure();
         return VisitTests.Reset(more);
     }
 
