@@ -86,8 +86,7 @@ namespace Common
 
         protected override void Keep(object old, object copy)
         {
-            if (old != null) storage_.RemoveItem((DataItem)old);
-            if (copy != null) storage_.AddItem((DataItem)copy);
+            Replace(storage_, old, copy);
         }
     }
 }

@@ -98,13 +98,7 @@ namespace SELRABEX
             if (d.HasICD10) d.Codes9.Clear();
             if (!d.DBSave(conn, tran, ref err) || !DiagnosisRecord.DeleteByOwner(d.Id, conn, tran, ref err))
                 return false;
-            for (int i = 0; i < d.Codes9.Count; i++)
-            {
-                d.Codes9[i].set("owner", d.Id);
-                d.Codes9[i].set("sort", i);
-                if (!d.Codes9[i].DBCreate(conn, tran, ref err)) return false;
-            }
-            return true;
+            return CreateRows(d.Codes9, d.Id, "sort", conn, tran, ref err);
         }
 
         protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
@@ -122,8 +116,7 @@ namespace SELRABEX
 
         protected override void Keep(object old, object copy)
         {
-            if (old != null) client_.Profile.RemoveItem((Client.Diagnosis)old);
-            if (copy != null) client_.Profile.AddItem((Client.Diagnosis)copy);
+            Replace(client_.Profile, old, copy);
         }
     }
 }

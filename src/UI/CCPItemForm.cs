@@ -108,8 +108,7 @@ namespace UI
 
         protected override void Keep(object old, object copy)
         {
-            if (old != null) client_.Profile.RemoveItem((Client.CCP)old);
-            if (copy != null) client_.Profile.AddItem((Client.CCP)copy);
+            Replace(client_.Profile, old, copy);
         }
     }
 }

@@ -195,5 +195,38 @@ namespace UI
         /// Puts the saved copy in the place of old in memory (copy null: old was deleted).
         /// </summary>
         protected abstract void Keep(object old, object copy);
+
+        /// <summary>
+        /// Keep for a record of the owner's dated records (Profile).
+        /// </summary>
+        protected static void Replace(Common.DataItemMultiStorage storage, object old, object copy)
+        {
+            if (old != null) storage.RemoveItem((Common.DataItem)old);
+            if (copy != null) storage.AddItem((Common.DataItem)copy);
+        }
+
+        /// <summary>
+        /// Keep for an item of the owner's dated items (Storage).
+        /// </summary>
+        protected static void Replace(Profile.ItemTypedStorage storage, object old, object copy)
+        {
+            if (old != null) storage.Get(old.GetType()).DateItems.Remove((Profile.IDateItem)old);
+            if (copy != null) storage.AddItem(copy);
+        }
+
+        /// <summary>
+        /// Creates a record's rows anew under its id, numbered in sortColumn when one is named.
+        /// </summary>
+        protected static bool CreateRows(IEnumerable rows, uint owner, string sortColumn, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
+            int i = 0;
+            foreach (Sql.Record r in rows)
+            {
+                r.set("owner", owner);
+                if (sortColumn != null) r.set(sortColumn, i++);
+                if (!r.DBCreate(conn, tran, ref err)) return false;
+            }
+            return true;
+        }
     }
 }

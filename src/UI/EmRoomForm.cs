@@ -62,8 +62,7 @@ namespace UI
 
         protected override void Keep(object old, object copy)
         {
-            if (old != null) client_.Storage.Get(typeof(Client.EmergencyRoom)).DateItems.Remove((Client.EmergencyRoom)old);
-            if (copy != null) client_.Storage.AddItem(copy);
+            Replace(client_.Storage, old, copy);
         }
     }
 }

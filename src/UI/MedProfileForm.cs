@@ -106,12 +106,7 @@ namespace UI
         {
             if (!p.DBSave(conn, tran, ref err) || !MedicationRecord.DeleteByOwner(p.Id, conn, tran, ref err))
                 return false;
-            foreach (MedicationRecord r in p.Records)
-            {
-                r.set("owner", p.Id);
-                if (!r.DBCreate(conn, tran, ref err)) return false;
-            }
-            return true;
+            return CreateRows(p.Records, p.Id, null, conn, tran, ref err);
         }
 
         protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
@@ -129,8 +124,7 @@ namespace UI
 
         protected override void Keep(object old, object copy)
         {
-            if (old != null) client_.Profile.RemoveItem((Client.MedProfile)old);
-            if (copy != null) client_.Profile.AddItem((Client.MedProfile)copy);
+            Replace(client_.Profile, old, copy);
         }
     }
 }

@@ -115,13 +115,7 @@ namespace UI
         {
             if (!s.DBSave(conn, tran, ref err) || !Client.Schedule.Line.DeleteLines(s.Id, conn, tran, ref err))
                 return false;
-            for (int i = 0; i < s.Lines.Count; i++)
-            {
-                s.Lines[i].set("owner", s.Id);
-                s.Lines[i].set("sort", i);
-                if (!s.Lines[i].DBCreate(conn, tran, ref err)) return false;
-            }
-            return true;
+            return CreateRows(s.Lines, s.Id, "sort", conn, tran, ref err);
         }
 
         protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
@@ -139,8 +133,7 @@ namespace UI
 
         protected override void Keep(object old, object copy)
         {
-            if (old != null) client_.Profile.RemoveItem((Client.Schedule)old);
-            if (copy != null) client_.Profile.AddItem((Client.Schedule)copy);
+            Replace(client_.Profile, old, copy);
             client_.AdjustSchedule();
         }
     }

@@ -60,8 +60,7 @@ namespace UI
 
         protected override void Keep(object old, object copy)
         {
-            if (old != null) client_.Storage.Get(typeof(Client.TBTest)).DateItems.Remove((Client.TBTest)old);
-            if (copy != null) client_.Storage.AddItem(copy);
+            Replace(client_.Storage, old, copy);
         }
     }
 }
