@@ -53,43 +53,14 @@ namespace Utils.Dialog
         private void InitializeComponent()
         {
             this.calendar = new MonthCalendar();
-            this.btnEmpty = new Button();
-            Button btnOk = new Button();
-            Button btnCancel = new Button();
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            this.SuspendLayout();
-
             this.calendar.MaxSelectionCount = 1;
             this.calendar.Location = new System.Drawing.Point(8, 8);
-
-            btnOk.Text = "OK";
-            btnOk.DialogResult = DialogResult.OK;
-            btnCancel.Text = "Cancel";
-            btnCancel.DialogResult = DialogResult.Cancel;
+            this.btnEmpty = new Button();
             this.btnEmpty.Text = "Empty";
             this.btnEmpty.Visible = false;
             this.btnEmpty.Click += new EventHandler(btnEmpty_Click);
-
-            buttons.Dock = DockStyle.Bottom;
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.AutoSize = true;
-            buttons.Controls.Add(btnCancel);
-            buttons.Controls.Add(btnOk);
-            buttons.Controls.Add(this.btnEmpty);
-
-            this.Controls.Add(this.calendar);
-            this.Controls.Add(buttons);
-            this.AcceptButton = btnOk;
-            this.CancelButton = btnCancel;
-            this.ClientSize = new System.Drawing.Size(260, 230);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MinimizeBox = false;
-            this.MaximizeBox = false;
-            this.ShowInTaskbar = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "Date";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            Frame.Lay(this, this.calendar, "Date", 260, 230, true, this.btnEmpty);
         }
     }
 }

@@ -47,37 +47,9 @@ namespace Utils.Dialog
         private void InitializeComponent()
         {
             this.list = new ListBox();
-            Button btnOk = new Button();
-            Button btnCancel = new Button();
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            this.SuspendLayout();
-
             this.list.Dock = DockStyle.Fill;
             this.list.IntegralHeight = false;
-
-            btnOk.Text = "OK";
-            btnOk.DialogResult = DialogResult.OK;
-            btnCancel.Text = "Cancel";
-            btnCancel.DialogResult = DialogResult.Cancel;
-
-            buttons.Dock = DockStyle.Bottom;
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.AutoSize = true;
-            buttons.Controls.Add(btnCancel);
-            buttons.Controls.Add(btnOk);
-
-            this.Controls.Add(this.list);
-            this.Controls.Add(buttons);
-            this.AcceptButton = btnOk;
-            this.CancelButton = btnCancel;
-            this.ClientSize = new System.Drawing.Size(320, 400);
-            this.MinimizeBox = false;
-            this.MaximizeBox = false;
-            this.ShowInTaskbar = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "Select";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            Frame.Lay(this, this.list, "Select", 320, 400, true);
         }
     }
 }

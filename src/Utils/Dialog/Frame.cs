@@ -1,0 +1,38 @@
+/*
+ * The frame the small dialogs of Utils.Dialog share: their control over the window and OK and
+ * Cancel (and any other buttons) at the bottom right.
+ */
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Utils.Dialog
+{
+    internal static class Frame
+    {
+        /// <summary>
+        /// acceptOnEnter: Enter presses OK (not in a text of several lines).
+        /// </summary>
+        internal static void Lay(Form form, Control body, string title, int width, int height, bool acceptOnEnter, params Button[] more)
+        {
+            Button btnOk = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
+            form.SuspendLayout();
+            buttons.Controls.Add(btnCancel);
+            buttons.Controls.Add(btnOk);
+            buttons.Controls.AddRange(more);
+            form.Controls.Add(body);
+            form.Controls.Add(buttons);
+            if (acceptOnEnter) form.AcceptButton = btnOk;
+            form.CancelButton = btnCancel;
+            form.ClientSize = new Size(width, height);
+            form.MinimizeBox = false;
+            form.MaximizeBox = false;
+            form.ShowInTaskbar = false;
+            form.StartPosition = FormStartPosition.CenterParent;
+            form.Text = title;
+            form.ResumeLayout(false);
+            form.PerformLayout();
+        }
+    }
+}
