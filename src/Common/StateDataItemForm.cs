@@ -5,7 +5,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -72,16 +71,6 @@ namespace Common
             i.Date = date;
             i.State = titles_.First(p => p.Value == (string)state.SelectedItem).Key;
             return i;
-        }
-
-        protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
-        {
-            return ((DataItem)copy).DBSave(conn, tran, ref err);
-        }
-
-        protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
-        {
-            return ((DataItem)item).DBDelete(conn, tran, ref err);
         }
 
         protected override void Keep(object old, object copy)

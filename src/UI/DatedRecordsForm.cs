@@ -187,9 +187,18 @@ namespace UI
         /// </summary>
         protected abstract object Build(object item, DTime date, ref string err);
 
-        protected abstract bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err);
+        /// <summary>
+        /// Saves the record's own row; records with rows of their own override it.
+        /// </summary>
+        protected virtual bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
+            return ((Sql.Record)copy).DBSave(conn, tran, ref err);
+        }
 
-        protected abstract bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err);
+        protected virtual bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
+        {
+            return ((Sql.Record)item).DBDelete(conn, tran, ref err);
+        }
 
         /// <summary>
         /// Puts the saved copy in the place of old in memory (copy null: old was deleted).

@@ -3,7 +3,6 @@
  */
 using System;
 using System.Collections;
-using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -48,16 +47,6 @@ namespace UI
             Client.EmergencyRoom r = new Client.EmergencyRoom(client_.Id, date.Date, hospital.Text.Trim(), notes.Text);
             if (item != null) r.Id = ((Client.EmergencyRoom)item).Id;
             return r;
-        }
-
-        protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
-        {
-            return ((Client.EmergencyRoom)copy).DBSave(conn, tran, ref err);
-        }
-
-        protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
-        {
-            return ((Client.EmergencyRoom)item).DBDelete(conn, tran, ref err);
         }
 
         protected override void Keep(object old, object copy)

@@ -3,7 +3,6 @@
  */
 using System;
 using System.Collections;
-using System.Data;
 using System.Windows.Forms;
 
 namespace UI
@@ -46,16 +45,6 @@ namespace UI
             Client.TBTest t = new Client.TBTest(client_.Id, date.Date, xray.Checked, result.Checked);
             if (item != null) t.Id = ((Client.TBTest)item).Id;
             return t;
-        }
-
-        protected override bool Save(object copy, IDbConnection conn, IDbTransaction tran, ref string err)
-        {
-            return ((Client.TBTest)copy).DBSave(conn, tran, ref err);
-        }
-
-        protected override bool Delete(object item, IDbConnection conn, IDbTransaction tran, ref string err)
-        {
-            return ((Client.TBTest)item).DBDelete(conn, tran, ref err);
         }
 
         protected override void Keep(object old, object copy)
