@@ -114,6 +114,7 @@ namespace UI
             tbl["btnCopyFromLegalAddress"].Click += new EventHandler(CopyFromLegalAddress);
 
             tbl["btnRegistration"].Click += new EventHandler(ClientForm_Click);
+            tbl["btnOutPackage"].Click += new EventHandler(OutPackage_Click);
             tbl["btnProgressNote"].Click += new EventHandler(ProgressNote_Click);
 
             tbl.GetDateMember += new DateFieldTable.GetDateEvent(tbl_GetDateMember);
@@ -716,6 +717,7 @@ namespace UI
             blockSignals = true;
             tbl.FillMembers();
             FillRegDocsInfo();
+            FillOutDocsInfo();
             // Cleared before the navigation buttons are set up. Only the fill itself has to be
             // shielded.
             blockSignals = false;

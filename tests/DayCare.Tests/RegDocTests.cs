@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 [Collection("db")]
@@ -64,5 +66,46 @@ insert into regdoc_fields(type,name,title,fieldtype,required) values ('app_f','c
         flagged = RegDoc.Searcher.Run(conn, SELRABEX.RegDocLocal.Checkers(), 1);
         Assert.StartsWith("'PCP date' due after", flagged[late.Id]);
         Assert.Equal(2, flagged.Count);
+    }
+}
+
+[Collection("db")]
+public class ClientFormPackagesTests
+{
+    [Fact]
+    public void OutgoingPackagesButtonOpensTheClientsOutPackagesAndFollowsTheirState()
+    {
+        TestDb.Reset(@"
+insert into clients(id,firstName,lastName,ssn) values (1,'Ann','Able','1');
+insert into client_enroll(client,value,date) values (1,1,'2020-01-06');
+insert into regdoc_types(id,code,title,subgroup,package) values (1,'out','Transfer',1,null),(2,'disch','Discharge summary',1,1);");
+        RegDoc.DocType.Reset();
+        TestDisplay.Ensure();
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        UI.ClientForm form = new UI.ClientForm();
+        Assert.True(form.LoadClient(1));
+        form.Show();
+        Button btn = (Button)VisitReportsTests.Field<DateFieldTable>(form, "tbl")["btnOutPackage"];
+        Assert.Equal("Outcoming Packages (01/06/2020)", btn.Text);
+        Assert.Equal(System.Drawing.Color.Red, btn.BackColor);
+
+        Func<RegDoc.RegDocsListForm, ListView> list = f => f.Controls.OfType<ListView>().Single();
+        string before = null, after = null;
+        NotebookTests.Answer<RegDoc.RegDocsListForm>(f =>
+        {
+            before = list(f).Items[0].SubItems[4].Text;
+            list(f).Items[0].Selected = true;
+            NotebookTests.Answer<RegDoc.DocNativeForm>(d => { });
+            f.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == "Add").PerformClick();
+        });
+        btn.PerformClick();
+        Assert.Equal("missing", before);
+        Assert.Equal(1L, Convert.ToInt64(TestDb.Scalar("select count(*) from regdoc_documents where client=1 and type=2")));
+        Assert.Equal("Outcoming Packages", btn.Text);
+        Assert.Equal(SystemColors.ButtonFace, btn.BackColor);
+        NotebookTests.Answer<RegDoc.RegDocsListForm>(f => after = list(f).Items[0].SubItems[4].Text);
+        btn.PerformClick();
+        Assert.Equal("complete", after);
+        form.Dispose();
     }
 }
