@@ -22,7 +22,7 @@ namespace UI
             add("Comments", (s, e) => new CommentsForm(new TableFormat("comments", "Comments", "name:Comment")).ShowDialog());
             add("Reports", (s, e) => new ReportsForm().ShowDialog(this));
             add("Billing", (s, e) => new SYRETIA.BillingForm().Show());
-            add("Employees", (s, e) => { Employee.List_t l = Employee.NameOrdered(Employee.ActiveEmployees()); Utils.Dialog.AskItemList a = new Utils.Dialog.AskItemList(l.ToArray(), "Id", "FullName"); if (a.ShowDialog() != DialogResult.OK || a.Values.Length == 0) return; EmployeeForm f = new EmployeeForm(); l.ForEach(x => f.AddEmployee(x.Id)); f.LoadEmployee((a.Values[0] as Employee).Id); f.Show(); });
+            add("Employees", (s, e) => { Employee.List_t l = Employee.NameOrdered(Employee.AllEmployees()); Utils.Dialog.AskItemList a = new Utils.Dialog.AskItemList(l.ToArray(), "Id", "FullName"); if (a.ShowDialog() != DialogResult.OK || a.Values.Length == 0) return; EmployeeForm f = new EmployeeForm(); l.ForEach(x => f.AddEmployee(x.Id)); f.LoadEmployee((a.Values[0] as Employee).Id); f.Show(); });
             add("Notebook", (s, e) => new SELRABEX.ClientNoteBookForm(DateTime.Today, null).Show());
             add("Report Notes", (s, e) => ReportNotes.Edit());
             add("Member Versions", (s, e) => new SELRABEX.MemberVersionsForm().Show());
