@@ -40,11 +40,13 @@ namespace Reports
             clients_.Clear();
             Client.List_t allClients = new Client.List_t();
             bool res = Client.LoadActiveClients (dt_, conn, allClients);
+            MemberVersion.Load (conn);
             foreach (Client client in allClients) {
-                DTime date = null;
-                bool active = false;
-                // The date and active flag are set locally, so this test always holds while the
-                // active check never does; as written, no client is added.
+                // The date is the client's "MV" of the filter day's year, else of the year before;
+                // a client with neither is listed with no date.
+                MemberVersion mv = MemberVersion.Get (client.Id, (uint)dt_.Year, "MV") ?? MemberVersion.Get (client.Id, (uint)dt_.Year - 1, "MV");
+                DTime date = mv == null ? null : mv.Date;
+                bool active = client.Active (dt_);
                 if (date == null || date.Date.AddMonths (11) < dt_) {
                     if (active) {
                         clients_.Add (client);

@@ -241,6 +241,22 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     }
 
     [Fact]
+    public void MemberVersionReportListsTheClientsWithAnOldOrNoMV()
+    {
+        // Hill's MV is recent, Irwin's is of last year, King has none
+        Reset("insert into clients(id,firstName,lastName,medicaid) values (4,'Kay','King','KK4');",
+            "insert into client_enroll(client,value,date) values (4,1,'2020-01-06');",
+            "insert into member_versions(client,year,code,date) values (1,2024,'MV','2024-02-01'),(2,2023,'MV','2023-05-01');");
+        LevelOfCareReport r = Wire(new LevelOfCareReport(), Day);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Irwin", "King" }, Names(Field<IEnumerable>(r, "clients_")));
+        Dictionary<uint, DTime> dates = Field<Dictionary<uint, DTime>>(r, "dates_");
+        Assert.Equal(new DateTime(2023, 5, 1), dates[2].Date);
+        Assert.Null(dates[4]);
+        Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
     public void ProvidersBesideAgencies()
     {
         Reset();
