@@ -48,7 +48,7 @@ namespace Reports
       dt_ = Filter.Day.Date;
       doctor_ = Filter.Doctor;
       doctorText = Filter.DoctorText;
-      BaseObject<Client>.List_t clients = Client.ActiveClients();
+      BaseObject<Client>.List_t clients = Client.ActiveClients(dt_);
       foreach (Client cl in clients)
       {
         if (cl.getUInt("Doctor") == doctor_)

@@ -142,6 +142,20 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     }
 
     [Fact]
+    public void ClientsOfTheChosenDoctorOnAnEarlierDay()
+    {
+        // Irwin, enrolled in 2021, with doctor 1 too; Jones not yet discharged
+        Reset("update clients set doctor='1' where id=2;");
+        ClientsByDoctor r = Wire(new ClientsByDoctor(), new DateTime(2020, 6, 1));
+        ComboBox doctors = new ComboBox();
+        doctors.Items.Add(DataModel.DictItem.Special(1, "Dr. Stone"));
+        doctors.SelectedIndex = 0;
+        r.Filter.SetDoctorDepend(doctors);
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Hill", "Jones" }, Names(Field<IEnumerable>(r, "clients_")));
+    }
+
+    [Fact]
     public void ClientsByTheCodesPickedSkipOtherICD9Clients()
     {
         Reset();
