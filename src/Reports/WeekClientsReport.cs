@@ -200,9 +200,9 @@ namespace Reports
                 for (System.DateTime dt = from_; dt <= to_; dt = dt.AddDays(1d)) {
                     int day = (int)dt.DayOfWeek;
                     Client.Schedule sc = cl.Active(dt) ? (Client.Schedule.ItemOnDate(dt, cl.Profile)) : null;
-                    // An inactive client or one with no schedule stops the day loop, so no later
-                    // day of the week gets units or visits either.
-                    if (sc == null) break;
+                    // A day the client is inactive or has no schedule gets no units or visits; the
+                    // later days of the week still do.
+                    if (sc == null) continue;
                     foreach (Client.Schedule.Line l in sc.Lines) {
                         // Only schedule lines planned as 'H' for that weekday and with a positive
                         // length are listed, e.g. a length of 4 prints "4U".

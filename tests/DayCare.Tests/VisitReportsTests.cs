@@ -33,6 +33,19 @@ public class VisitReportsTests
     /// </summary>
     public static int Pages(PrintReport r)
     {
+        return Draw(r).Count;
+    }
+
+    /// <summary>
+    /// The pixels that the drawing of the pages covers.
+    /// </summary>
+    static int Ink(PrintReport r)
+    {
+        return Draw(r).Sum(b => Enumerable.Range(0, b.Width * b.Height).Count(i => b.GetPixel(i % b.Width, i / b.Width).A > 0));
+    }
+
+    static List<Bitmap> Draw(PrintReport r)
+    {
         PrintDocument doc = Field<PrintDocument>(r, "doc_");
         if (!doc.PrinterSettings.IsValid) doc.DefaultPageSettings.PaperSize = new PaperSize("Letter", 850, 1100);
         Bitmaps c = new Bitmaps();
@@ -43,12 +56,12 @@ public class VisitReportsTests
 
     class Bitmaps : PrintController
     {
-        public int Pages;
+        public List<Bitmap> Pages = new List<Bitmap>();
         public override bool IsPreview { get { return true; } }
         public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
         {
-            Pages++;
             Bitmap b = new Bitmap(1100, 1100);
+            Pages.Add(b);
             b.SetResolution(100, 100);
             return Graphics.FromImage(b);
         }
@@ -115,6 +128,23 @@ public class VisitReportsTests
         // the OP group, then the separator before the (empty) home-health group
         Assert.Equal(new[] { "Adams, Ann", "Brown, Bob", "-" }, Names(Field<IEnumerable>(r, "clients_")));
         Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void WeekOfAClientWhoStartsMidWeekShowsHisDaysAfterTheStart()
+    {
+        // Cole comes in on Tuesday, with 4 units on Wednesdays and Thursdays from Wednesday on
+        Reset("insert into clients(id,firstName,lastName,medicaid) values (3,'Cy','Cole','M3');",
+            "insert into client_enroll(client,value,date) values (3,1,'2016-03-08');",
+            "insert into client_programs(client,program,date) values (3,1,'2016-03-08');",
+            "insert into client_schedule(id,client,date) values (3,3,'2016-03-09');",
+            "insert into client_schedule_lines(owner,sort,totallen,monthlimit,start,weekplan,code) values (3,0,4,0,'2016-03-09 09:00:00','   HH  ','S5100');");
+        WeekClientsReport r = new WeekClientsReport();
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, Sunday));
+        int ink = Ink(r);
+        // the same week without his units has less on it
+        Client.Schedule.ItemOnDate(Sunday.AddDays(3), Client.Get(3).Profile).Lines.Clear();
+        Assert.True(ink > Ink(r));
     }
 
     [Fact]
