@@ -693,10 +693,14 @@ namespace DayCare
 
         private void MedProfile_Click(object sender, EventArgs e)
         {
+            UI.MedProfileForm f = new UI.MedProfileForm(client_);
+            f.ShowDialog();
         }
 
         private void ICD9_Click(object sender, EventArgs e)
         {
+            SELRABEX.DiagnosisItemForm f = new SELRABEX.DiagnosisItemForm(client_);
+            f.ShowDialog();
         }
 
 
@@ -712,6 +716,8 @@ namespace DayCare
 
         void btnPrint_Click(object sender, EventArgs e)
         {
+            Reports.SVVisitReport report = new Reports.SVVisitReport(client_, svisit_);
+            report.Preview();
         }
 
 
