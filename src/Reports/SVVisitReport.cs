@@ -259,12 +259,10 @@ namespace Reports
             // 11
             objs.Clear();
             objs.AddRange(new object[] { "11. HYGIENE:        ", styleBold });
-            // hy_dict is always empty, so every hygiene box prints unchecked.
-            Dictionary<string, uint> hy_dict = new Dictionary<string,uint> ();
 
             foreach (string key in SVVisit.Hygienes.Keys)
             {
-                objs.Add(hy_dict.ContainsKey(key) && hy_dict[key] == 1);
+                objs.Add(svisit_.DFields.ContainsKey(key) && svisit_.DFields[key].Value == 1);
                 objs.Add(styleBold + ";align:right");
                 objs.Add(" " + SVVisit.Hygienes[key]);
                 objs.Add(style);

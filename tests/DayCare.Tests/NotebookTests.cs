@@ -179,6 +179,23 @@ public class NotebookTests
         finally { f.Close(); }
     }
 
+    [Fact]
+    public void TheTickedHygieneItemsAreTickedOnThePrintedForm()
+    {
+        VisitReportsTests.Reset();
+        SVVisit sv = new SVVisit();
+        Func<int> ink = () =>
+        {
+            VisitReportsTests.Pages(new Reports.SVVisitReport(Client.Get(1), sv));
+            int n = 0;
+            for (int x = 0; x < 1100; x++) for (int y = 0; y < 1100; y++) if (VisitReportsTests.Page.GetPixel(x, y).A > 0) n++;
+            return n;
+        };
+        int blank = ink();
+        sv.SetDField("hyg_2", 1u);
+        Assert.True(ink() > blank);
+    }
+
     static Control FindTagged(Control c, string tag)
     {
         if (c.Tag as string == tag) return c;

@@ -41,6 +41,9 @@ public class VisitReportsTests
         return c.Pages;
     }
 
+    /// <summary>The last page Pages drew.</summary>
+    public static Bitmap Page;
+
     class Bitmaps : PrintController
     {
         public int Pages;
@@ -48,7 +51,7 @@ public class VisitReportsTests
         public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
         {
             Pages++;
-            Bitmap b = new Bitmap(1100, 1100);
+            Bitmap b = Page = new Bitmap(1100, 1100);
             b.SetResolution(100, 100);
             return Graphics.FromImage(b);
         }
