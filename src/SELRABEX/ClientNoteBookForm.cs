@@ -684,7 +684,8 @@ namespace SELRABEX
         /// Header clicks (row -1) are ignored. A note cell opens EditNote with nothing appended. A
         /// visit cell opens the matching SELRABEX or RN edit form on the visit object from the cell Tag,
         /// together with week_. After OK the visit is saved, and the cell is redrawn only if
-        /// DBSaveMessage reports success.
+        /// DBSaveMessage reports success. After Delete in the RN form the visit is deleted and its
+        /// cell is cleared.
         /// </summary>
         private void gv_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
@@ -718,6 +719,12 @@ namespace SELRABEX
                         {
                             FillVisit(e.RowIndex);
                         }
+                    }
+                    else if (vf.DialogResult == DialogResult.Abort && rnvisit.DBDeleteMessage(DBUtils.OpenConnection))
+                    {
+                        gv[cVisit.Index, e.RowIndex].Tag = null;
+                        gv[cVisit.Index, e.RowIndex].Value = null;
+                        gv[cVisit.Index, e.RowIndex].Style = null;
                     }
                 }
             }

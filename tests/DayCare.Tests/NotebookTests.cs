@@ -148,6 +148,21 @@ public class NotebookTests
     }
 
     [Fact]
+    public void DeleteInAnRnVisitRemovesItFromTheNotebook()
+    {
+        ClientNoteBookForm f = Notebook();
+        try
+        {
+            DataGridView gv = Field<DataGridView>(f, "gv");
+            Answer<RNVisitForm>(d => { d.DialogResult = DialogResult.Abort; d.Close(); });
+            Call(f, "gv_CellDoubleClick", gv, new DataGridViewCellEventArgs(gv.Columns["cVisit"].Index, 1));
+            Assert.Empty(TestDbRows("select id from rn_visits"));
+            Assert.Equal("", Column(gv, "cVisit")[1]);
+        }
+        finally { f.Close(); }
+    }
+
+    [Fact]
     public void ASupervisoryVisitIsEnteredSavedAndPrinted()
     {
         VisitReportsTests.Reset();
