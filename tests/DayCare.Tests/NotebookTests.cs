@@ -148,6 +148,21 @@ public class NotebookTests
     }
 
     [Fact]
+    public void DeleteInAnRnVisitRemovesItFromTheNotebook()
+    {
+        ClientNoteBookForm f = Notebook();
+        try
+        {
+            DataGridView gv = Field<DataGridView>(f, "gv");
+            Answer<RNVisitForm>(d => { d.DialogResult = DialogResult.Abort; d.Close(); });
+            Call(f, "gv_CellDoubleClick", gv, new DataGridViewCellEventArgs(gv.Columns["cVisit"].Index, 1));
+            Assert.Empty(TestDbRows("select id from rn_visits"));
+            Assert.Equal("", Column(gv, "cVisit")[1]);
+        }
+        finally { f.Close(); }
+    }
+
+    [Fact]
     public void ASupervisoryVisitIsEnteredSavedAndPrinted()
     {
         VisitReportsTests.Reset();
@@ -177,6 +192,16 @@ public class NotebookTests
             Assert.Equal(1, VisitReportsTests.Pages(new Reports.SVVisitReport(Client.Get(1), sv)));
         }
         finally { f.Close(); }
+    }
+
+    [Fact]
+    public void TheTickedHygieneItemsAreTickedOnThePrintedForm()
+    {
+        VisitReportsTests.Reset();
+        SVVisit sv = new SVVisit();
+        int blank = VisitReportsTests.Ink(new Reports.SVVisitReport(Client.Get(1), sv));
+        sv.SetDField("hyg_2", 1u);
+        Assert.True(VisitReportsTests.Ink(new Reports.SVVisitReport(Client.Get(1), sv)) > blank);
     }
 
     static Control FindTagged(Control c, string tag)

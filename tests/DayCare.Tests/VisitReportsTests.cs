@@ -39,7 +39,7 @@ public class VisitReportsTests
     /// <summary>
     /// The pixels that the drawing of the pages covers.
     /// </summary>
-    static int Ink(PrintReport r)
+    public static int Ink(PrintReport r)
     {
         return Draw(r).Sum(b => Enumerable.Range(0, b.Width * b.Height).Count(i => b.GetPixel(i % b.Width, i / b.Width).A > 0));
     }
