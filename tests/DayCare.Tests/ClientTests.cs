@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 [Collection("db")]
@@ -118,5 +119,47 @@ insert into client_ccp_records(owner,code,value) values (1,'goal','Walk daily');
         Assert.True(c.Create(conn, null, ref err), err);
         Assert.NotEqual(0u, c.Id);
         Assert.Equal("Dunn", TestDb.Scalar("select lastName from clients where id=" + c.Id));
+    }
+
+    static UI.ClientsForm List(string filter = "")
+    {
+        TestDb.Reset(Data + filter);
+        TestDisplay.Ensure();
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        UI.ClientsForm f = new UI.ClientsForm();
+        f.Show();
+        return f;
+    }
+
+    static string[] Names(UI.ClientsForm f)
+    {
+        return VisitReportsTests.Field<ListView>(f, "list").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+    }
+
+    [Fact]
+    public void NewInTheClientListCreatesTheClientAndOpensItInTheClientForm()
+    {
+        UI.ClientsForm f = List();
+        NotebookTests.Answer<Utils.Dialog.AskTexts>(d =>
+        {
+            TextBox[] tes = VisitReportsTests.Field<TextBox[]>(d, "tes");
+            tes[0].Text = "Eve"; tes[1].Text = "Evans"; tes[2].Text = "444556666";
+        });
+        NotebookTests.Call(f, "newClient");
+        UI.ClientForm cf = Application.OpenForms.OfType<UI.ClientForm>().Single();
+        Client c = VisitReportsTests.Field<Client>(cf, "client");
+        Assert.Same(c, Client.Get(c.Id));
+        Assert.Equal("444-55-6666", TestDb.Scalar("select ssn from clients where firstName='Eve' and lastName='Evans' and id=" + c.Id));
+        Assert.Equal(new[] { "Adams, Ann", "Brown, Bob", "Clark, Cid", "Evans, Eve" }, Names(f));
+        cf.Close();
+        f.Close();
+    }
+
+    [Fact]
+    public void TheUsersSavedFilterNarrowsTheClientList()
+    {
+        UI.ClientsForm f = List("insert into client_filters(userId,name,program) values (1,'a','1, 2');");
+        Assert.Equal(new[] { "Adams, Ann" }, Names(f));
+        f.Close();
     }
 }
