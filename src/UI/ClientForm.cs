@@ -504,8 +504,8 @@ namespace UI
                 // Both addresses are percent-encoded so commas and spaces survive in the query. A
                 // null map address becomes an empty destination.
                 string path = string.Format("http://maps.google.com/maps?f=d&source=s_d&saddr={0}&daddr={1}&hl=en&output=html", Uri.EscapeDataString(from_address), Uri.EscapeDataString(to_address ?? ""));
-                // Starting a URL opens it in the system's default browser.
-                System.Diagnostics.Process.Start(path);
+                // xdg-open opens the link in the desktop's default browser.
+                System.Diagnostics.Process.Start("xdg-open", path);
             }
         }
 
