@@ -26,7 +26,7 @@ create table clients (
   real_birthday tinyint(1) not null default 1,
   address varchar(128), city varchar(64), room varchar(32), state varchar(16), zip varchar(16),
   phone1 varchar(32), phone2 varchar(32), phoneext1 varchar(16), phoneext2 varchar(16),
-  county int unsigned, sex varchar(8), marital int unsigned, race int unsigned, culture int unsigned,
+  county int unsigned, sex int unsigned, marital int unsigned, race int unsigned, culture int unsigned,
   language varchar(255), doctor int unsigned, nurse int unsigned, nurse1 int unsigned, pharmacy int unsigned,
   ssn varchar(11), medicaid varchar(32) not null default '', medicare varchar(32),
   medicaidA tinyint(1) not null default 0, medicaidB tinyint(1) not null default 0,
