@@ -27,7 +27,8 @@ namespace Utils.Dialog
         private void InitializeComponent(string title, string[] labels)
         {
             this.table = new TableLayoutPanel();
-            this.table.Dock = DockStyle.Fill;
+            this.table.Dock = DockStyle.Top;
+            this.table.AutoSize = true;
             this.table.ColumnCount = 2;
             this.table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             this.table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
