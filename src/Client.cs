@@ -308,10 +308,10 @@ public class Client : Sql.IdObject<Client>
 	{
 		if(c.Id != 0)
 		{
-			// Clients with id 0 are not cached. As in LoadClients, only a non-empty Medicaid number
-			// is indexed.
+			// Clients with id 0 are not cached. A client with an empty Medicaid number is still
+			// indexed under the empty string here.
 			clients_[c.Id] = c;
-			if(c.Medicaid.Length > 0) medicaidClients_[c.Medicaid] = c;
+			medicaidClients_[c.Medicaid] = c;
 		}
 	}
 	//----------------------------------------------------
