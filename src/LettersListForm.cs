@@ -25,13 +25,7 @@ public class LettersListForm : Form
         StartPosition = FormStartPosition.CenterParent;
         foreach (string h in new string[] { "Date", "Letter", "Change date", "Discharge date", "Comment", "Discharge" }) list_.Columns.Add(h, 110);
         list_.DoubleClick += (s, e) => OpenSelected();
-        FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
-        Button open = new Button { Text = "Open" };
-        open.Click += (s, e) => OpenSelected();
-        Button close = new Button { Text = "Close" };
-        close.Click += (s, e) => Close();
-        buttons.Controls.Add(open);
-        buttons.Controls.Add(close);
+        FlowLayoutPanel buttons = Utils.Dialog.Frame.Buttons(new System.Collections.Generic.Dictionary<string, Action> { { "Open", OpenSelected }, { "Close", Close } });
         Controls.Add(list_);
         Controls.Add(buttons);
         Fill();

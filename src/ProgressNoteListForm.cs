@@ -23,14 +23,7 @@ public class ProgressNoteListForm : Form
         list_.Columns.Add("Focus", 160);
         list_.Columns.Add("Note", 420);
         list_.DoubleClick += (s, e) => Edit();
-        FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
-        foreach (KeyValuePair<string, Action> b in new Dictionary<string, Action> { { "Add", Add }, { "Edit", Edit }, { "Delete", Delete }, { "Print", Print }, { "Close", Close } })
-        {
-            Button btn = new Button { Text = b.Key };
-            Action a = b.Value;
-            btn.Click += (s, e) => a();
-            buttons.Controls.Add(btn);
-        }
+        FlowLayoutPanel buttons = Utils.Dialog.Frame.Buttons(new Dictionary<string, Action> { { "Add", Add }, { "Edit", Edit }, { "Delete", Delete }, { "Print", Print }, { "Close", Close } });
         Controls.Add(list_);
         Controls.Add(buttons);
         Fill();

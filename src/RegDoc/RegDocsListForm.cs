@@ -28,14 +28,7 @@ namespace RegDoc
             StartPosition = FormStartPosition.CenterParent;
             foreach (string c in new string[] { "Package", "Document", "Received", "Values", "State", "Check" }) list_.Columns.Add(c, c == "Values" || c == "Check" ? 240 : 110);
             list_.DoubleClick += (s, e) => Edit();
-            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
-            foreach (KeyValuePair<string, Action> b in new Dictionary<string, Action> { { "Add", Add }, { "Edit", Edit }, { "Delete", Delete }, { "Close", Close } })
-            {
-                Button btn = new Button { Text = b.Key };
-                Action a = b.Value;
-                btn.Click += (s, e) => a();
-                buttons.Controls.Add(btn);
-            }
+            FlowLayoutPanel buttons = Utils.Dialog.Frame.Buttons(new Dictionary<string, Action> { { "Add", Add }, { "Edit", Edit }, { "Delete", Delete }, { "Close", Close } });
             Controls.Add(list_);
             Controls.Add(buttons);
             Fill();

@@ -1,7 +1,10 @@
 /*
  * The frame the small dialogs of Utils.Dialog share: their control over the window and OK and
- * Cancel (and any other buttons) at the bottom right.
+ * Cancel (and any other buttons) at the bottom right; and the bar of buttons that the list windows
+ * keep at their bottom.
  */
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -33,6 +36,22 @@ namespace Utils.Dialog
             form.Text = title;
             form.ResumeLayout(false);
             form.PerformLayout();
+        }
+
+        /// <summary>
+        /// A bar at the bottom with a button for each title, in order, that runs its action.
+        /// </summary>
+        internal static FlowLayoutPanel Buttons(Dictionary<string, Action> actions)
+        {
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
+            foreach (KeyValuePair<string, Action> b in actions)
+            {
+                Button btn = new Button { Text = b.Key };
+                Action a = b.Value;
+                btn.Click += (s, e) => a();
+                buttons.Controls.Add(btn);
+            }
+            return buttons;
         }
     }
 }
