@@ -77,22 +77,17 @@ insert into member_versions(client,year,code,date,text) values
     // Answers the record dialog Edit opens: OK with the text, or Delete when text is null.
     static void Answer(string text)
     {
-        EventHandler idle = null;
-        idle = (s, e) =>
+        NotebookTests.Answer<MemberVersionRecordForm>(dlg =>
         {
-            MemberVersionRecordForm dlg = Application.OpenForms.OfType<MemberVersionRecordForm>().FirstOrDefault();
-            if (dlg == null) return;
-            Application.Idle -= idle;
-            TextBox te = Field<TextBox>(dlg, "teText");
             if (text == null)
             {
                 dlg.DialogResult = DialogResult.Abort;
+                dlg.Close();
                 return;
             }
-            te.Text = text;
+            Field<TextBox>(dlg, "teText").Text = text;
             ((Button)dlg.AcceptButton).PerformClick();
-        };
-        Application.Idle += idle;
+        });
     }
 
     [Fact]

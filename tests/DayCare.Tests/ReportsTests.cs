@@ -74,23 +74,6 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         return r;
     }
 
-    /// <summary>
-    /// Answers the next modal dialog of type F with act, then OK.
-    /// </summary>
-    static void Answer<F>(Action<F> act) where F : Form
-    {
-        EventHandler h = null;
-        h = delegate
-        {
-            F f = Application.OpenForms.OfType<F>().FirstOrDefault();
-            if (f == null) return;
-            Application.Idle -= h;
-            act(f);
-            f.DialogResult = DialogResult.OK;
-        };
-        Application.Idle += h;
-    }
-
     static void Display()
     {
         TestDisplay.Ensure();
@@ -161,7 +144,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         Reset();
         ClientsByICD r = Wire(new ClientsByICD(), Day);
         // Hill has only ICD-10 codes; Irwin's ICD-9 codes do not hold the one picked
-        Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "250.00 - Diabetes" }));
+        NotebookTests.Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "250.00 - Diabetes" }));
         Assert.True(r.PreloadData());
         Assert.Equal(new[] { "Irwin, Iris|250.00" }, Field<List<List<string>>>(r, "clients_").Select(l => string.Join("|", l)));
         Assert.Equal(1, Pages(r));
@@ -172,7 +155,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     {
         Reset();
         ClientsByMedication r = Wire(new ClientsByMedication(), Day);
-        Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "metformin 500mg" }));
+        NotebookTests.Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "metformin 500mg" }));
         Assert.True(r.PreloadData());
         Assert.Equal("Hill, Hank", Field<List<List<string>>>(r, "clients_").Single()[0]);
         Assert.Equal(1, Pages(r));
@@ -210,7 +193,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     {
         Reset("insert into cultures(id,name) values (1,'Korean');", "update clients set culture=1 where id=2;");
         ClientsPhoneList r = Wire(new ClientsPhoneList(), Day);
-        Answer<SELRABEX.ClientSearchFilterForm>(f => ((ComboBox)f.Controls.Find("cobCultures", true)[0]).SelectedIndex = 1);
+        NotebookTests.Answer<SELRABEX.ClientSearchFilterForm>(f => ((ComboBox)f.Controls.Find("cobCultures", true)[0]).SelectedIndex = 1);
         Assert.True(r.PreloadData());
         Assert.Equal(new[] { "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
         Assert.Equal(1, Pages(r));
@@ -248,7 +231,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
             "insert into personal__dep_enroll(employee,department,date) values (10,3,'2024-01-10'),(11,3,'2024-01-10');");
         Assert.True(Employee.LoadEmployees(DBUtils.OpenConnection));
         EmployeesPhoneList r = Wire(new EmployeesPhoneList(), Day);
-        Answer<SELRABEX.EmployeeSearchFilterForm>(f => f.Controls.OfType<ComboBox>().Single().SelectedIndex = 1);
+        NotebookTests.Answer<SELRABEX.EmployeeSearchFilterForm>(f => f.Controls.OfType<ComboBox>().Single().SelectedIndex = 1);
         Assert.True(r.PreloadData());
         Assert.Equal(new[] { "Smith, John" }, Field<IEnumerable>(r, "clients_").Cast<Employee>().Select(e => e.FullName));
         Assert.Equal(1, Pages(r));
