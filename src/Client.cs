@@ -237,8 +237,9 @@ public class Client : Sql.IdObject<Client>
 		var res = from c in list
 						orderby c.FullName+" "+c.SSNReport
 						select c;
-		// The cast works only if List_t is the type ToList returns.
-		return (List_t)res.ToList();
+		List_t ordered = new List_t();
+		ordered.AddRange(res);
+		return ordered;
 	}
 	//----------------------------------------------------
 	public static List_t NameOrdered(Client[] list)
@@ -1040,10 +1041,10 @@ public class Client : Sql.IdObject<Client>
 		return d == null ? new BaseObject<DiagnosisRecord>.List_t() : d.BillingCodes9;
 	}
 	//----------------------------------------------------
-	public BaseObject<DiagnosisRecord>.List_t ICD10BillingCodes(DateTime date, bool extended)
+	public ClientICD10[] ICD10BillingCodes(DateTime date, bool extended)
 	{
 		Diagnosis d = Diagnosis.ItemICD10OnDate(date, Profile, extended);
-		return d == null ? new BaseObject<DiagnosisRecord>.List_t() : d.BillingCodes9;
+		return d == null ? new ClientICD10[0] : d.BillingCodes10;
 	}
 	//----------------------------------------------------
 	public string PrimaryICD9(DateTime date, bool extended)
@@ -1882,9 +1883,10 @@ public class Client : Sql.IdObject<Client>
 				if(d==null || d.Date.Date <= c.Date.Date) d = c;
 			}
 			// With extended set, when nothing starts on or before the date, the first stored item
-			// is used if it starts after the date. That item need not be the earliest one or of
-			// the requested ICD kind.
-			if(extended && d == null && items.Count > 0 && items[0].Date.Date > date) d = items[0] as Diagnosis;
+			// is used if it starts after the date and is of the requested ICD kind. That item need
+			// not be the earliest one.
+			if(extended && d == null && items.Count > 0 && items[0].Date.Date > date
+				&& (icd == ICD.ALL || ((Diagnosis)items[0]).HasICD10 == (icd == ICD.ICD10))) d = items[0] as Diagnosis;
 			return d;
 		}
 		//------

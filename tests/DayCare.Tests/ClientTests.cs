@@ -91,6 +91,7 @@ insert into client_ccp_records(owner,code,value) values (1,'goal','Walk daily');
         Assert.Equal(new[] { "E11.9", "I10" }, adams.ICDCodes(new DateTime(2016, 6, 1), false).Select(p => p.Key));
         Assert.Equal(new[] { "250.00" }, adams.ICD9BillingCodes(new DateTime(2015, 6, 1), false).Select(r => r.getString("code")));
         Assert.Equal("E11.9 - Type 2 diabetes", adams.PrimaryICD10(new DateTime(2016, 6, 1), false));
+        Assert.Equal(new[] { "E11.9" }, adams.ICD10BillingCodes(new DateTime(2016, 6, 1), false).Select(c => c.Code));
 
         Assert.Equal(3u, adams.UnitsPerWeek(new DateTime(2015, 6, 1)));
         Assert.Equal(5u, adams.UnitsPerWeek(new DateTime(2016, 6, 1)));
