@@ -53,7 +53,7 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 	{
 		get
 		{
-			string ret = "OFFICE: " + DTime.ToMMddyyyy(Date, "/") + "    " + Shift.IntervalInfo + "    ";
+			string ret = "OFFICE: " + DTime.ToMMddyyyy(Date, "/") + "    " + (Shift == null ? "" : Shift.IntervalInfo) + "    ";
 			return ret;
 		}
 	}
@@ -63,7 +63,7 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 	/// </summary>
 	public string[] Text(int maxcount)
 	{
-		string[] ret = new string[]{"OFFICE", Shift.IntervalInfo};
+		string[] ret = new string[]{"OFFICE", Shift == null ? "" : Shift.IntervalInfo};
 		return ret;
 	}
 
@@ -129,7 +129,7 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 	public List<string> Texts(bool byclient)
 	{
 		List<string> ret = new List<string>();
-		string time = DTime.ToTime(Shift.EndTime - Shift.StartTime);
+		string time = DTime.ToTime(Shift == null ? TimeSpan.Zero : Shift.EndTime - Shift.StartTime);
 		string data = "";
 		string patData = time + " - ";
 
@@ -137,7 +137,7 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 			patData += Employee.Get(EmployeeId).FullName;
 
 		string aideData = patData + "<";
-		aideData += Shift.IntervalInfo + ">";
+		aideData += (Shift == null ? "" : Shift.IntervalInfo) + ">";
 
 		ret.Add(time);
 		if (data.Length > 0)
@@ -149,14 +149,15 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 	}
 
 	/// <summary>
-	/// A visit is invalid when it has no employee, has status None, or has a zero-length shift.
+	/// A visit is invalid when it has no employee, has status None, or has no shift or a
+	/// zero-length one.
 	/// </summary>
 	public bool IsInvalid
 	{
 		get
 		{
 			if (EmployeeId == 0 || Status == Statuses.None ||
-				Shift.Length == 0)
+				Shift == null || Shift.Length == 0)
 			return true;
 			return false;
 		}
@@ -274,9 +275,9 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 
 		/// <summary>
 		/// Visits are compared only with those of the same employee on the same date. The visit
-		/// itself (same Id) and unsaved entries (Id 0) are skipped. The first overlap found by
-		/// Shift.Conflicted fills err and returns false. A visit with no employee always passes,
-		/// and err is left untouched on success.
+		/// itself (same Id), unsaved entries (Id 0) and visits with no shift are skipped. The first
+		/// overlap found by Shift.Conflicted fills err and returns false. A visit with no employee
+		/// always passes, and err is left untouched on success.
 		/// </summary>
 		public bool CheckVisit(EmpVisit visit, ref string err)
 		{
@@ -286,7 +287,7 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 				List_t l = Get(visit.EmployeeId, visit.Date);
 				foreach (EmpVisit sv in l)
 				{
-					if (sv.Id == visit.Id || sv.Id == 0) continue;
+					if (sv.Id == visit.Id || sv.Id == 0 || sv.Shift == null) continue;
 					if (Shift.Conflicted(sv.Shift, visit.Shift))
 					{
 						ret = false;

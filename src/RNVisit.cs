@@ -41,7 +41,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
     {
         get
         {
-            string txt = String.Format("{0,-3}: {1}   {2}   ", this.SubTypeTitle, DTime.ToMMddyyyy(Date,"/"), Shift.IntervalInfo);
+            string txt = String.Format("{0,-3}: {1}   {2}   ", this.SubTypeTitle, DTime.ToMMddyyyy(Date,"/"), Shift == null ? "" : Shift.IntervalInfo);
             if (EmployeeId != 0)
             {
                 txt += Employee.Get(EmployeeId).FullName;
@@ -57,7 +57,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
     {
         get
         {
-            string txt = String.Format("{0,-3}: {1}   {2}   ", this.SubTypeTitle, DTime.ToMMddyyyy(Date, "/"), Shift.IntervalInfo);
+            string txt = String.Format("{0,-3}: {1}   {2}   ", this.SubTypeTitle, DTime.ToMMddyyyy(Date, "/"), Shift == null ? "" : Shift.IntervalInfo);
             if (ClientId != 0)
             {
                 txt += Client.Get(ClientId).FullName;
@@ -75,7 +75,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
     {
         string files = Docs.Count > 0 ? " (files)" : "";
         string[] res = new string[]{this.SubTypeTitle + files,
-                                         Shift.IntervalInfo,
+                                         Shift == null ? "" : Shift.IntervalInfo,
                                          this.EmployeeId > 0 ? Employee.Get(this.EmployeeId).FullName:" " };
         return res;
     }
@@ -89,7 +89,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
     {
         string files = Docs.Count > 0 ? " (files)" : "";
         string[] res = new string[]{this.SubTypeTitle  + files,
-                                         Shift.IntervalInfo,
+                                         Shift == null ? "" : Shift.IntervalInfo,
                                          this.ClientId > 0 ? Client.Get(this.ClientId).FullName:" " }; 
         return res;
     }
@@ -149,7 +149,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
     public List<string> Texts(bool byclient)
     {
         List<string> txts = new List<string>();
-        string slen = Shift.Length.ToString() + "U";
+        string slen = (Shift == null ? 0 : Shift.Length).ToString() + "U";
         string cinfo = "";
         // A cancelled visit shows its reason code in place of the unit length, or "?" when no
         // reason is set.
@@ -169,7 +169,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
             t += Client.Get(ClientId).FullName;
 
         string t2 = t + "<";
-        t2 = t2 + Shift.IntervalInfo + ">";
+        t2 = t2 + (Shift == null ? "" : Shift.IntervalInfo) + ">";
 
         // The order goes from shortest to longest: the length or cancel code, then the cancel
         // reason, then the name, then the interval, then the address. Text depends on this order.
@@ -514,7 +514,9 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
                     // Equal Shift.Info counts as the same slot. The result is 1 for an identical
                     // visit, 3 when the slot matches but the status or employee differs, and 2 for
                     // a different slot that overlaps. 0 means no match. A 3 or 2 ends the scan,
-                    // but a 1 does not, so a later match can still raise it to 3 or 2.
+                    // but a 1 does not, so a later match can still raise it to 3 or 2. A visit
+                    // with no shift matches nothing.
+                    if (o.Shift == null || v.Shift == null) continue;
                     if (o.Shift.Info == v.Shift.Info)
                     {
                         foundLike = 1;
@@ -544,8 +546,9 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
                     foreach (RNVisit o in exists)
                     {
                         // Skips the visit itself, and unsaved entries with Id 0, so editing a
-                        // visit does not clash with its own stored copy.
-                        if ((o.Id == visit.Id) || (o.Id == 0)) continue;
+                        // visit does not clash with its own stored copy. Visits with no shift
+                        // clash with nothing.
+                        if ((o.Id == visit.Id) || (o.Id == 0) || (o.Shift == null)) continue;
                         //проверка на конфликт по времени
                         if (Shift.Conflicted(o.Shift, visit.Shift))
                         {
@@ -565,7 +568,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
                     List_t exists_visit = Get(visit.EmployeeId, visit.Date, false);
                     foreach (RNVisit o in exists_visit )
                     {
-                        if ((o.Id == visit.Id) || (o.Id == 0)) continue;
+                        if ((o.Id == visit.Id) || (o.Id == 0) || (o.Shift == null)) continue;
                         //проверка на конфликт по времени
                         if (Shift.Conflicted(o.Shift, visit.Shift))
                         {

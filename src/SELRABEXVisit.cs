@@ -91,7 +91,7 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
     {
         get
         {
-            string result = "PCS: " + DTime.ToMMddyyyy(Date, "/") + "    " + Shift.IntervalInfo + "    ";
+            string result = "PCS: " + DTime.ToMMddyyyy(Date, "/") + "    " + (Shift == null ? "" : Shift.IntervalInfo) + "    ";
             if (EmployeeId != 0)
             {
                 result += Employee.Get(EmployeeId).FullName;
@@ -105,7 +105,7 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
     {
         string[] result = new string[] {
             "PCS",
-            Shift.IntervalInfo,
+            Shift == null ? "" : Shift.IntervalInfo,
             EmployeeId > 0 ? Employee.Get(EmployeeId).FullName : " ",
         };
 
@@ -116,7 +116,7 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
     {
         get
         {
-            string result = "PCS: " + DTime.ToMMddyyyy(Date, "/") + "    " + Shift.IntervalInfo + "    ";
+            string result = "PCS: " + DTime.ToMMddyyyy(Date, "/") + "    " + (Shift == null ? "" : Shift.IntervalInfo) + "    ";
             if (ClientId != 0)
             {
                 result += Client.Get(ClientId).FullName;
@@ -130,7 +130,7 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
     {
         string[] result = new string[] {
             "PCS",
-            Shift.IntervalInfo,
+            Shift == null ? "" : Shift.IntervalInfo,
             ClientId > 0 ? Client.Get(ClientId).FullName : " ",
         };
         return result;
@@ -202,8 +202,9 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
     {
         List<string> result = new List<string>();
 
-        // Default label is the shift length followed by "U", for example "4U".
-        string stxt = Shift.Length + "U";
+        // Default label is the shift length followed by "U", for example "4U", or "0U" with no
+        // shift.
+        string stxt = (Shift == null ? 0 : Shift.Length) + "U";
         string ctxt = "";
         if (Status == Statuses.Cancelled)
         {
@@ -227,7 +228,7 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
             status += Client.Get(ClientId).FullName;
 
         string len = status + "<";
-        len += (Shift.IntervalInfo + ">");
+        len += ((Shift == null ? "" : Shift.IntervalInfo) + ">");
 
         // The list grows from short to long so that Text can choose the widest one that fits.
         result.Add(stxt);
@@ -251,9 +252,8 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
     public bool IsInvalid {
         get
         {
-            // Shift returns null when step or len is 0, so Shift.Length throws for such a row
-            // instead of returning true.
-            if (EmployeeId == 0 || ClientId == 0 || Status == Statuses.None || Shift.Length == 0)
+            // Shift returns null when step or len is 0; such a row is invalid too.
+            if (EmployeeId == 0 || ClientId == 0 || Status == Statuses.None || Shift == null || Shift.Length == 0)
                 return true;
 
             return false;
@@ -363,9 +363,9 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
                 long id = 0;
                 ok = InsertRow(cmd, ref id, ref err);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                err = e.Message;
             }
 
             return ok;
@@ -435,7 +435,7 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
                         SELRABEXVisit newvis = new SELRABEXVisit(dt, v.ClientId, v.EmployeeId);
                         // The shift is copied so generated visits do not share a Shift object with
                         // the template.
-                        newvis.Shift = v.Shift.Copy;
+                        newvis.Shift = v.Shift == null ? null : v.Shift.Copy;
                         newvis.Status = Statuses.Planned;
 
                         list.Add(newvis);
@@ -496,7 +496,8 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
 
         /// <summary>
         /// Codes: 0 no visit on that day; 1 same shift; 2 overlapping shift; 3 same shift with a
-        /// different status or employee. A 1 can still be replaced by a later 2 or 3.
+        /// different status or employee. A 1 can still be replaced by a later 2 or 3. A visit with
+        /// no shift matches nothing.
         /// </summary>
         public int FindLike(SELRABEXVisit v)
         {
@@ -507,6 +508,8 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
             {
                 foreach (SELRABEXVisit vt in list)
                 {
+                    if (vt.Shift == null || v.Shift == null)
+                        continue;
                     if (vt.Shift.Info == v.Shift.Info)
                     {
                         result = 1;

@@ -57,6 +57,26 @@ insert into client_notes(id,client,date,text) values (1,1,'2016-03-07','Ate well
     }
 
     [Fact]
+    public void AVisitWithNoShiftIsShownAsInvalidAndMatchesNothing()
+    {
+        IDbConnection conn = Reset(@"
+insert into selrabex_visits(id,client,employee,date,step,start,len,status) values (4,1,1,'2016-03-07',2,'0001-01-01 14:00:00',0,1);
+insert into rn_visits(id,client,employee,date,step,start,len,status,adm) values (2,1,2,'2016-03-07',2,'0001-01-01 14:00:00',0,1,0);
+insert into emp_visits(id,employee,date,step,start,len,status) values (1,1,'2016-03-07',2,'0001-01-01 14:00:00',0,1);");
+        WeekAttendance week = new WeekAttendance();
+        week.SetDate(new DateTime(2016, 3, 7));
+        Assert.True(week.Load(conn));
+        System.Drawing.Color back = System.Drawing.Color.White, fore = System.Drawing.Color.Black;
+        week.SELRABEX.Get(1, new DateTime(2016, 3, 7), true).Single(v => v.Id == 4).GetDrawColors(ref back, ref fore);
+        Assert.Equal(Global.Config.InvalidBGColor, back);
+        Assert.True(week.EMP.Get(1, new DateTime(2016, 3, 7)).Single().IsInvalid);
+
+        RNVisit.List_t rn = week.RN.Get(1, new DateTime(2016, 3, 7), true);
+        Assert.Equal("0U", rn.Single(v => v.Id == 2).Texts(true)[0]);
+        Assert.Equal(1, week.RN.FindLike(rn.Single(v => v.Id == 1)));
+    }
+
+    [Fact]
     public void AnOverlappingShiftIsRefusedWithTheReason()
     {
         IDbConnection conn = Reset();
