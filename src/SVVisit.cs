@@ -30,19 +30,19 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
         foreach (string kay in items)
             if (data.ContainsKey(kay))
             {
-                string value = data[kay] as string;
+                string value = data[kay] == null ? null : data[kay].ToString();
                 // Vital values are cut to 10 characters, so "120/80 mmHg sitting" is stored as
                 // "120/80 mmH".
-                if (kay.StartsWith("vital") && value.Length > 10)
+                if (kay.StartsWith("vital") && value != null && value.Length > 10)
                     value = value.Substring(0, 10);
                 set(kay, value);
             }
-        // These values come in as strings and are converted to unsigned numbers, so "3" is stored
-        // as 3. A null value gives 0.
+        // These values come in as strings or numbers and are converted to unsigned numbers, so "3"
+        // is stored as 3. A null value gives 0.
         string[] uintItems = new string[]{"general", "activityLevel", "assistanceNeeded"};
         foreach (string kay in uintItems)
             if (data.ContainsKey(kay))
-                set(kay, Convert.ToUInt32(data[kay] as string));
+                set(kay, Convert.ToUInt32(data[kay]));
         string datePCP = "datePCP";
         if (data.ContainsKey(datePCP))
         {
@@ -60,7 +60,7 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
             if (datePCP == kay)
                 continue;
             if (kay.StartsWith("b") || kay.StartsWith("d"))
-                SetDField(kay, Convert.ToUInt32(data[kay] as string));
+                SetDField(kay, Convert.ToUInt32(data[kay]));
             if (kay.StartsWith("s"))
                 SetSField(kay, data[kay] as string);
         }
@@ -89,11 +89,11 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
         return json;
     }
     /// <summary>
-    /// A single quote inside a value is doubled, so O'Neil becomes 'O''Neil'.
+    /// The value is escaped for a single-quoted JSON string, so O'Neil becomes 'O\'Neil'.
     /// </summary>
     private string FieldToJSON(string name, string value)
     {
-        return string.Format("'{0}':'{1}'", name, value == null ? "" : value.Replace("'", "''"));
+        return string.Format("'{0}':{1}", name, JsonConvert.ToString(value == null ? "" : value, '\''));
     }
     
     /// <summary>

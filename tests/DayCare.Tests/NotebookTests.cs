@@ -204,6 +204,19 @@ public class NotebookTests
         Assert.True(VisitReportsTests.Ink(new Reports.SVVisitReport(Client.Get(1), sv)) > blank);
     }
 
+    [Fact]
+    public void SupervisoryVisitValuesComeInAndGoOutAsJson()
+    {
+        VisitReportsTests.Reset();
+        SVVisit sv = new SVVisit();
+        sv.FromJSON("{'vital1':120,'vital2':null,'general':3,'comments':'a'}");
+        Assert.Equal("120", sv.getString("vital1"));
+        Assert.Equal(3u, sv.getUInt("general"));
+        sv.set("comments", "O'Neil \\ said:\nfine");
+        var back = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(sv.ToJSON());
+        Assert.Equal("O'Neil \\ said:\nfine", back["comments"]);
+    }
+
     static Control FindTagged(Control c, string tag)
     {
         if (c.Tag as string == tag) return c;
