@@ -124,7 +124,8 @@ using Common;
 
             // Personnel fields are left-joined on SSN, so an employee with no personnel record
             // still loads, with those columns empty. FirstName and LastName then fall back to the
-            // "fn"/"ln" aliases.
+            // "fn"/"ln" aliases. An employee whose joins give several rows (two department 3
+            // applications, or two personnel records with its SSN) keeps the last row.
             String query =  "select e.id as personalId, a.date as application,a.training_date,a.training, e1.id,e1.ssn,e1.selrabex_visit,e1.supervisory_visit,e1.admin,e1.mapaddress,e.comment," +
             "e1.firstname as fn,e1.lastname as ln, e.firstname, e.lastname,e.midname,e.address,e.room,e.city,e.state,e.zip,e.phone1,e.phone2,e.phoneext1,e.phoneext2,e.birthday,e.county,e.sex,e.marital "+
             ",e.race,e.privInsurance,e.privPay,e.indigent,e.language,e.culture, e.EmName1,e.EmName2,e.EmPhone1H,e.EmPhone1W,e.EmPhone2H,e.EmPhone2W,e.EmRel1,e.EmRel2,e.EmPhoneExt1H,e.EmPhoneExt1W,e.EmPhoneExt2H,e.EmPhoneExt2W "+
@@ -136,7 +137,7 @@ using Common;
             {
                 foreach (Employee child in list)
                 {
-                    employees_.Add(child.Id, child);
+                    employees_[child.Id] = child;
                 }
             }
             // Enrollment and expiry rows attach to employees through Get, so they must load after
@@ -255,7 +256,7 @@ using Common;
             else if (member == "DischargeDate")
                 return DischargeDate(DateTime.Now.Date,true);
             else if (member == "langnames")
-                return Employee.Language.FromIdListNames(get("language") as string);
+                return Employee.Language.FromIdListNames(getString("language"));
             else
                 return @get(member);
         }
@@ -555,12 +556,12 @@ using Common;
         public DTime DischargeDate(System.DateTime date, bool extended)
         {
             // The first argument picks the state to look for: 1 is the latest enrollment and 0 is
-            // the latest discharge. A discharge only counts when it is on or after that
-            // enrollment, so a re-enrolled person has no discharge date.
+            // the latest discharge. A discharge only counts when there is no enrollment or it is
+            // on or after that enrollment, so a re-enrolled person has no discharge date.
             DataItem i = StateDataItem.ItemOnDate(1, date, Profile, typeof(EnrollItem), extended);
             DataItem d = StateDataItem.ItemOnDate(0, date, Profile, typeof(EnrollItem), extended);
 
-            return d != null && i.Date.Date <= d.Date.Date ? d.Date : null;
+            return d != null && (i == null || i.Date.Date <= d.Date.Date) ? d.Date : null;
         }
 
         //prerequsited employee.profile

@@ -50,6 +50,22 @@ insert into personal__chart_items(type,employee,date,value,required) values (1,1
         Assert.Null(doe.ExpiredValues.getValue("exval_1_expired"));
     }
 
+    [Fact]
+    public void EmployeesWithRepeatedMissingOrHalfPersonnelRowsLoad()
+    {
+        // Doe has a second application; Roe's enrollment has only an end date; Poe has no
+        // personnel record
+        IDbConnection conn = TestDb.Reset(Data, @"
+insert into personal__dep_application(employee,department,date) values (11,3,'2026-12-01');
+insert into personal__employees(id,ssn,firstname,lastname) values (12,'444-55-6666','Ed','Roe');
+insert into employees(id,ssn,firstname,lastname) values (3,'444-55-6666','Ed','Roe'),(4,'555-66-7777','Al','Poe');
+insert into personal__dep_enroll(employee,department,date,dateto) values (12,3,null,'2025-03-01');");
+        Assert.True(Employee.LoadEmployees(conn));
+        Assert.Equal("Doe, Jane", Employee.Get(2).FullName);
+        Assert.Equal(new DateTime(2025, 3, 1), Employee.Get(3).DischargeDate(new DateTime(2026, 1, 1), false).Date);
+        Assert.Empty((string[])Employee.Get(4).getValue("langnames"));
+    }
+
     static bool Save(Employee e, string member, object value, ref string err)
     {
         // as EmployeeForm saves an edited member
