@@ -87,8 +87,8 @@ public class Letter : IdObject<Letter>
     }
 
     /// <summary>
-    /// Contexts taken off the letter since loading; Save clears their letter link before linking
-    /// the current ones.
+    /// Contexts taken off the letter since loading or the last save; Save clears their letter link
+    /// before linking the current ones, and empties this list once it commits.
     /// </summary>
     private List<Context> removedContext_ = new List<Context>();
     private List<Context> context_ = new List<Context>();
@@ -145,7 +145,10 @@ public class Letter : IdObject<Letter>
 
         }
         if (ok)
+        {
             tran.Commit();
+            removedContext_.Clear();
+        }
         else
             tran.Rollback();
         return ok;

@@ -45,6 +45,12 @@ insert into comments(type,name) values (1,'Refused. '),(2,'Assessed');
         Assert.True(back.Save(conn, ref err), err);
         Assert.Equal(DBNull.Value, TestDb.Scalar("select letter from selrabex_visits where id = 1"));
         Assert.Equal(1L, Convert.ToInt64(TestDb.Scalar("select count(*) from ccnf")));
+        // the visit goes to another letter; saving this one again leaves it there
+        Letter other = Letter.Create(Client.Get(1), new DateTime(2026, 12, 19), false);
+        other.AddContext(new Letter.Context(free.First(v => v.Id == 1)));
+        Assert.True(other.Save(conn, ref err), err);
+        Assert.True(back.Save(conn, ref err), err);
+        Assert.Equal((long)other.Id, Convert.ToInt64(TestDb.Scalar("select letter from selrabex_visits where id = 1")));
     }
 
     [Fact]
