@@ -178,7 +178,7 @@ public class Global
                 string[] lines = File.ReadAllLines(Path);
                 foreach (string line in lines)
                 {
-                    string[] s = line.Split(new char[] { '=' });
+                    string[] s = line.Split(new char[] { '=' }, 2);
                     if (s.Length >= 2)
                     {
                         // Colour values are converted with CommonUtils.ColorFromString. The last

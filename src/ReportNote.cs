@@ -51,11 +51,12 @@ public class ReportNote : IdObject<ReportNote>
     public uint ClientId { get { return getUInt("client"); } }
 
     /// <summary>
-    /// Both date bounds are inclusive. Client 0 means all clients.
+    /// Loads the notes whose range overlaps the period; both date bounds are inclusive. Client 0
+    /// means all clients.
     /// </summary>
     public static bool Load(DateTime from, DateTime to, uint client, IDbConnection conn, List_t result)
     {
-        var sql = "select * from report_notes where date >= {0} and date <= {1} ";
+        var sql = "select * from report_notes where dateto >= {0} and date <= {1} ";
         sql = string.Format(sql, SqlMacros.SqlValue(from), SqlMacros.SqlValue(to));
         if (client != 0) {
             sql += " and client = "+client;
