@@ -422,8 +422,9 @@ namespace Reports
                 
 
                 // A row that would leave 0.1 or less of the page is removed and moved to the next
-                // page. An entry taller than a whole page can never fit this test.
-                if (pageBottom - table2.Rows[row].Height <= 0.1f)
+                // page, unless it is the page's first entry (row 1): an entry taller than a whole
+                // page prints on a page of its own.
+                if (row > 1 && pageBottom - table2.Rows[row].Height <= 0.1f)
                 {
                     table2.RemoveRow(row);
                     e.HasMorePages = true;
@@ -578,7 +579,7 @@ namespace Reports
                 table2.GetCell(2, row).outerBorderWidth = 0.01f;
                 table2.GetCell(0, row).outerBorderWidth = 0.01f;
 
-                if (pageBottom - table2.Rows[row].Height <= 0.1f)
+                if (row > 1 && pageBottom - table2.Rows[row].Height <= 0.1f)
                 {
                     table2.RemoveRow(row);
                     e.HasMorePages = true;

@@ -486,8 +486,9 @@ namespace Reports
                 }
                 // If the whole block for this client does not fit, all of its rows are removed and
                 // the client is printed on the next page. A client never splits across pages, and
-                // currentClient stays where it is.
-                if (height - rtbl2Height <= 0)
+                // currentClient stays where it is; only the page's first client (row 1) stays even
+                // when it is taller than the page.
+                if (tableRow > 1 && height - rtbl2Height <= 0)
                 {
                     while (rtbl2.Rows.Count > tableRow)
                         rtbl2.RemoveRow(rtbl2.Rows.Count - 1);

@@ -288,9 +288,9 @@ namespace Reports
                     x += weekTable.Rows[i].Height;
                 }
                 // A client that would leave 0.2 or less of height is removed and carried to the
-                // next page; a block taller than an empty page would be carried over on every
-                // page.
-                if (currentHeight - x <= 0.2f) {
+                // next page, unless it is the page's first client (row 1): a block taller than an
+                // empty page prints on a page of its own.
+                if (rowId > 1 && currentHeight - x <= 0.2f) {
                     while (weekTable.Rows.Count > rowId) weekTable.RemoveRow(weekTable.Rows.Count - 1);
                     e.HasMorePages = true;
                     break;

@@ -254,8 +254,9 @@ namespace Reports
                     x += weekTable.Rows[i].Height;
                 }
                 // An employee who would leave 0.2 or less of height is removed and moved whole to
-                // the next page.
-                if (currentHeight - x <= 0.2f) {
+                // the next page, unless it is the page's first (row 1): a block taller than an
+                // empty page prints on a page of its own.
+                if (rowId > 1 && currentHeight - x <= 0.2f) {
                     while (weekTable.Rows.Count > rowId) weekTable.RemoveRow(weekTable.Rows.Count - 1);
                     e.HasMorePages = true;
                     break;

@@ -258,4 +258,14 @@ public class NotebookTests
         Assert.Contains("Brown, Bob 555-0102\r\nPCS:12:00 PM - 1:00 PM Planned Ruiz, Rita 555-0201\r\nAsked for a later visit", text);
         Assert.DoesNotContain("Adams", text);
     }
+
+    [Fact]
+    public void TheDailyFeedbackOfANoteTallerThanAPage()
+    {
+        VisitReportsTests.Reset("update client_notes set text=repeat(concat('Ate well',char(10)),80);");
+        Reports.DailyClientFeedBackReport r = new Reports.DailyClientFeedBackReport();
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, Monday, Monday, 0));
+        // Adams alone, then Brown
+        Assert.Equal(2, VisitReportsTests.Pages(r, 10));
+    }
 }

@@ -44,6 +44,16 @@ public class VisitReportsTests
         return Draw(r).Sum(b => Enumerable.Range(0, b.Width * b.Height).Count(i => b.GetPixel(i % b.Width, i / b.Width).A > 0));
     }
 
+    /// <summary>
+    /// The number of pages, drawing no more than most of them (of a report that would not end).
+    /// </summary>
+    public static int Pages(PrintReport r, int most)
+    {
+        int n = 0;
+        Field<PrintDocument>(r, "doc_").PrintPage += (s, e) => e.HasMorePages &= ++n < most;
+        return Pages(r);
+    }
+
     static List<Bitmap> Draw(PrintReport r)
     {
         PrintDocument doc = Field<PrintDocument>(r, "doc_");
@@ -155,6 +165,26 @@ public class VisitReportsTests
         Assert.True(r.PreloadData(DBUtils.OpenConnection, Sunday));
         Assert.Equal(new[] { "Nash, Nell", "Ruiz, Rita" }, Names(Field<IEnumerable>(r, "employees_")));
         Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void AClientOrEmployeeTallerThanAPagePrintsOnAPageOfItsOwn()
+    {
+        // twelve more visits of Adams by Ruiz on Tuesday, and a note of eighty lines on her Monday
+        Reset("insert into selrabex_visits(id,client,employee,date,step,start,len,status) values "
+            + string.Join(",", Enumerable.Range(0, 12).Select(h => string.Format("({0},1,1,'2016-03-08',2,'0001-01-01 {1:00}:00:00',1,1)", 10 + h, 6 + h))) + ";",
+            "insert into report_notes(client,date,dateto,text) values (1,'2016-03-07','2016-03-07',repeat(concat('Late start',char(10)),80));");
+        WeekClientsReport c = new WeekClientsReport();
+        Assert.True(c.PreloadData(DBUtils.OpenConnection, Sunday));
+        // Adams alone, then Brown
+        Assert.Equal(2, Pages(c, 10));
+        WeekEmployeesReport w = new WeekEmployeesReport();
+        Assert.True(w.PreloadData(DBUtils.OpenConnection, Sunday));
+        // Nash, then Ruiz alone
+        Assert.Equal(2, Pages(w, 10));
+        AttendanceReport a = new AttendanceReport(null);
+        Assert.True(a.PreloadData(DBUtils.OpenConnection, new DateTime(2016, 3, 1), new List<uint> { 1 }));
+        Assert.Equal(2, Pages(a, 10));
     }
 
     [Fact]
