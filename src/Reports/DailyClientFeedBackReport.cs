@@ -198,9 +198,10 @@ namespace Reports
                         // Billable PCS visits are shown as "Visited". Any other status uses its
                         // enum name.
                         string s = v.Status == SELRABEXVisit.Statuses.Billable ? "Visited" : v.Status.ToString();
-                        if (v.Status == SELRABEXVisit.Statuses.Cancelled)
+                        if (v.Status == SELRABEXVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                         {
-                            // A cancelled visit also shows its cancellation reason in brackets.
+                            // A cancelled visit also shows its cancellation reason in brackets, when
+                            // one was chosen.
                             s += " [" + CancelReason.Find(v.Reason).Name + "]";
                         }
                         vdata.Add(s);
@@ -221,7 +222,7 @@ namespace Reports
                         var vdata = new List<string>();
                         vdata.Add(v.SubTypeTitle + ":" + v.Shift.IntervalInfo);
                         string s = v.Status.ToString();
-                        if (v.Status == RNVisit.Statuses.Cancelled)
+                        if (v.Status == RNVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                         {
                             s += " [" + CancelReason.Find(v.Reason).Name + "]";
                         }
@@ -357,7 +358,7 @@ namespace Reports
                     var vdata = new List<string>();
                     vdata.Add("PCS:" + v.Shift.IntervalInfo);
                     string s = v.Status == SELRABEXVisit.Statuses.Billable ? "Visited" : v.Status.ToString();
-                    if (v.Status == SELRABEXVisit.Statuses.Cancelled)
+                    if (v.Status == SELRABEXVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }
@@ -377,7 +378,7 @@ namespace Reports
                     var vdata = new List<string>();
                     vdata.Add(v.SubTypeTitle + ":" + v.Shift.IntervalInfo);
                     string s = v.Status.ToString();
-                    if (v.Status == RNVisit.Statuses.Cancelled)
+                    if (v.Status == RNVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }
@@ -518,7 +519,7 @@ namespace Reports
                 {
                     data.Add("PCS:" + v.Shift.IntervalInfo);
                     string s = v.Status == SELRABEXVisit.Statuses.Billable ? "Visited" : v.Status.ToString();
-                    if (v.Status == SELRABEXVisit.Statuses.Cancelled)
+                    if (v.Status == SELRABEXVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }
@@ -536,7 +537,7 @@ namespace Reports
                 {
                     data.Add(v.SubTypeTitle + ":" + v.Shift.IntervalInfo);
                     string s = v.Status.ToString();
-                    if (v.Status == RNVisit.Statuses.Cancelled)
+                    if (v.Status == RNVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }

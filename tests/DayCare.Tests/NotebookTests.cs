@@ -268,4 +268,21 @@ public class NotebookTests
         // Adams alone, then Brown
         Assert.Equal(2, VisitReportsTests.Pages(r, 10));
     }
+
+    [Fact]
+    public void TheDailyFeedbackOfVisitsCancelledWithNoReason()
+    {
+        VisitReportsTests.Reset("update selrabex_visits set creason=null where id=3;", "update rn_visits set status=4 where id=1;");
+        Reports.DailyClientFeedBackReport r = new Reports.DailyClientFeedBackReport();
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, Monday, Monday.AddDays(1), 0));
+        Assert.Equal(1, VisitReportsTests.Pages(r));
+
+        string stub = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/xdg-open"));
+        Environment.SetEnvironmentVariable("PATH", stub + ":" + Environment.GetEnvironmentVariable("PATH"));
+        r.Text = true;
+        Assert.False(r.PreloadData(DBUtils.OpenConnection, Monday, Monday.AddDays(1), 0));
+        string text = File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "/psstmptext.txt");
+        Assert.Contains(":11:00 AM - 12:00 PM Cancelled Nash, Nell", text);
+        Assert.Contains("PCS:12:00 PM - 1:00 PM Cancelled Ruiz, Rita", text);
+    }
 }
