@@ -79,9 +79,9 @@ namespace Reports
             client_ = client;
 
             rlist_.Clear();
-            var reportDict = new Dictionary<DateTime, List<uint>>();
+            var reportDict = new SortedDictionary<DateTime, List<uint>>();
 
-            reportDict = new Dictionary<DateTime, List<uint>>();
+            reportDict = new SortedDictionary<DateTime, List<uint>>();
 
 
             SELRABEXVisit.List_t list = new SELRABEXVisit.List_t();
@@ -140,8 +140,8 @@ namespace Reports
                     }
                 }
 
-                // Days follow the key order of reportDict. Within a day, clients are sorted by
-                // name.
+                // Days follow in date order, the key order of reportDict. Within a day, clients are
+                // sorted by name.
                 foreach (DateTime d in reportDict.Keys)
                 {
                     var list2 = new Client.List_t();
