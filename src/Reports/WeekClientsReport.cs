@@ -22,6 +22,7 @@ namespace Reports
         public bool PreloadData(IDbConnection conn, DateTime dt)
         {
 			pssvisits_.Clear();
+			rnvisits_.Clear();
             from_ = dt;
             // The week is seven days inclusive, so to_ is six days after the start date; the day
             // loops below use "dt <= to_" to cover all seven.
@@ -65,8 +66,6 @@ namespace Reports
                 {
                     pssvisits_.Add(v);
                 }
-                // rnvisits_ is not cleared at the start of this method, unlike pssvisits_, so a
-                // second preload adds to the RN visits already held.
                 foreach (RNVisit v in rn_)
                     rnvisits_.Add(v);
             }

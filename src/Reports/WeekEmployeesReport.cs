@@ -21,6 +21,8 @@ namespace Reports
 
         public bool PreloadData(IDbConnection conn, DateTime dt) {
             // rnvisits_ and employees_ are not cleared here, so a second preload adds to what is
+            rnvisits_.Clear();
+            employees_.Clear();
             // already held.
             pssvisits_.Clear();
             List<uint> emps_ = new List<uint>();

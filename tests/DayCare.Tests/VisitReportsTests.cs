@@ -168,6 +168,21 @@ public class VisitReportsTests
     }
 
     [Fact]
+    public void AWeekLoadedAgainHoldsItsRNVisitsOnce()
+    {
+        Reset();
+        WeekClientsReport c = new WeekClientsReport();
+        WeekEmployeesReport w = new WeekEmployeesReport();
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(c.PreloadData(DBUtils.OpenConnection, Sunday));
+            Assert.True(w.PreloadData(DBUtils.OpenConnection, Sunday));
+        }
+        Assert.Single(Field<RNVisit.PersonDict_t>(c, "rnvisits_").ClientVisits);
+        Assert.Single(Field<RNVisit.PersonDict_t>(w, "rnvisits_").ClientVisits);
+    }
+
+    [Fact]
     public void AClientOrEmployeeTallerThanAPagePrintsOnAPageOfItsOwn()
     {
         // twelve more visits of Adams by Ruiz on Tuesday, and a note of eighty lines on her Monday
