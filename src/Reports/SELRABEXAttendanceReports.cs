@@ -329,10 +329,10 @@ namespace Reports
                     List<string> descs = new List<string>();
                     descs.Add(DTime.ToMMddyyyy(item.Date, "/"));
                     // hourSum maps a day of the week (0 = Sunday) to the scheduled units for that
-                    // day. Each of the 7 days starts at 0, so the lookups below never miss. When
-                    // several lines plan the same day with 'H', the last line overwrites the
-                    // earlier ones instead of adding to them.
-                    Dictionary<int, uint> hourSum = new Dictionary<int, uint>();
+                    // day. Each of the 7 days starts at 0, so the lookups below never miss, even
+                    // for an item with no lines. When several lines plan the same day with 'H',
+                    // their units add up.
+                    Dictionary<int, uint> hourSum = Enumerable.Range(0, 7).ToDictionary(d => d, d => 0u);
                     foreach (Client.Schedule.Line line in item.Lines)
                     {
                         if (line.TotalLength == 0) continue;
@@ -344,7 +344,7 @@ namespace Reports
                                 hourSum[day] = 0;
                             if (line.WeekPlan(day) == 'H')
                             {
-                                hourSum[day] = line.TotalLength;
+                                hourSum[day] += line.TotalLength;
                             }
                         }
                     }

@@ -108,6 +108,21 @@ public class VisitReportsTests
     }
 
     [Fact]
+    public void MonthlyAttendanceAllowsTheUnitsOfEveryScheduleLine()
+    {
+        // Adams has 4 and 1 units on Mondays; Brown a schedule with no lines from the 14th
+        Reset("update client_schedule_lines set totallen=4, weekplan=' H     ' where owner=1;",
+            "insert into client_schedule_lines(owner,sort,totallen,monthlimit,start,weekplan,code) values (1,1,1,0,'2016-01-04 15:00:00',' H     ','S5100');",
+            "insert into client_schedule(id,client,date) values (3,2,'2016-03-14');");
+        AttendanceReport r = new AttendanceReport(null);
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, new DateTime(2016, 3, 1), new List<uint> { 1 }));
+        int ink = Ink(r);
+        // the lines the other way round allow the same 20 units
+        Client.Schedule.ItemOnDate(Sunday, Client.Get(1).Profile).Lines.Reverse();
+        Assert.Equal(ink, Ink(r));
+    }
+
+    [Fact]
     public void MonthlyAttendanceSheetsPerProgram()
     {
         Reset();
