@@ -215,8 +215,8 @@ namespace Reports
                 rtbl2.Add(i + 1, 0, weekDate, styleSmaller);
                 rtbl2.GetCell(i + 1, 0).outerBorderWidth = 0.01f;
                 rtbl2.Rows[0].Height = rowHeight;
-                height -= rowHeight;
             }
+            height -= rowHeight;
             rtbl2.Add(columnTotal, 0, "Allow", styleSmall);
             rtbl2.GetCell(columnTotal, 0).outerBorderWidth = 0.01f;
             rtbl2.Columns[columnTotal].AdjustWidthByCell(0, e.Graphics);
