@@ -559,9 +559,9 @@ namespace Reports
             tbl1.Columns[0].Width = 0.5f;
     
             List<TimeSpan[]> times = week_.Times;
-            // With no time slots, the grid falls back to a single 8:00 to 23:00 band, so
-            // hourHeight is never divided by zero.
-            if (times.Count == 0) times.Add(new TimeSpan[] { new TimeSpan(8, 0, 0), new TimeSpan(23, 0, 0) });
+            // With no time slots, the grid falls back to the hours from 8:00 to 23:00, one slot
+            // each like the week's, so hourHeight is never divided by zero.
+            if (times.Count == 0) for (int h = 8; h < 23; h++) times.Add(new TimeSpan[] { new TimeSpan(h, 0, 0), new TimeSpan(h + 1, 0, 0) });
             float hourHeight = height / times.Count;
 
             int row = 1;
