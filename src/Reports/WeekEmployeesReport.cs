@@ -20,11 +20,9 @@ namespace Reports
         private DateTime to_ = default(DateTime);
 
         public bool PreloadData(IDbConnection conn, DateTime dt) {
-            // rnvisits_ and employees_ are not cleared here, so a second preload adds to what is
+            pssvisits_.Clear();
             rnvisits_.Clear();
             employees_.Clear();
-            // already held.
-            pssvisits_.Clear();
             List<uint> emps_ = new List<uint>();
             from_ = dt;
             to_ = dt.AddDays(6d);
@@ -144,8 +142,7 @@ namespace Reports
                 // Employee.Get returned null.
                 if (em == null) {
                         currentEmployee++;
-                        e.HasMorePages = true;
-                        break;
+                        continue;
                 }
 
                 int height = 1;
