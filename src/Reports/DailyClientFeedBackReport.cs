@@ -79,9 +79,9 @@ namespace Reports
             client_ = client;
 
             rlist_.Clear();
-            var reportDict = new Dictionary<DateTime, List<uint>>();
+            var reportDict = new SortedDictionary<DateTime, List<uint>>();
 
-            reportDict = new Dictionary<DateTime, List<uint>>();
+            reportDict = new SortedDictionary<DateTime, List<uint>>();
 
 
             SELRABEXVisit.List_t list = new SELRABEXVisit.List_t();
@@ -140,8 +140,8 @@ namespace Reports
                     }
                 }
 
-                // Days follow the key order of reportDict. Within a day, clients are sorted by
-                // name.
+                // Days follow in date order, the key order of reportDict. Within a day, clients are
+                // sorted by name.
                 foreach (DateTime d in reportDict.Keys)
                 {
                     var list2 = new Client.List_t();
@@ -198,9 +198,10 @@ namespace Reports
                         // Billable PCS visits are shown as "Visited". Any other status uses its
                         // enum name.
                         string s = v.Status == SELRABEXVisit.Statuses.Billable ? "Visited" : v.Status.ToString();
-                        if (v.Status == SELRABEXVisit.Statuses.Cancelled)
+                        if (v.Status == SELRABEXVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                         {
-                            // A cancelled visit also shows its cancellation reason in brackets.
+                            // A cancelled visit also shows its cancellation reason in brackets, when
+                            // one was chosen.
                             s += " [" + CancelReason.Find(v.Reason).Name + "]";
                         }
                         vdata.Add(s);
@@ -221,7 +222,7 @@ namespace Reports
                         var vdata = new List<string>();
                         vdata.Add(v.SubTypeTitle + ":" + v.Shift.IntervalInfo);
                         string s = v.Status.ToString();
-                        if (v.Status == RNVisit.Statuses.Cancelled)
+                        if (v.Status == RNVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                         {
                             s += " [" + CancelReason.Find(v.Reason).Name + "]";
                         }
@@ -357,7 +358,7 @@ namespace Reports
                     var vdata = new List<string>();
                     vdata.Add("PCS:" + v.Shift.IntervalInfo);
                     string s = v.Status == SELRABEXVisit.Statuses.Billable ? "Visited" : v.Status.ToString();
-                    if (v.Status == SELRABEXVisit.Statuses.Cancelled)
+                    if (v.Status == SELRABEXVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }
@@ -377,7 +378,7 @@ namespace Reports
                     var vdata = new List<string>();
                     vdata.Add(v.SubTypeTitle + ":" + v.Shift.IntervalInfo);
                     string s = v.Status.ToString();
-                    if (v.Status == RNVisit.Statuses.Cancelled)
+                    if (v.Status == RNVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }
@@ -422,8 +423,9 @@ namespace Reports
                 
 
                 // A row that would leave 0.1 or less of the page is removed and moved to the next
-                // page. An entry taller than a whole page can never fit this test.
-                if (pageBottom - table2.Rows[row].Height <= 0.1f)
+                // page, unless it is the page's first entry (row 1): an entry taller than a whole
+                // page prints on a page of its own.
+                if (row > 1 && pageBottom - table2.Rows[row].Height <= 0.1f)
                 {
                     table2.RemoveRow(row);
                     e.HasMorePages = true;
@@ -517,7 +519,7 @@ namespace Reports
                 {
                     data.Add("PCS:" + v.Shift.IntervalInfo);
                     string s = v.Status == SELRABEXVisit.Statuses.Billable ? "Visited" : v.Status.ToString();
-                    if (v.Status == SELRABEXVisit.Statuses.Cancelled)
+                    if (v.Status == SELRABEXVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }
@@ -535,7 +537,7 @@ namespace Reports
                 {
                     data.Add(v.SubTypeTitle + ":" + v.Shift.IntervalInfo);
                     string s = v.Status.ToString();
-                    if (v.Status == RNVisit.Statuses.Cancelled)
+                    if (v.Status == RNVisit.Statuses.Cancelled && CancelReason.Find(v.Reason) != null)
                     {
                         s += " [" + CancelReason.Find(v.Reason).Name + "]";
                     }
@@ -578,7 +580,7 @@ namespace Reports
                 table2.GetCell(2, row).outerBorderWidth = 0.01f;
                 table2.GetCell(0, row).outerBorderWidth = 0.01f;
 
-                if (pageBottom - table2.Rows[row].Height <= 0.1f)
+                if (row > 1 && pageBottom - table2.Rows[row].Height <= 0.1f)
                 {
                     table2.RemoveRow(row);
                     e.HasMorePages = true;

@@ -215,8 +215,8 @@ namespace Reports
                 rtbl2.Add(i + 1, 0, weekDate, styleSmaller);
                 rtbl2.GetCell(i + 1, 0).outerBorderWidth = 0.01f;
                 rtbl2.Rows[0].Height = rowHeight;
-                height -= rowHeight;
             }
+            height -= rowHeight;
             rtbl2.Add(columnTotal, 0, "Allow", styleSmall);
             rtbl2.GetCell(columnTotal, 0).outerBorderWidth = 0.01f;
             rtbl2.Columns[columnTotal].AdjustWidthByCell(0, e.Graphics);
@@ -329,10 +329,10 @@ namespace Reports
                     List<string> descs = new List<string>();
                     descs.Add(DTime.ToMMddyyyy(item.Date, "/"));
                     // hourSum maps a day of the week (0 = Sunday) to the scheduled units for that
-                    // day. Each of the 7 days starts at 0, so the lookups below never miss. When
-                    // several lines plan the same day with 'H', the last line overwrites the
-                    // earlier ones instead of adding to them.
-                    Dictionary<int, uint> hourSum = new Dictionary<int, uint>();
+                    // day. Each of the 7 days starts at 0, so the lookups below never miss, even
+                    // for an item with no lines. When several lines plan the same day with 'H',
+                    // their units add up.
+                    Dictionary<int, uint> hourSum = Enumerable.Range(0, 7).ToDictionary(d => d, d => 0u);
                     foreach (Client.Schedule.Line line in item.Lines)
                     {
                         if (line.TotalLength == 0) continue;
@@ -344,7 +344,7 @@ namespace Reports
                                 hourSum[day] = 0;
                             if (line.WeekPlan(day) == 'H')
                             {
-                                hourSum[day] = line.TotalLength;
+                                hourSum[day] += line.TotalLength;
                             }
                         }
                     }
@@ -486,8 +486,9 @@ namespace Reports
                 }
                 // If the whole block for this client does not fit, all of its rows are removed and
                 // the client is printed on the next page. A client never splits across pages, and
-                // currentClient stays where it is.
-                if (height - rtbl2Height <= 0)
+                // currentClient stays where it is; only the page's first client (row 1) stays even
+                // when it is taller than the page.
+                if (tableRow > 1 && height - rtbl2Height <= 0)
                 {
                     while (rtbl2.Rows.Count > tableRow)
                         rtbl2.RemoveRow(rtbl2.Rows.Count - 1);
@@ -558,9 +559,9 @@ namespace Reports
             tbl1.Columns[0].Width = 0.5f;
     
             List<TimeSpan[]> times = week_.Times;
-            // With no time slots, the grid falls back to a single 8:00 to 23:00 band, so
-            // hourHeight is never divided by zero.
-            if (times.Count == 0) times.Add(new TimeSpan[] { new TimeSpan(8, 0, 0), new TimeSpan(23, 0, 0) });
+            // With no time slots, the grid falls back to the hours from 8:00 to 23:00, one slot
+            // each like the week's, so hourHeight is never divided by zero.
+            if (times.Count == 0) for (int h = 8; h < 23; h++) times.Add(new TimeSpan[] { new TimeSpan(h, 0, 0), new TimeSpan(h + 1, 0, 0) });
             float hourHeight = height / times.Count;
 
             int row = 1;

@@ -22,6 +22,7 @@ namespace Reports
         public bool PreloadData(IDbConnection conn, DateTime dt)
         {
 			pssvisits_.Clear();
+			rnvisits_.Clear();
             from_ = dt;
             // The week is seven days inclusive, so to_ is six days after the start date; the day
             // loops below use "dt <= to_" to cover all seven.
@@ -65,8 +66,6 @@ namespace Reports
                 {
                     pssvisits_.Add(v);
                 }
-                // rnvisits_ is not cleared at the start of this method, unlike pssvisits_, so a
-                // second preload adds to the RN visits already held.
                 foreach (RNVisit v in rn_)
                     rnvisits_.Add(v);
             }
@@ -288,9 +287,9 @@ namespace Reports
                     x += weekTable.Rows[i].Height;
                 }
                 // A client that would leave 0.2 or less of height is removed and carried to the
-                // next page; a block taller than an empty page would be carried over on every
-                // page.
-                if (currentHeight - x <= 0.2f) {
+                // next page, unless it is the page's first client (row 1): a block taller than an
+                // empty page prints on a page of its own.
+                if (rowId > 1 && currentHeight - x <= 0.2f) {
                     while (weekTable.Rows.Count > rowId) weekTable.RemoveRow(weekTable.Rows.Count - 1);
                     e.HasMorePages = true;
                     break;

@@ -20,9 +20,9 @@ namespace Reports
         private DateTime to_ = default(DateTime);
 
         public bool PreloadData(IDbConnection conn, DateTime dt) {
-            // rnvisits_ and employees_ are not cleared here, so a second preload adds to what is
-            // already held.
             pssvisits_.Clear();
+            rnvisits_.Clear();
+            employees_.Clear();
             List<uint> emps_ = new List<uint>();
             from_ = dt;
             to_ = dt.AddDays(6d);
@@ -142,8 +142,7 @@ namespace Reports
                 // Employee.Get returned null.
                 if (em == null) {
                         currentEmployee++;
-                        e.HasMorePages = true;
-                        break;
+                        continue;
                 }
 
                 int height = 1;
@@ -254,8 +253,9 @@ namespace Reports
                     x += weekTable.Rows[i].Height;
                 }
                 // An employee who would leave 0.2 or less of height is removed and moved whole to
-                // the next page.
-                if (currentHeight - x <= 0.2f) {
+                // the next page, unless it is the page's first (row 1): a block taller than an
+                // empty page prints on a page of its own.
+                if (rowId > 1 && currentHeight - x <= 0.2f) {
                     while (weekTable.Rows.Count > rowId) weekTable.RemoveRow(weekTable.Rows.Count - 1);
                     e.HasMorePages = true;
                     break;

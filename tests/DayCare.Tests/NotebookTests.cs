@@ -271,4 +271,31 @@ public class NotebookTests
         Assert.Contains("Brown, Bob 555-0102\r\nPCS:12:00 PM - 1:00 PM Planned Ruiz, Rita 555-0201\r\nAsked for a later visit", text);
         Assert.DoesNotContain("Adams", text);
     }
+
+    [Fact]
+    public void TheDailyFeedbackOfANoteTallerThanAPage()
+    {
+        VisitReportsTests.Reset("update client_notes set text=repeat(concat('Ate well',char(10)),80);");
+        Reports.DailyClientFeedBackReport r = new Reports.DailyClientFeedBackReport();
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, Monday, Monday, 0));
+        // Adams alone, then Brown
+        Assert.Equal(2, VisitReportsTests.Pages(r, 10));
+    }
+
+    [Fact]
+    public void TheDailyFeedbackOfVisitsCancelledWithNoReason()
+    {
+        VisitReportsTests.Reset("update selrabex_visits set creason=null where id=3;", "update rn_visits set status=4 where id=1;");
+        Reports.DailyClientFeedBackReport r = new Reports.DailyClientFeedBackReport();
+        Assert.True(r.PreloadData(DBUtils.OpenConnection, Monday, Monday.AddDays(1), 0));
+        Assert.Equal(1, VisitReportsTests.Pages(r));
+
+        string stub = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/xdg-open"));
+        Environment.SetEnvironmentVariable("PATH", stub + ":" + Environment.GetEnvironmentVariable("PATH"));
+        r.Text = true;
+        Assert.False(r.PreloadData(DBUtils.OpenConnection, Monday, Monday.AddDays(1), 0));
+        string text = File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "/psstmptext.txt");
+        Assert.Contains(":11:00 AM - 12:00 PM Cancelled Nash, Nell", text);
+        Assert.Contains("PCS:12:00 PM - 1:00 PM Cancelled Ruiz, Rita", text);
+    }
 }
