@@ -224,9 +224,10 @@ namespace DayCare
                 {
                     string value = e.Member.Substring(e.Member.IndexOf(":") + 1);
                     string member = e.Member.Substring(0, e.Member.Length - value.Length - 1);
-                    // The check writes its suffix's own new value into the shared member, so
-                    // choices with the same prefix replace one another.
-                    e.Cancel = !svisit_.SetDField(member, e.NewValue);
+                    // A ticked choice writes its suffix's value into the shared member, so
+                    // choices with the same prefix replace one another; unticking writes 0.
+                    e.Cancel = !svisit_.SetDField(member,
+                        Convert.ToUInt32(e.NewValue) != 0 ? Convert.ToUInt32(value) : 0u);
                 }
                 else if (IsDField(e.Member))
                 {
@@ -501,7 +502,10 @@ namespace DayCare
                     // The date is stored as MM/dd/yyyy text, and the button text changes only when
                     // the store succeeds.
                     if (svisit_.SetSField(b.Tag as string, DTime.ToMMddyyyy(d.Date, "/")))
+                    {
                         b.Text = DTime.ToMMddyyyy(d.Date, "/");
+                        Changed = true;
+                    }
                 }
             }
         }
@@ -521,6 +525,7 @@ namespace DayCare
         {
             if (box != null)
             {
+                Image old = box.Image;
                 switch (val)
                 {
                     case 1:
@@ -543,6 +548,8 @@ namespace DayCare
                         }
                         break;
                 }
+                // A new image replaces the old one, which is released here.
+                if (old != null && box.Image != null) old.Dispose();
             }
         }
 
@@ -572,7 +579,8 @@ namespace DayCare
         void B_Changed(object sender, EventArgs e)
         {
             CheckBox b = sender as CheckBox;
-            if (b != null && b.Tag != null)
+            // Ignores the ticks that filling the form from stored data raises.
+            if (b != null && b.Tag != null && !blockSignals_)
             {
                 string member = b.Tag as string;
                 if (member.Length > 0)
