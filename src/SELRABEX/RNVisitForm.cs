@@ -173,6 +173,7 @@ namespace SELRABEX
 					return;
 				visit_.Date = dlg.Date.Date;
 				Fill();
+				refreshSupervisoryVisit();
 			}
 		}
 
@@ -458,6 +459,7 @@ namespace SELRABEX
 				catch( Exception ex )
 				{
 					error = ex.Message;
+					result = false;
 				}
 
 				if( result )
