@@ -178,6 +178,7 @@ namespace SELRABEX
           catch (Exception e)
           {
              err = e.Message;
+             return false;
           }
           return true;
        }
@@ -531,6 +532,7 @@ namespace SELRABEX
                 catch (Exception e)
                 {
                     err = e.Message;
+                    return false;
                 }
                 return true;
             }
