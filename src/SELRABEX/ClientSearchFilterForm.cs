@@ -40,6 +40,7 @@ namespace SELRABEX {
       }
       cobCultures.DisplayMember = "Name";
       cobCultures.SelectedIndex = 0;
+      RefreshCultures();
 
       cobEnrollMonths.Items.Add(DictItem.Special(0, "<Any Month>"));
       // Item i+1 lists the months at indices i, i+3, i+6 and i+9. Item 1, for example, gets
@@ -49,7 +50,8 @@ namespace SELRABEX {
         for (int j = 0; j <= 3; j++) sl.Add(DTime.Months[j * 3 + i]);
         cobEnrollMonths.Items.Add(DictItem.Special(i+1, String.Join(", ", sl.ToArray())));
       }
-      cobEnrollMonths.SelectedIndex = 0;
+      // Shows the filter's own month group; the selection handler writes the same value back.
+      cobEnrollMonths.SelectedIndex = (int)filter_.EnrollInMonth;
       cobEnrollMonths.DisplayMember = "Name";
     }
 
