@@ -11,8 +11,8 @@ namespace SELRABEX
         public static DialogResult OpenEditor(Letter let)
         {
             DocTypeField.Exists("ccnf");
-            CCNFForm frm = new CCNFForm(let);
-            return frm.ShowDialog();
+            using (CCNFForm frm = new CCNFForm(let))
+                return frm.ShowDialog();
         }
     }
 }

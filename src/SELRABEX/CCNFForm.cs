@@ -136,6 +136,7 @@ namespace SELRABEX
                 else
                 {
                     ccnf_.set(e.Member, e.NewValue);
+                    e.Cancel = false;
                     changed_ = true;
                 }
             }
@@ -237,6 +238,7 @@ namespace SELRABEX
                         if (ccnf.Version >= 1) ccnf.ImportFromNative(record);
                         tbl.FillMembers();
                     }
+                    frm.Dispose();
                 }
             }
         }
@@ -377,8 +379,8 @@ namespace SELRABEX
 
         private void CCNFForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Answering Yes sets OK for the caller of OpenEditor; the form closes on either
-            // answer.
+            // Answering Yes sets OK for the caller of OpenEditor and No sets Cancel, even after
+            // Save; the form closes on either answer.
             if (changed_)
             {
                 if (MessageBox.Show("Save Changes?", "", MessageBoxButtons.YesNo) == DialogResult.Yes)
@@ -386,6 +388,8 @@ namespace SELRABEX
                     this.DialogResult = DialogResult.OK;
                     e.Cancel = false;
                 }
+                else
+                    this.DialogResult = DialogResult.Cancel;
             }
         }
     }
