@@ -197,10 +197,12 @@ namespace SELRABEX
                 String visittext = rnvisit.SubTypeTitle + ":" + rnvisit.Shift.IntervalInfo;
                 visittext += "\n" + rnvisit.Status.ToString();
                 // The RN branch adds the reason only when Reason is non-zero, and puts it on its
-                // own line rather than the status line.
+                // own line rather than the status line; a reason that cannot be found shows the
+                // same marker as above.
                 if ((rnvisit.Status == RNVisit.Statuses.Cancelled) && (rnvisit.Reason != 0))
                 {
-                    visittext = visittext + "\n" + " [" + CancelReason.Find(rnvisit.Reason).Name + "]";
+                    CancelReason reason = CancelReason.Find(rnvisit.Reason);
+                    visittext = visittext + "\n" + " [" + (reason == null ? "!!!Unknown!!!" : reason.Name) + "]";
                 }
                 if (rnvisit.EmployeeId != 0u)
                 {
