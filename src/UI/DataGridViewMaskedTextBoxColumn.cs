@@ -20,12 +20,12 @@ namespace UI {
     /// </summary>
     public override DataGridViewCell CellTemplate {
       get { return base.CellTemplate; }
-      // A non-null template is accepted only if a DataGridViewMaskedTextBoxCell can be assigned to
-      // its type. Otherwise InvalidCastException is thrown. Null passes straight through.
+      // A non-null template is accepted only if it is a DataGridViewMaskedTextBoxCell. Otherwise
+      // InvalidCastException is thrown. Null passes straight through.
       set {
         // prevent inserting another
         if( value != null &&
-           !value.GetType().IsAssignableFrom( typeof( DataGridViewMaskedTextBoxCell ) ) ) {
+           !typeof( DataGridViewMaskedTextBoxCell ).IsAssignableFrom( value.GetType() ) ) {
           throw new InvalidCastException( "Must be a DataGridViewMaskedTextBoxCell" );
         }
         base.CellTemplate = value;

@@ -2,7 +2,7 @@
  * Implements a MaskedTextBox that DataGridView hosts as the editing control for masked cells. The
  * grid hands it the grid and the row index, applies the cell style (which also copies the current
  * cell's mask), and reads Text back as the formatted value. Every text change marks the control as
- * changed and writes the text directly into the grid's current cell.
+ * changed and the grid's current cell as dirty.
  */
 using System;
 using System.Drawing;
@@ -136,9 +136,10 @@ namespace UI {
       EditingControlValueChanged = true;
       // Let the DataGridView know about the value change
       if (EditingControlDataGridView != null) {
-        // The cell's value is updated on every change, not only when editing ends. Before a grid
-        // is assigned, a change only sets the flag.
-        EditingControlDataGridView.CurrentCell.Value = Text;
+        // The cell is only marked dirty; the grid takes the text in when editing ends, and
+        // cancelling the edit keeps the old value. Before a grid is assigned, a change only sets
+        // the flag.
+        EditingControlDataGridView.NotifyCurrentCellDirty( true );
       }
     }
   }
