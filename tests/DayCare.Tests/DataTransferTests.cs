@@ -113,4 +113,18 @@ insert into client_schedule_lines(owner,sort,totallen,monthlimit,start,weekplan,
         Assert.Equal(new uint[] { 1, 2 }, sch.Employees.Keys.OrderBy(i => i));
         Assert.Equal(Values(Employee.Get(2).DbValues), Values(sch.Employees[2].DbValues));
     }
+
+    [Fact]
+    public void AWeekThatCannotBePackedIsReportedAsFailed()
+    {
+        // a visit of Adams by an aide whose record is gone
+        System.Data.IDbConnection conn = VisitTests.Reset(
+            "insert into selrabex_visits(id,client,employee,date,step,len,status) values (4,1,9,'2016-03-09',2,1,1);");
+        WeekAttendance week = new WeekAttendance();
+        week.SetDate(new DateTime(2016, 3, 9));
+        Assert.True(week.Load(conn));
+        string err = "";
+        Assert.False(DataTransfer.Schedule.Pack(new Client.List_t { Client.Get(1) }, week, ref err, new List<string>()));
+        Assert.NotEqual("", err);
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 [Collection("db")]
@@ -75,6 +76,32 @@ insert into comments(type,name) values (1,'Refused. '),(2,'Assessed');
         Assert.True(Letter.Load(conn, l.Id, ref back));
         Assert.Equal("typed", back.CCNF.getString("comment"));
         Assert.Equal(new object[] { "agency", "Acme" }, CMN.Utils.UnpackTypeObjectList(back.CCNF.get("data") as byte[]));
+    }
+
+    [Fact]
+    public void SaveAnsweredNoInTheCcnfEditorLeavesTheLetterUnsaved()
+    {
+        TestDisplay.Ensure();
+        TestDb.Reset(Data);
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        Letter l = Letter.Create(Client.Get(1), new DateTime(2026, 12, 18), false);
+        // "Save Changes?" is answered No
+        EventHandler no = null;
+        no = (s, e) =>
+        {
+            Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+            if (box == null) return;
+            Application.Idle -= no;
+            box.DialogResult = DialogResult.No;
+        };
+        Application.Idle += no;
+        NotebookTests.Answer<SELRABEX.CCNFForm>(d =>
+        {
+            DateFieldTable tbl = VisitReportsTests.Field<DateFieldTable>(d, "tbl");
+            ((CheckBox)tbl.get("c_checks:A")).Checked = true;
+            NotebookTests.Call(d, "Save_Click", null, EventArgs.Empty);
+        });
+        Assert.Equal(DialogResult.Cancel, SELRABEX.CCNFForm.OpenEditor(l));
     }
 
     [Fact]

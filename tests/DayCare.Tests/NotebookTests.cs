@@ -195,6 +195,47 @@ public class NotebookTests
     }
 
     [Fact]
+    public void AStoredSupervisoryVisitKeepsItsEditsAndFollowsTheVisitDate()
+    {
+        VisitReportsTests.Reset("insert into sv_visits(id,client,date) values (1,1,'2016-03-07');");
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        WeekAttendance week = new WeekAttendance();
+        week.SetDate(Monday);
+        week.Load(DBUtils.OpenConnection);
+        RNVisitForm f = new RNVisitForm(week.RN.Get(1, Monday, true)[0], week);
+        f.Show();
+        try
+        {
+            // a date picked for s214
+            Answer<DayCare.SVVisitEntryForm>(d =>
+            {
+                Answer<Utils.Dialog.AskDate>(a => a.Date = new DTime(new DateTime(2016, 3, 1)));
+                Call(d, "Date214_click", FindTagged(d, "s214"), EventArgs.Empty);
+            });
+            Call(f, "btnEditSVisit_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "03/01/2016" }, TestDbRows("select value from sv_visits_s where member = 's214'"));
+
+            // a ticked choice whose value follows the colon
+            Answer<DayCare.SVVisitEntryForm>(d =>
+            {
+                Call(d, "tbl_SetValueMember", null, new DateFieldTable.SetValueArgs("diet_1:2", 1u));
+                DateFieldTable.GetValueArgs got = new DateFieldTable.GetValueArgs("diet_1:2");
+                Call(d, "tbl_GetValueMember", null, got);
+                Assert.Equal(true, got.Value);
+            });
+            Call(f, "btnEditSVisit_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "2" }, TestDbRows("select value from sv_visits_d where member = 'diet_1'"));
+
+            // the visit moved to Tuesday has no supervisory visit yet
+            Answer<Utils.Dialog.AskDate>(a => a.Date = new DTime(Monday.AddDays(1)));
+            Call(f, "btnDate_Click", null, EventArgs.Empty);
+            Assert.True(Field<Button>(f, "btnNewSVisit").Enabled);
+            Assert.False(Field<Button>(f, "btnEditSVisit").Enabled);
+        }
+        finally { f.DialogResult = DialogResult.Cancel; f.Close(); }
+    }
+
+    [Fact]
     public void TheTickedHygieneItemsAreTickedOnThePrintedForm()
     {
         VisitReportsTests.Reset();

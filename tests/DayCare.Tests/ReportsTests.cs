@@ -200,6 +200,19 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     }
 
     [Fact]
+    public void TheFilterDialogShowsAndKeepsTheFiltersCulturesAndMonth()
+    {
+        Reset("insert into cultures(id,name) values (1,'Korean');");
+        Client.SearchFilter filter = new Client.SearchFilter { EnrollInMonth = 2 };
+        filter.Cultures.Add(1);
+        using (SELRABEX.ClientSearchFilterForm f = new SELRABEX.ClientSearchFilterForm(filter))
+        {
+            Assert.Equal(new[] { "Korean" }, Field<ListBox>(f, "lstCultures").Items.Cast<DataModel.DictItem>().Select(i => i.Name));
+            Assert.Equal(2u, filter.EnrollInMonth);
+        }
+    }
+
+    [Fact]
     public void FullClientListOfTheDay()
     {
         Reset();
