@@ -162,7 +162,7 @@ namespace SELRABEX
 
             if ((visit = gv[cVisit.Index, vrow].Tag as SELRABEXVisit) != null)
             {
-                String visittext = "PCS:" + visit.Shift.IntervalInfo; ;
+                String visittext = "PCS:" + (visit.Shift == null ? "" : visit.Shift.IntervalInfo); ;
                 visittext += "\n" + visit.Status.ToString();
                 // For a SELRABEX visit, a cancel reason that cannot be found shows the "!!!Unknown!!!"
                 // marker on the status line.
@@ -194,7 +194,7 @@ namespace SELRABEX
                 gv[cVisit.Index, vrow].Style.BackColor = BG;
                 gv[cVisit.Index, vrow].Style.ForeColor = FG;
             }else if((rnvisit = gv[cVisit.Index, vrow].Tag as RNVisit) != null){
-                String visittext = rnvisit.SubTypeTitle + ":" + rnvisit.Shift.IntervalInfo;
+                String visittext = rnvisit.SubTypeTitle + ":" + (rnvisit.Shift == null ? "" : rnvisit.Shift.IntervalInfo);
                 visittext += "\n" + rnvisit.Status.ToString();
                 // The RN branch adds the reason only when Reason is non-zero, and puts it on its
                 // own line rather than the status line; a reason that cannot be found shows the

@@ -47,9 +47,9 @@ public class NotebookTests
         return gv.Rows.Cast<DataGridViewRow>().Select(r => (r.Cells[column].Value ?? "").ToString()).ToArray();
     }
 
-    static ClientNoteBookForm Notebook()
+    static ClientNoteBookForm Notebook(params string[] more)
     {
-        VisitReportsTests.Reset();
+        VisitReportsTests.Reset(more);
         Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
         ClientNoteBookForm f = new ClientNoteBookForm(Monday, null);
         f.Show();
@@ -83,6 +83,17 @@ public class NotebookTests
             Answer<Utils.Dialog.AskDate>(d => d.Date = new DTime(new DateTime(2016, 3, 8)));
             Call(f, "btnFrom_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "03/08/2016\nAdams, Ann\n555-0101" }, Column(gv, "cClient"));
+        }
+        finally { f.Close(); }
+    }
+
+    [Fact]
+    public void AStoredVisitWithNoShiftIsShownWithoutAnInterval()
+    {
+        ClientNoteBookForm f = Notebook("insert into selrabex_visits(id,client,employee,date,step,start,len,status) values (9,2,1,'2016-03-07',2,'0001-01-01 14:00:00',0,1);");
+        try
+        {
+            Assert.Contains("PCS:\nPlanned\nRuiz, Rita\n555-0201", Column(Field<DataGridView>(f, "gv"), "cVisit"));
         }
         finally { f.Close(); }
     }
