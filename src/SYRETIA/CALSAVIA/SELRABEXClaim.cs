@@ -127,12 +127,12 @@ namespace SYRETIA.CALSAVIA
                 selrabex.set ("medicaid", vi.Customer.Medicaid);
                 selrabex.set ("provider", vi.Provider);
                 selrabex.set ("program", Client.ProgramItem.GetAlias (vi.Program));
-                // Units are set only for billable visits, but the amount below always uses the
-                // shift length. For example, a non-billable 8-unit visit at 4.21 gets units 0 and
-                // amount 33.68.
-                selrabex.set ("units", vi.Visit.Status == SELRABEXVisit.Statuses.Billable ? vi.Visit.Shift.Length : (uint)0);
+                // Units are set only for billable visits, and the amount is rate times those units.
+                // For example, a non-billable 8-unit visit at 4.21 gets units 0 and amount 0.
+                uint units = vi.Visit.Status == SELRABEXVisit.Statuses.Billable ? vi.Visit.Shift.Length : (uint)0;
+                selrabex.set ("units", units);
                 selrabex.set ("rate", rate);
-                selrabex.set ("amount", rate * (float)vi.Visit.Shift.Length);
+                selrabex.set ("amount", rate * (float)units);
                 selrabex.selrabexList_.Add (vi.Visit.Id);
             }
 
@@ -219,7 +219,7 @@ namespace SYRETIA.CALSAVIA
             visits_.Clear ();
             BaseObject<SELRABEXVisit>.List_t res = new BaseObject<SELRABEXVisit>.List_t ();
             BaseObject<SELRABEXVisit>.List_t l = new BaseObject<SELRABEXVisit>.List_t ();
-            bool b = SELRABEXVisit.LoadList (DBUtils.OpenConnection, new DTime (from), new DTime (to), l);
+            bool b = SELRABEXVisit.LoadList (conn, new DTime (from), new DTime (to), l);
             foreach (SELRABEXVisit visit in l)
             {
                 visits_.Add (visit.Id, visit);
