@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Xml;
 using SYRETIA.CALSAVIA;
 using Xunit;
 
@@ -77,8 +79,8 @@ insert into vicnclaims(provider,tcn,member,startDate,status,amount,billed,radate
         Load();
         SELRABEXClaim bob = SELRABEXClaim.AllVisitsInfo[2].Invoice, ann = SELRABEXClaim.AllVisitsInfo[3].Invoice, cid = SELRABEXClaim.AllVisitsInfo[4].Invoice;
         Assert.Equal(new object[] { 0u, 8u, 4.74f, 37.92f, "M2", "PCS1" }, new object[] { bob.Id, bob.Units, bob.Rate, bob.getFloat("amount"), bob.Medicaid, bob.Program });
-        // a visit that is not billable gets no units; two schedule lines give no rate
-        Assert.Equal(new object[] { 0u, 4.21f }, new object[] { ann.Units, ann.Rate });
+        // a visit that is not billable gets no units and so no amount; two schedule lines give no rate
+        Assert.Equal(new object[] { 0u, 4.21f, 0f }, new object[] { ann.Units, ann.Rate, ann.getFloat("amount") });
         Assert.Equal(0f, cid.getFloat("amount"));
         Assert.Equal("\\PCS1\\?\\?", SELRABEXClaim.AllVisitsInfo[4].SInfo);
 
@@ -106,5 +108,30 @@ insert into vicnclaims(provider,tcn,member,startDate,status,amount,billed,radate
         tran.Commit();
         Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(string.Format("select (select count(*) from selrabex_invoices where id={0})" +
             "+(select count(*) from selrabex_invoice_tcn where invoice={0})+(select count(*) from selrabex_invoice_visits where invoice={0})", bob.Id))));
+    }
+
+    [Fact]
+    public void ClaimsAreReadFromTheRobotsXmlAndInTheCallersTransaction()
+    {
+        // a claim written as an empty element leaves the reader on it, so the next one is read too
+        XmlTextReader r = new XmlTextReader("<CLAIMS><CLAIM tcn='1' status='PAID'/><CLAIM tcn='2' status='DENIED'></CLAIM></CLAIMS>", XmlNodeType.Document, null);
+        List<ulong> tcns = new List<ulong>();
+        while (r.Read())
+            if (r.Name == "CLAIM" && r.NodeType == XmlNodeType.Element)
+            {
+                Claim c = new Claim();
+                Assert.True(c.ReadXml(r));
+                tcns.Add(c.TCN);
+            }
+        Assert.Equal(new ulong[] { 1, 2 }, tcns);
+
+        TestDb.ResetBilling(Claims);
+        IDbConnection bc = BillingDBUtils.OpenBillingConnection;
+        IDbTransaction tran = bc.BeginTransaction();
+        Claim.List_t list = new Claim.List_t();
+        Assert.True(Claim.LoadList(bc, tran, new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), list), Sql.Record.LastError);
+        tran.Rollback();
+        BillingDBUtils.CloseBillingConnection(bc);
+        Assert.Equal(5, list.Count);
     }
 }

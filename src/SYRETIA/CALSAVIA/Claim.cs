@@ -92,7 +92,7 @@ namespace SYRETIA.CALSAVIA
             startDate_ = DTime.fromMMddyyyy(s, "/");
             s = r.GetAttribute("throughDate");
             throughDate_ = DTime.fromMMddyyyy(s, "/");
-            status_ = r.GetAttribute("status");
+            status_ = r.GetAttribute("status") ?? "";
             s = r.GetAttribute("amount");
             if (s != null)
             {
@@ -110,10 +110,11 @@ namespace SYRETIA.CALSAVIA
             }
 
             // Skips forward to the CLAIM end tag so the reader is left after this claim. Any child
-            // elements are ignored.
-            while (r.Read() && !(r.Name == "CLAIM" && r.NodeType == XmlNodeType.EndElement))
-            {
-            }
+            // elements are ignored. An empty CLAIM element has no end tag, so the reader stays on it.
+            if (!r.IsEmptyElement)
+                while (r.Read() && !(r.Name == "CLAIM" && r.NodeType == XmlNodeType.EndElement))
+                {
+                }
             return true;
         }
 
@@ -166,9 +167,9 @@ namespace SYRETIA.CALSAVIA
                                     "where " +
                                     " date(startDate) >= {0}" +
                                     " and date(startDate) <= {1}" + 
-                                    " order by syretia",
+                                    " order by startDate",
                                     SqlMacros.SqlValue(from.Date), SqlMacros.SqlValue(to.Date));
-            IDbCommand cmd = SqlMacros.QueryCommand(sql, conn, null);
+            IDbCommand cmd = SqlMacros.QueryCommand(sql, conn, tran);
             return LoadList(cmd, result);
         }
         #endregion
