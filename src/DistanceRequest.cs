@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Data;
+using System.Security;
 using Sql;
 
 public class DistanceRequest
@@ -58,7 +59,7 @@ public class DistanceRequest
 				+ "uid='{0}' "
 				+ "source='{1}' dest='{2}' "
 				+ "></TODO>",			request_.UID,
-				source_, dest_);
+				SecurityElement.Escape(source_), SecurityElement.Escape(dest_));
 	}
 
 	public WebRobotRequest Request

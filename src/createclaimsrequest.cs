@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security;
 using System.Xml;
 using Sql;
 
@@ -98,6 +99,7 @@ public class CreateClaimsRequest
 					proccode_ = xmlReader.GetAttribute("proccode");
 					mod1_ = xmlReader.GetAttribute("mod1");
 					amount_ = xmlReader.GetAttribute("amount");
+					uint.TryParse(xmlReader.GetAttribute("units"), out units_);
 
 					if (request_.Type == "create_claim")
 					{
@@ -173,7 +175,7 @@ public class CreateClaimsRequest
 		{
 			if (diaglist_[i].Contains(" "))
 				continue;
-			s.Add(string.Format("diagnosis{0}='{1}'", i + 1, diaglist_[i]));
+			s.Add(string.Format("diagnosis{0}='{1}'", i + 1, SecurityElement.Escape(diaglist_[i])));
 		}
 
 		request_.RequestXml = string.Format("<?xml version=\"1.0\"?>"
@@ -197,12 +199,12 @@ public class CreateClaimsRequest
 				+ "{16} "
 				+ "leveltext='{17}' "
 				+ "units='{18}'"
-				+ "></TODO>",			request_.UID, memberID_, account_,
+				+ "></TODO>",			SecurityElement.Escape(request_.UID), SecurityElement.Escape(memberID_), SecurityElement.Escape(account_),
 				DTime.ToMMddyyyy(dFrom_, "/"), DTime.ToMMddyyyy(dTo_, "/"),
-				providerId_, refProviderId_, refNumber_,
-				renProviderId_, DTime.ToMMddyyyy(dBirth_, "/"), lastName_,
-				firstName_, amount_, proccode_, mod1_,
-				sex_, string.Join(" ", s.ToArray()), leveltext_, units_);
+				SecurityElement.Escape(providerId_), SecurityElement.Escape(refProviderId_), SecurityElement.Escape(refNumber_),
+				SecurityElement.Escape(renProviderId_), DTime.ToMMddyyyy(dBirth_, "/"), SecurityElement.Escape(lastName_),
+				SecurityElement.Escape(firstName_), amount_, SecurityElement.Escape(proccode_), SecurityElement.Escape(mod1_),
+				sex_, string.Join(" ", s.ToArray()), SecurityElement.Escape(leveltext_), units_);
 	}
 
 	public WebRobotRequest Request

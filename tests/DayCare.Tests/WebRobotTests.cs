@@ -19,14 +19,15 @@ public class WebRobotTests
     [Fact]
     public void CreateClaim()
     {
-        CreateClaimsRequest sent = new CreateClaimsRequest("M1", "Able", "Ann", 12.5f, "", "111", "", "", new DTime(new DateTime(1940, 2, 3)),
+        CreateClaimsRequest sent = new CreateClaimsRequest("M1", "O'Neil & Able", "Ann", 12.5f, "", "111", "", "", new DTime(new DateTime(1940, 2, 3)),
             new DTime(new DateTime(2026, 11, 2)), new DTime(new DateTime(2026, 11, 2)), "TF", "t1019", 2, new List<string> { "250.00", "bad code", "401.9" }, "PCS1", 12);
         sent.Save();
         CreateClaimsRequest back = new CreateClaimsRequest(Received(sent.Request, "create_claim"));
         Assert.True(back.ParseRequest());
         Assert.Equal(sent.Request.UID, back.Request.UID);
-        Assert.Equal(new object[] { "M1", "Able", "Ann", "12.50", "PCS1", new DateTime(2026, 11, 2), new DateTime(2026, 11, 2) },
-            new object[] { back.MemberID, back.LastName, back.FirstName, back.Amount, back.LevelText, back.StartDate.Date, back.ThroughDate.Date });
+        Assert.Equal(new object[] { "M1", "O'Neil & Able", "Ann", "12.50", "PCS1", new DateTime(2026, 11, 2), new DateTime(2026, 11, 2), 12u },
+            new object[] { back.MemberID, back.LastName, back.FirstName, back.Amount, back.LevelText, back.StartDate.Date, back.ThroughDate.Date,
+                typeof(CreateClaimsRequest).GetField("units_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(back) });
         Assert.Contains("diagnosis1='250.00' diagnosis3='401.9' ", sent.Request.RequestXml);
     }
 
@@ -85,17 +86,17 @@ public class WebRobotTests
     public void DistanceIsStoredOnTheRobotsSide()
     {
         TestDb.ResetBilling();
-        DistanceRequest sent = new DistanceRequest("5 Oak St", "Macon", "1 Main St", "Athens");
+        DistanceRequest sent = new DistanceRequest("5 O'Hara St", "Macon", "1 Main St", "Athens & Clarke");
         sent.Save();
         DistanceRequest back = new DistanceRequest(Received(sent.Request, "distance"));
         Assert.True(back.ParseRequest());
-        Assert.Equal(new[] { "5 Oak St, Macon", "1 Main St, Athens" }, new[] { back.Source, back.Dest });
+        Assert.Equal(new[] { "5 O'Hara St, Macon", "1 Main St, Athens & Clarke" }, new[] { back.Source, back.Dest });
         IDbConnection bc = BillingDBUtils.OpenBillingConnection;
         IDbTransaction tran = bc.BeginTransaction();
         Assert.True(back.Save(bc, tran));
         Assert.True(back.Save(bc, tran));
         tran.Commit();
-        Assert.Equal(1L, Convert.ToInt64(SqlMacros.QueryCommand("select count(*) from distances where address1 = '5 Oak St, Macon'", bc, null).ExecuteScalar()));
+        Assert.Equal(1L, Convert.ToInt64(SqlMacros.QueryCommand("select count(*) from distances where address1 = '5 O''Hara St, Macon'", bc, null).ExecuteScalar()));
         BillingDBUtils.CloseBillingConnection(bc);
     }
 }
