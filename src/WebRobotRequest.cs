@@ -135,16 +135,22 @@ public class	WebRobotRequest
 
 		string errs = "";
 		IDbConnection conn = BillingDBUtils.OpenBillingConnection;
-		IDbTransaction tran = conn.BeginTransaction();
+		bool ret = false;
+		try
+		{
+			IDbTransaction tran = conn.BeginTransaction();
 
-		bool ret = Record.ExecuteOnRow(SqlMacros.QueryCommand(cmd, conn, tran), ref errs);
+			ret = Record.ExecuteOnRow(SqlMacros.QueryCommand(cmd, conn, tran), ref errs);
 
-		if (ret)
-			tran.Commit();
-		else
-			tran.Rollback();
-
-		conn.Close();
+			if (ret)
+				tran.Commit();
+			else
+				tran.Rollback();
+		}
+		finally
+		{
+			conn.Close();
+		}
 
 		return ret;
 	}
