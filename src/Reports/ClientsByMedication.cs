@@ -41,6 +41,7 @@ namespace Reports
         {
             clients_.Clear();
             texts_.Clear();
+            filtered.Clear();
 
             dt_ = Filter.Day.Date;
 
@@ -58,8 +59,8 @@ namespace Reports
 					medication = medication.Trim();
 					if(medication.Length==0)continue;
 				
-					// filtered is never cleared between runs, so the keys from an earlier preload
-					// stay in the picker.
+					// filtered is cleared at the start of each run, so the picker offers only the
+					// keys of this day.
 					if(!filtered.ContainsKey(medication))
 					{
 						filtered[medication] = new Sql.BaseObject<Client>.List_t();
