@@ -71,7 +71,7 @@ namespace Reports
             #endregion
 
             // Takes up to 90% of the page height in row heights. With a height of 10 and 0.2 rows
-            // that is 45 clients, though long diagnosis lists can make the rows taller.
+            // that is 45 clients; long diagnosis lists make the rows taller, and fewer are kept.
             int cnt = (int)(page.Height * 9f / 10f / rowHeight);
             int start = currentClient;
             RepTable.Table header = table.AddTable(0, 2, 1);
@@ -97,6 +97,13 @@ namespace Reports
             // of the width.
             header.Columns[1].Width = header.Width - header.Columns[0].Width;
             header.AdjustRows(e.Graphics);
+            // Long diagnosis lists make rows taller: the clients whose rows would pass the same
+            // 90% of the page go back to the next page, keeping at least one client on this one.
+            while (header.Rows.Count > 2 && header.HintSize(e.Graphics, page.Size).Height > page.Height * 9f / 10f)
+            {
+                header.RemoveRow(header.Rows.Count - 1);
+                currentClient--;
+            }
             
 
             table.outerBorderWidth = 0.01f;
