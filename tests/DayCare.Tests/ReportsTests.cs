@@ -162,6 +162,22 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
     }
 
     [Fact]
+    public void ClientsByTheMedicationPickedOnASecondDay()
+    {
+        // on 2020-06-01 only Hill is active: Irwin's Lisinopril of the first run is no longer offered
+        Reset();
+        DateTimePicker day = new DateTimePicker { Value = Day };
+        ClientsByMedication r = new ClientsByMedication();
+        r.Filter.SetTimeDepend(ReportFilter.TimeDepend.Day, day);
+        NotebookTests.Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "metformin 500mg" }));
+        Assert.True(r.PreloadData());
+        day.Value = new DateTime(2020, 6, 1);
+        NotebookTests.Answer<Utils.Dialog.AskItemList>(f => f.AddValues(new object[] { "metformin 500mg", "lisinopril 10mg" }));
+        Assert.True(r.PreloadData());
+        Assert.Equal(new[] { "Hill, Hank" }, Field<List<List<string>>>(r, "clients_").Select(l => l[0]));
+    }
+
+    [Fact]
     public void DiagnosisListOfTheActiveClients()
     {
         Reset();
@@ -169,6 +185,20 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         Assert.True(r.PreloadData());
         Assert.Equal(new[] { "Hill", "Irwin" }, Names(Field<IEnumerable>(r, "clients_")));
         Assert.Equal(1, Pages(r));
+    }
+
+    [Fact]
+    public void DiagnosisListGoesOnToAnotherPageWhenLongListsFillThePage()
+    {
+        // 20 clients, each with 60 codes that wrap over several lines
+        string codes = string.Join(";", Enumerable.Range(10, 60).Select(i => "Z" + i + ".9"));
+        IEnumerable<int> ids = Enumerable.Range(10, 20);
+        Reset("insert into clients(id,firstName,lastName) values " + string.Join(",", ids.Select(i => "(" + i + ",'Kim','Kane" + i + "')")) + ";",
+            "insert into client_enroll(client,value,date) values " + string.Join(",", ids.Select(i => "(" + i + ",1,'2020-01-06')")) + ";",
+            "insert into client_diagnosis(client,icd10,date) values " + string.Join(",", ids.Select(i => "(" + i + ",'" + codes + "','2020-01-06')")) + ";");
+        ClientsDiagnosisList r = Wire(new ClientsDiagnosisList(), Day);
+        Assert.True(r.PreloadData());
+        Assert.True(Pages(r) > 1);
     }
 
     [Fact]
