@@ -236,20 +236,20 @@ namespace Reports
 
 
                 // The observation grid has 8 columns, which are 4 pairs of label column and marker
-                // column, and 21 rows.
-                RepTable.Table cm= tbl.AddTable(0, 5, 8, 21);
+                // column, and 22 rows.
+                RepTable.Table cm= tbl.AddTable(0, 5, 8, 22);
                 cm.Width = tbl.Width;
                 cm.outerBorderWidth = 0.01f;
                 cm.innerBorderWidth= 0.01f;
                 // Each marker column is exactly as wide as a bold "+". The leftover width is split
                 // evenly among the four label columns. For example, a width of 7.6 with cW of 0.08
-                // gives label columns of (7.6 - 0.08) / 4 = 1.88.
+                // gives label columns of (7.6 - 4 * 0.08) / 4 = 1.82.
                 var plusSize = GetSize(e, "+", styleData);
                 float cW = plusSize.Width;
                 for(int c=0;c<4;c++)
                 {
                     cm.Columns[c*2 + 1].Width = cW;
-                    cm.Columns[c*2].Width = (cm.Width-cW)/4;
+                    cm.Columns[c*2].Width = (cm.Width-4*cW)/4;
                 }
                 var fs = RepTable.Text.OneLineSize(e.Graphics, "C", styleData);
 
@@ -362,7 +362,7 @@ namespace Reports
                     }
 
 
-                    // The grid fills column by column. After the last of the 21 rows it moves to
+                    // The grid fills column by column. After the last of the 22 rows it moves to
                     // the next label/marker pair, so the order of Titles decides which column each
                     // section lands in.
                     row++;

@@ -176,4 +176,16 @@ public class VisitReportsTests
         Reset();
         Assert.Equal(1, Pages(new SVPCSFormGenerator.BlankReport()));
     }
+
+    [Fact]
+    public void TheBlankSupervisoryVisitFormPrintsItsLastTitle()
+    {
+        Reset();
+        List<SVPCSFormGenerator.BlankReport.Title> titles = SVPCSFormGenerator.BlankReport.Titles;
+        SVPCSFormGenerator.BlankReport.Title last = titles[titles.Count - 1];
+        int blank = Ink(new SVPCSFormGenerator.BlankReport());
+        titles[titles.Count - 1] = new SVPCSFormGenerator.BlankReport.Title("Other", "d422");
+        try { Assert.True(Ink(new SVPCSFormGenerator.BlankReport()) > blank); }
+        finally { titles[titles.Count - 1] = last; }
+    }
 }
