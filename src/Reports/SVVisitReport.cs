@@ -105,9 +105,9 @@ namespace Reports
             for (int c = 0; c < 4; c++)
             {
                 t2.Columns[c * 2 + 1].Width = checkWidth;
-                // Each label column gets a quarter of the grid width less one check width; for
-                // example, a 7.6 inch grid with a 0.1 inch check gives 1.875 inch labels.
-                t2.Columns[c * 2].Width = (t2.Width-checkWidth) / 4f;
+                // Each label column gets a quarter of the grid width less the four check widths;
+                // for example, a 7.6 inch grid with a 0.1 inch check gives 1.8 inch labels.
+                t2.Columns[c * 2].Width = (t2.Width-4*checkWidth) / 4f;
             }
 
             float rowHeight = RepTable.Text.OneLineSize(e.Graphics, "C", styleData).Height;
@@ -403,7 +403,7 @@ namespace Reports
             string nurse_name = Nurse.FindName(svisit_.NurseId);
             string nurse_dt = DTime.ToMMddyyyy(svisit_.get("date") as DTime, "/");
 
-            // This goes in row 6, which already holds the allergies line.
+            // A new row at the bottom takes a table of 6 columns for the two signature lines.
             RepTable.Table sigT = table.AddTable(0, 6, 3);
             sigT.Width = table.Width;
             sigT.Add(0, 0, "Nurse's Name:", style);
@@ -423,7 +423,8 @@ namespace Reports
             {
                 byte[] data = System.Convert.FromBase64String(cl_signature);
                 System.IO.MemoryStream stream = new System.IO.MemoryStream(data);
-                System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
+                // The image is copied, so that it no longer needs the stream once that is closed.
+                System.Drawing.Image img = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(stream));
                 stream.Close();
                 sigT.Add(3, 1, img, 1f, 0.5f);
             }
