@@ -212,9 +212,9 @@ public class PrintReport
                 {
                     FileInfo fi = new FileInfo(dlg.FileName);
                     ImageSavePath = fi.Directory.FullName;
-                    // This removes only a lower-case ".jpg". The prefix is later joined with
-                    // "_page_N" and ".jpg" again.
-                    ImagePrefixe = fi.Name.Replace(".jpg", "");
+                    // A ".jpg" extension, in any case, is taken off the end. The prefix is later
+                    // joined with "_page_N" and ".jpg" again.
+                    ImagePrefixe = fi.Extension.Equals(".jpg", StringComparison.OrdinalIgnoreCase) ? Path.GetFileNameWithoutExtension(fi.Name) : fi.Name;
                 }
             }
             if (ImageSavePath != null && ImagePrefixe != null)
@@ -226,10 +226,9 @@ public class PrintReport
                 Graphics g = Graphics.FromImage(drawing);
                 g.PageUnit = GraphicsUnit.Inch;
                 g.Clear(Color.White);
-                // This overload passes the bitmap graphics, but the base version ignores g and
-                // draws through e.Graphics. Derived classes must override it and draw on g for the
-                // bitmap to get content.
+                // This overload passes the bitmap graphics; the base version draws the page on g.
                 PrintPage(e, g);
+                g.Dispose();
                 images_.Add(drawing);
             }
         }
@@ -254,6 +253,8 @@ public class PrintReport
                 RectangleF rsource = new RectangleF(0, 0, drawing.Width, drawing.Height);
                 e.Graphics.DrawImage(drawing, rdest, rsource, GraphicsUnit.Pixel);
                 e.Graphics.Flush();
+                g.Dispose();
+                drawing.Dispose();
             }
             else
                 PrintPage(e);
@@ -270,6 +271,7 @@ public class PrintReport
                     // A single page is saved without a suffix. With more pages each file gets
                     // "_page_1", "_page_2" and so on.
                     images_[i].Save(ImageSavePath + "\\" + ImagePrefixe + (images_.Count == 1 ? "" : "_page_" + (i + 1)) + ".jpg", ImageFormat.Jpeg);
+                    images_[i].Dispose();
                 }
             }
         }
@@ -386,7 +388,10 @@ public class PrintReport
 
     public virtual void PrintPage(PrintPageEventArgs e, Graphics g)
     {
-        PrintPage(e);
+        // The page is drawn on g, and whether more pages follow is passed back to e.
+        PrintPageEventArgs ge = new PrintPageEventArgs(g, e.MarginBounds, e.PageBounds, e.PageSettings);
+        PrintPage(ge);
+        e.HasMorePages = ge.HasMorePages;
     }
 
     public void AddStandartHeader(PrintPageEventArgs e, BaseElement main)
@@ -489,7 +494,7 @@ public class PrintReport
             e.Graphics.DrawLine(pen, page.Left + i * width, y, page.Left + i * width + len, y);
         }
         y -= cl.HintSize(e.Graphics, page.Size).Height;
-        cl.Print(e.Graphics, new RectangleF(page.Left, y, page.Width, page.Height - y), ref rf);
+        cl.Print(e.Graphics, new RectangleF(page.Left, y, page.Width, page.Bottom - y), ref rf);
     }
 
 
