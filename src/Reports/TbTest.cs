@@ -181,9 +181,9 @@ namespace Reports {
                 tname.Columns[2].Width = 1;
                 tname.GetCell(1, 0).bottomBorderWidth = 0.01f;
 
-                table.Print(e.Graphics, ref bounds);
-
             }//if(currentClient < clients_.Count)
+
+            table.Print(e.Graphics, ref bounds);
 
             // Next Page?
             if(clients_.Count - currentClient > onClient) {
