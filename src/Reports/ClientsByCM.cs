@@ -99,9 +99,9 @@ namespace Reports
       excelWorkBook = excelApp.Workbooks.Add(System.Reflection.Missing.Value);
       excelWorkSheet = (Microsoft.Office.Interop.Excel.Worksheet)excelWorkBook.ActiveSheet;
 
-      excelWorkSheet.get_Range("A1", "B1").Font.Bold = true;
+      excelWorkSheet.get_Range("A1", "C1").Font.Bold = true;
       // Column text format keeps values as typed instead of letting the spreadsheet convert them.
-      excelWorkSheet.get_Range("A1", "B1").EntireColumn.NumberFormat = "@";
+      excelWorkSheet.get_Range("A1", "C1").EntireColumn.NumberFormat = "@";
       excelWorkSheet.Cells[1, 1] = "";
       excelWorkSheet.Cells[1, 2] = "Provider\\Client";
       excelWorkSheet.Cells[1, 3] = "Case Manager";
@@ -125,7 +125,7 @@ namespace Reports
         }
       }
 
-      excelWorkSheet.get_Range("A1", "B1").EntireColumn.AutoFit();
+      excelWorkSheet.get_Range("A1", "C1").EntireColumn.AutoFit();
 
     }
 
