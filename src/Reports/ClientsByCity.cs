@@ -75,9 +75,9 @@ namespace Reports
         currentClient = 0;
      
       float rowHeight = 0.2f;
-      // For example height 7.2 gives (7.2 - 0.2) / 0.2 / 2 = 17 rows, with one row's height set
+      // For example height 7.2 gives (7.2 - 0.4) / 0.2 / 2 = 17 rows, with two rows' height set
       // aside for the header.
-      int count = (int)((height  - rowHeight)/ rowHeight/2);// there are 2 lines per row, so divide by 2
+      int count = (int)((height  - 2 * rowHeight)/ rowHeight/2);// there are 2 lines per row, so divide by 2
       if (count > clients_.Count - currentClient)
         count = clients_.Count - currentClient;
       Table ot = t.AddTable(0, 2, count);

@@ -87,9 +87,9 @@ namespace Reports
 
             var rowHeight = 0.2f;
 
-            // Each visit row is two row heights tall, and one row height is kept for the header.
-            // With 6.2 left: (6.2-0.2)/0.2/2 = 15 rows.
-            int rows = (int)((height - rowHeight) / rowHeight / 2);
+            // Each visit row is two row heights tall, and two row heights are kept for the header.
+            // With 6.2 left: (6.2-0.4)/0.2/2 = 14 rows.
+            int rows = (int)((height - 2 * rowHeight) / rowHeight / 2);
             // The last page is cut to the records still left, which stops indexing past the end of
             // the list.
             if (rows > (records.Count - currentClient)) rows = (records.Count - currentClient);
