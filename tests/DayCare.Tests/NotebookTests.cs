@@ -173,16 +173,23 @@ public class NotebookTests
         finally { f.Close(); }
     }
 
-    [Fact]
-    public void ASupervisoryVisitIsEnteredSavedAndPrinted()
+    // The form of Adams's RN visit on Monday.
+    static RNVisitForm MondaysRNVisitForm(params string[] more)
     {
-        VisitReportsTests.Reset();
+        VisitReportsTests.Reset(more);
         Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
         WeekAttendance week = new WeekAttendance();
         week.SetDate(Monday);
         week.Load(DBUtils.OpenConnection);
         RNVisitForm f = new RNVisitForm(week.RN.Get(1, Monday, true)[0], week);
         f.Show();
+        return f;
+    }
+
+    [Fact]
+    public void ASupervisoryVisitIsEnteredSavedAndPrinted()
+    {
+        RNVisitForm f = MondaysRNVisitForm();
         try
         {
             Answer<DayCare.SVVisitEntryForm>(d =>
@@ -208,13 +215,7 @@ public class NotebookTests
     [Fact]
     public void AStoredSupervisoryVisitKeepsItsEditsAndFollowsTheVisitDate()
     {
-        VisitReportsTests.Reset("insert into sv_visits(id,client,date) values (1,1,'2016-03-07');");
-        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(Monday);
-        week.Load(DBUtils.OpenConnection);
-        RNVisitForm f = new RNVisitForm(week.RN.Get(1, Monday, true)[0], week);
-        f.Show();
+        RNVisitForm f = MondaysRNVisitForm("insert into sv_visits(id,client,date) values (1,1,'2016-03-07');");
         try
         {
             // a date picked for s214
