@@ -340,8 +340,6 @@ namespace Reports
                         descs.Add(desc);
                         for (int day = 0; day < 7; day++)
                         {
-                            if (!hourSum.ContainsKey(day))
-                                hourSum[day] = 0;
                             if (line.WeekPlan(day) == 'H')
                             {
                                 hourSum[day] += line.TotalLength;
