@@ -93,9 +93,7 @@ insert into client_schedule_lines(owner,sort,totallen,monthlimit,start,weekplan,
         // the week of VisitTests, with an unassigned visit of Adams and a visit of the next week
         System.Data.IDbConnection conn = VisitTests.Reset(
             "insert into selrabex_visits(id,client,employee,date,step,len,status) values (4,1,0,'2016-03-09',2,1,1),(5,1,1,'2016-03-14',2,1,1);");
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(new DateTime(2016, 3, 9));
-        Assert.True(week.Load(conn));
+        WeekAttendance week = VisitTests.LoadWeek(conn, new DateTime(2016, 3, 9));
         string err = "";
         List<string> files = new List<string>();
         Client.List_t clients = new Client.List_t { Client.Get(1), Client.Get(2) };
@@ -120,9 +118,7 @@ insert into client_schedule_lines(owner,sort,totallen,monthlimit,start,weekplan,
         // a visit of Adams by an aide whose record is gone
         System.Data.IDbConnection conn = VisitTests.Reset(
             "insert into selrabex_visits(id,client,employee,date,step,len,status) values (4,1,9,'2016-03-09',2,1,1);");
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(new DateTime(2016, 3, 9));
-        Assert.True(week.Load(conn));
+        WeekAttendance week = VisitTests.LoadWeek(conn, new DateTime(2016, 3, 9));
         string err = "";
         Assert.False(DataTransfer.Schedule.Pack(new Client.List_t { Client.Get(1) }, week, ref err, new List<string>()));
         Assert.NotEqual("", err);

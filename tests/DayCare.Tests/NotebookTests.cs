@@ -178,9 +178,7 @@ public class NotebookTests
     {
         VisitReportsTests.Reset(more);
         Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(Monday);
-        week.Load(DBUtils.OpenConnection);
+        WeekAttendance week = VisitTests.LoadWeek(DBUtils.OpenConnection, Monday);
         RNVisitForm f = new RNVisitForm(week.RN.Get(1, Monday, true)[0], week);
         f.Show();
         return f;

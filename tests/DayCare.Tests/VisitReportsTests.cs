@@ -137,9 +137,7 @@ public class VisitReportsTests
     public void OneEmployeesWeekSchedule()
     {
         Reset();
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(Sunday);
-        week.Load(DBUtils.OpenConnection);
+        WeekAttendance week = VisitTests.LoadWeek(DBUtils.OpenConnection, Sunday);
         week.EmployeeId = 1;
         Assert.Equal(1, Pages(new WeekEmployeeReport(week)));
     }

@@ -38,13 +38,19 @@ insert into client_notes(id,client,date,text) values (1,1,'2016-03-07','Ate well
         return conn;
     }
 
+    public static WeekAttendance LoadWeek(IDbConnection conn, DateTime day)
+    {
+        WeekAttendance week = new WeekAttendance();
+        week.SetDate(day);
+        Assert.True(week.Load(conn));
+        return week;
+    }
+
     [Fact]
     public void TheWeekHoldsItsVisitsByClientAndByEmployee()
     {
         IDbConnection conn = Reset();
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(new DateTime(2016, 3, 9));
-        Assert.True(week.Load(conn));
+        WeekAttendance week = LoadWeek(conn, new DateTime(2016, 3, 9));
         Assert.Equal(new DateTime(2016, 3, 6), week.DateFrom);
         Assert.Equal(new DateTime(2016, 3, 12), week.DateTo);
         Assert.Same(week.SELRABEX, week.SELRABEXDict);
@@ -63,9 +69,7 @@ insert into client_notes(id,client,date,text) values (1,1,'2016-03-07','Ate well
 insert into selrabex_visits(id,client,employee,date,step,start,len,status) values (4,1,1,'2016-03-07',2,'0001-01-01 14:00:00',0,1);
 insert into rn_visits(id,client,employee,date,step,start,len,status,adm) values (2,1,2,'2016-03-07',2,'0001-01-01 14:00:00',0,1,0);
 insert into emp_visits(id,employee,date,step,start,len,status) values (1,1,'2016-03-07',2,'0001-01-01 14:00:00',0,1);");
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(new DateTime(2016, 3, 7));
-        Assert.True(week.Load(conn));
+        WeekAttendance week = LoadWeek(conn, new DateTime(2016, 3, 7));
         System.Drawing.Color back = System.Drawing.Color.White, fore = System.Drawing.Color.Black;
         week.SELRABEX.Get(1, new DateTime(2016, 3, 7), true).Single(v => v.Id == 4).GetDrawColors(ref back, ref fore);
         Assert.Equal(Global.Config.InvalidBGColor, back);
@@ -80,9 +84,7 @@ insert into emp_visits(id,employee,date,step,start,len,status) values (1,1,'2016
     public void AnOverlappingShiftIsRefusedWithTheReason()
     {
         IDbConnection conn = Reset();
-        WeekAttendance week = new WeekAttendance();
-        week.SetDate(new DateTime(2016, 3, 7));
-        week.Load(conn);
+        WeekAttendance week = LoadWeek(conn, new DateTime(2016, 3, 7));
         SELRABEXVisit pcs = week.SELRABEX.Get(2, new DateTime(2016, 3, 7), true)[0];
         string err = "";
         Assert.True(week.CheckVisit(pcs, ref err));
