@@ -138,9 +138,9 @@ namespace SYRETIA
 		{
 			if( e.Member == "visits" )
 			{
-				invoice_.SELRABEXList.Clear();
+				invoice_.VisitIds.Clear();
 				// The new value must be an IEnumerable of uint, or the cast throws.
-				invoice_.SELRABEXList.AddRange( (IEnumerable<uint>)e.NewValue );
+				invoice_.VisitIds.AddRange( (IEnumerable<uint>)e.NewValue );
 			}
 		}
 
@@ -164,7 +164,7 @@ namespace SYRETIA
 		{
 			if( e.Member == "visits" )
 			{
-				e.Value = invoice_.SELRABEXList;
+				e.Value = invoice_.VisitIds;
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace SYRETIA.CALSAVIA
     {
         private BaseObject<SYRETIAClaim>.List_t selrabexClaims_ = new BaseObject<SYRETIAClaim>.List_t();
         private List<string> tcnList_ = new List<string>();
-        private List<uint> selrabexList_ = new List<uint>();
+        private List<uint> visitIds_ = new List<uint>();
 
         /// <summary>
         /// Writes one child row per linked visit and per TCN. It stops at the first failed insert,
@@ -26,7 +26,7 @@ namespace SYRETIA.CALSAVIA
             bool success = true;
 
             // Add info about all visits that were added to this invoice
-            foreach (uint visitID in selrabexList_)
+            foreach (uint visitID in visitIds_)
             {
                 string query = "insert into selrabex_invoice_visits(invoice,visit) values({0},{1})";
                 query = string.Format(query, Id, visitID);
@@ -133,7 +133,7 @@ namespace SYRETIA.CALSAVIA
                 selrabex.set ("units", units);
                 selrabex.set ("rate", rate);
                 selrabex.set ("amount", rate * (float)units);
-                selrabex.selrabexList_.Add (vi.Visit.Id);
+                selrabex.visitIds_.Add (vi.Visit.Id);
             }
 
             return selrabex;
@@ -281,7 +281,7 @@ namespace SYRETIA.CALSAVIA
                     uint id = vi.getUInt ("invoice");
                     if (invoices_.ContainsKey (id))
                     {
-                        invoices_ [id].selrabexList_.Add (vi.getUInt ("visit"));
+                        invoices_ [id].visitIds_.Add (vi.getUInt ("visit"));
                         // Add throws if one visit is linked to two loaded invoices.
                         visitInvoices_.Add (vi.getUInt ("visit"), invoices_ [id]);
                     }
@@ -404,9 +404,9 @@ namespace SYRETIA.CALSAVIA
             }
         }
 
-        public List<uint> SELRABEXList {
+        public List<uint> VisitIds {
             get {
-                return selrabexList_;
+                return visitIds_;
             }
         }
 
