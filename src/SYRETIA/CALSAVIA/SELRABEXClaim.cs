@@ -129,10 +129,10 @@ namespace SYRETIA.CALSAVIA
                 selrabex.set ("program", Client.ProgramItem.GetAlias (vi.Program));
                 // Units are set only for billable visits, and the amount is rate times those units.
                 // For example, a non-billable 8-unit visit at 4.21 gets units 0 and amount 0.
-                uint units = vi.Visit.Status == SELRABEXVisit.Statuses.Billable ? vi.Visit.Shift.Length : (uint)0;
+                uint units = vi.Visit.Status == SELRABEXVisit.Statuses.Billable ? vi.Visit.Shift.Length : 0;
                 selrabex.set ("units", units);
                 selrabex.set ("rate", rate);
-                selrabex.set ("amount", rate * (float)units);
+                selrabex.set ("amount", rate * units);
                 selrabex.visitIds_.Add (vi.Visit.Id);
             }
 

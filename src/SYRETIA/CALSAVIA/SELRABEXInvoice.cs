@@ -230,7 +230,7 @@ namespace SYRETIA.CALSAVIA
         /// </summary>
         public float BillingAmount {
             get { 
-                float sum = (float)TotalUnits * RateBySchedule;
+                float sum = TotalUnits * RateBySchedule;
                 if (StoredInvoice != null)
                 {
                     sum = StoredInvoice.Rate * StoredInvoice.Units;
@@ -241,7 +241,7 @@ namespace SYRETIA.CALSAVIA
 
         public float PlannedBillingAmount {
             get { 
-                float sum = (float)PlannedUnits * RateBySchedule;
+                float sum = PlannedUnits * RateBySchedule;
                 if (StoredInvoice != null)
                 {
                     sum = StoredInvoice.Rate * StoredInvoice.Units;
