@@ -76,11 +76,10 @@ public class DistanceRequest
 	/// </summary>
 	public bool Save(IDbConnection conn, IDbTransaction tran)
 	{
-		bool ret = true;
 		string cmd = "delete from distances where address1={0} and address2={1};" +
 			"insert into distances(address1,address2,distance) values({0},{1},{2});";
 		cmd = string.Format(cmd, SqlMacros.SqlValue(source_), SqlMacros.SqlValue(dest_), SqlMacros.SqlValue(result_));
 		SqlMacros.QueryCommand(cmd, conn, tran).ExecuteNonQuery();
-		return ret;
+		return true;
 	}
 }

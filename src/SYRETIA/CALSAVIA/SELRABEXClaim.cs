@@ -217,7 +217,6 @@ namespace SYRETIA.CALSAVIA
             from = from.Date;
             to = to.Date;
             visits_.Clear ();
-            BaseObject<SELRABEXVisit>.List_t res = new BaseObject<SELRABEXVisit>.List_t ();
             BaseObject<SELRABEXVisit>.List_t l = new BaseObject<SELRABEXVisit>.List_t ();
             bool b = SELRABEXVisit.LoadList (conn, new DTime (from), new DTime (to), l);
             foreach (SELRABEXVisit visit in l)

@@ -206,8 +206,7 @@ namespace SYRETIA.CALSAVIA
 
         public float ToBillBySchedule {
             get { 
-                float sum = TotalUnitsBySchedule * RateBySchedule;
-                return sum;
+                return TotalUnitsBySchedule * RateBySchedule;
             }
         }
 

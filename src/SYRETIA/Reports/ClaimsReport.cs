@@ -276,8 +276,6 @@ namespace SYRETIA.Reports
             }
 
             statLines.Clear();
-            List<string> line = new List<string>();
-            line.Add("Total");
             // The grand total row always comes first. The later sections appear only when their
             // flags are set, in a fixed order.
             PrintStat("Total", statTotal);
