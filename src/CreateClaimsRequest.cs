@@ -68,14 +68,14 @@ public class CreateClaimsRequest
 					memberID_ = xmlReader.GetAttribute("memberID");
 					account_ = xmlReader.GetAttribute("account");
 
-					string fromDate = xmlReader.GetAttribute("fromDate");
-					dFrom_ = DTime.fromMMddyyyy(fromDate, "/");
+					string date = xmlReader.GetAttribute("fromDate");
+					dFrom_ = DTime.fromMMddyyyy(date, "/");
 
-					fromDate = xmlReader.GetAttribute("throughDate");
-					dTo_ = DTime.fromMMddyyyy(fromDate, "/");
+					date = xmlReader.GetAttribute("throughDate");
+					dTo_ = DTime.fromMMddyyyy(date, "/");
 
-					fromDate = xmlReader.GetAttribute("birth");
-					dBirth_ = DTime.fromMMddyyyy(fromDate, "/");
+					date = xmlReader.GetAttribute("birth");
+					dBirth_ = DTime.fromMMddyyyy(date, "/");
 
 					sex_ = xmlReader.GetAttribute("sex");
 					lastName_ = xmlReader.GetAttribute("lastname");
@@ -123,11 +123,11 @@ public class CreateClaimsRequest
 		DTime from,
 		DTime to, string mod1, string proccode,
 		uint sex, List<string> diaglist, 
-		string lt, uint units
+		string levelText, uint units
 		)
 	{
 		units_ = units;
-		leveltext_ = lt;
+		leveltext_ = levelText;
 		// The account is the member id, a hyphen and the birth date as MM/dd/yyyy.
 		account_ = string.Format("{0}-{1}", memberID, DTime.ToMMddyyyy(birth, "/"));
 		dFrom_ = from;

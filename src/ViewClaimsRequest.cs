@@ -31,11 +31,11 @@ public class ViewClaimsRequest
 				tcn_ = xmlReader.GetAttribute("tcn");
 				providerId_ = xmlReader.GetAttribute("providerID");
 
-				string fromDate = xmlReader.GetAttribute("fromDate");
-				dFrom_ = DTime.fromMMddyyyy(fromDate, "/");
+				string date = xmlReader.GetAttribute("fromDate");
+				dFrom_ = DTime.fromMMddyyyy(date, "/");
 
-				fromDate = xmlReader.GetAttribute("throughDate");
-				dTo_ = DTime.fromMMddyyyy(fromDate, "/");
+				date = xmlReader.GetAttribute("throughDate");
+				dTo_ = DTime.fromMMddyyyy(date, "/");
 
 				if (request_.Type == "view_claims")
 				{
