@@ -15,7 +15,7 @@ namespace SYRETIA.CALSAVIA
     {
         private BaseObject<SYRETIAClaim>.List_t selrabexClaims_ = new BaseObject<SYRETIAClaim>.List_t();
         private List<string> tcnList_ = new List<string>();
-        private List<uint> selrabexList_ = new List<uint>();
+        private List<uint> visitIds_ = new List<uint>();
 
         /// <summary>
         /// Writes one child row per linked visit and per TCN. It stops at the first failed insert,
@@ -26,7 +26,7 @@ namespace SYRETIA.CALSAVIA
             bool success = true;
 
             // Add info about all visits that were added to this invoice
-            foreach (uint visitID in selrabexList_)
+            foreach (uint visitID in visitIds_)
             {
                 string query = "insert into selrabex_invoice_visits(invoice,visit) values({0},{1})";
                 query = string.Format(query, Id, visitID);
@@ -129,11 +129,11 @@ namespace SYRETIA.CALSAVIA
                 selrabex.set ("program", Client.ProgramItem.GetAlias (vi.Program));
                 // Units are set only for billable visits, and the amount is rate times those units.
                 // For example, a non-billable 8-unit visit at 4.21 gets units 0 and amount 0.
-                uint units = vi.Visit.Status == SELRABEXVisit.Statuses.Billable ? vi.Visit.Shift.Length : (uint)0;
+                uint units = vi.Visit.Status == SELRABEXVisit.Statuses.Billable ? vi.Visit.Shift.Length : 0;
                 selrabex.set ("units", units);
                 selrabex.set ("rate", rate);
-                selrabex.set ("amount", rate * (float)units);
-                selrabex.selrabexList_.Add (vi.Visit.Id);
+                selrabex.set ("amount", rate * units);
+                selrabex.visitIds_.Add (vi.Visit.Id);
             }
 
             return selrabex;
@@ -217,7 +217,6 @@ namespace SYRETIA.CALSAVIA
             from = from.Date;
             to = to.Date;
             visits_.Clear ();
-            BaseObject<SELRABEXVisit>.List_t res = new BaseObject<SELRABEXVisit>.List_t ();
             BaseObject<SELRABEXVisit>.List_t l = new BaseObject<SELRABEXVisit>.List_t ();
             bool b = SELRABEXVisit.LoadList (conn, new DTime (from), new DTime (to), l);
             foreach (SELRABEXVisit visit in l)
@@ -281,7 +280,7 @@ namespace SYRETIA.CALSAVIA
                     uint id = vi.getUInt ("invoice");
                     if (invoices_.ContainsKey (id))
                     {
-                        invoices_ [id].selrabexList_.Add (vi.getUInt ("visit"));
+                        invoices_ [id].visitIds_.Add (vi.getUInt ("visit"));
                         // Add throws if one visit is linked to two loaded invoices.
                         visitInvoices_.Add (vi.getUInt ("visit"), invoices_ [id]);
                     }
@@ -404,9 +403,9 @@ namespace SYRETIA.CALSAVIA
             }
         }
 
-        public List<uint> SELRABEXList {
+        public List<uint> VisitIds {
             get {
-                return selrabexList_;
+                return visitIds_;
             }
         }
 
