@@ -80,7 +80,7 @@ namespace DayCare
         /// <summary>
         /// SField members must match a name exactly, unlike the two prefix lists above.
         /// </summary>
-        static List<string> SFieldPrefixes = new List<string>(new string[] { 
+        static List<string> SFieldNames = new List<string>(new string[] { 
             "c13_c_mental", "c13_c_func", "c13_c_med", "c13_c_t_reg", "c13_c_m_reg",
             "c14_c",  "c15_c",   "c16_c", "c17_c", "c18_c",  
             "c13_c_skin", "c13_c_lmob" }); 
@@ -133,7 +133,7 @@ namespace DayCare
 
         bool IsSField(string member)
         {
-            return SFieldPrefixes.Contains(member);
+            return SFieldNames.Contains(member);
         }
 
 
@@ -280,7 +280,7 @@ namespace DayCare
             tbl.GetValueMember += new DateFieldTable.GetValueEvent(tbl_GetValueMember);
             tbl.SetDateMember += new DateFieldTable.SetDateEvent(tbl_SetDateMember);
             tbl.GetDateMember += new DateFieldTable.GetDateEvent(tbl_GetDateMember);
-            (tbl["rbALevel2"] as RadioButton).CheckedChanged += new EventHandler(SVisitForm_RB_ALEVEL1_CheckedChanged);
+            (tbl["rbALevel2"] as RadioButton).CheckedChanged += new EventHandler(rbALevel2_CheckedChanged);
 
             ComboBox cob = tbl["cobComments"] as ComboBox;
             cob.ValueMember = "Id";
@@ -561,8 +561,8 @@ namespace DayCare
                 string member = b.Tag as string;
                 if (member.Length > 0)
                 {
-                    uint val = (uint)(svisit_.DFields.ContainsKey(member) ?
-                        svisit_.DFields[member].Value : 0);
+                    uint val = svisit_.DFields.ContainsKey(member) ?
+                        svisit_.DFields[member].Value : 0;
                     // The state goes round 0 to 1 to 2 to 3 and back to 0, for example 3 becomes
                     // 0.
                     val = (val + 1) % 4;
@@ -688,8 +688,8 @@ namespace DayCare
                         else if (member.StartsWith("d"))
                         {
                             Button b = c as Button;
-                            uint val = (uint)(svisit_.DFields.ContainsKey(member) ?
-                                svisit_.DFields[member].Value : 0);
+                            uint val = svisit_.DFields.ContainsKey(member) ?
+                                svisit_.DFields[member].Value : 0;
                             RefreshDButton(b, val);
                         }
                     }
@@ -717,7 +717,7 @@ namespace DayCare
             tbl["tblALevelNeeded"].Parent.Visible = (tbl["rbALevel2"] as RadioButton).Checked;
         }
 
-        private void SVisitForm_RB_ALEVEL1_CheckedChanged(object sender, EventArgs e)
+        private void rbALevel2_CheckedChanged(object sender, EventArgs e)
         {
             RefreshALevelControls();
         }
@@ -786,8 +786,7 @@ namespace DayCare
             TextBox tb = tbl["teComment"] as TextBox;
             // A comment typed without leaving the box would not be stored, so it is taken in here
             // before the form closes.
-            string memOldTextValue = tbl.OldTextValue(tb);
-            if (memOldTextValue != tb.Text)
+            if (tbl.OldTextValue(tb) != tb.Text)
             {
                 tbl.CaptureText(tb);
                 Changed = true;
