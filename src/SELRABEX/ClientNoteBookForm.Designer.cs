@@ -151,7 +151,7 @@ namespace SELRABEX
             this.btnClient.TabIndex = 30;
             this.btnClient.Text = "Select Client:";
             this.btnClient.UseVisualStyleBackColor = true;
-            this.btnClient.Click += new System.EventHandler(this.button3_Click);
+            this.btnClient.Click += new System.EventHandler(this.btnClient_Click);
             // 
             // tableLayoutPanel1
             // 

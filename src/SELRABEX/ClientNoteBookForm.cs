@@ -56,7 +56,7 @@ namespace SELRABEX
         /// Digits removed from both the key and the display text in AddTmpNote, so phrases that
         /// differ only in their numbers collapse into one entry.
         /// </summary>
-        String[] rp = {"0","1","2","3","4","5","6","7","8","9"};
+        String[] digits = {"0","1","2","3","4","5","6","7","8","9"};
 
         /// <summary>
         /// Attendance for the week containing date_. Reset rebuilds it, and it is passed to the
@@ -103,7 +103,7 @@ namespace SELRABEX
             while (working.Contains("  ")) working = working.Replace("  ", " ");
 
             string wnotes = s.Replace("\n", " ").Replace("\r", " ").Trim(new char[] { '.', ',', ' ' });
-            foreach (String digit in rp)
+            foreach (String digit in digits)
             {
                 working = working.Replace(digit, "");
                 wnotes = wnotes.Replace(digit, "");
@@ -133,15 +133,13 @@ namespace SELRABEX
                 {
                     notes_ = new SortedList<string, string>();
                     BaseObject<DBObject>.List_t nl = new BaseObject<DBObject>.List_t();
-                    SortedList<string, string> usednotes = new SortedList<string, string>();
 
-                    bool ok = BaseObject<DBObject>.LoadList(SqlMacros.QueryCommand("select distinct trim(text) as text from client_notes WHERE DATE >= ADDDATE(NOW(),INTERVAL -60 DAY) order by text", DBUtils.OpenConnection, (IDbTransaction)null), nl);
+                    bool ok = BaseObject<DBObject>.LoadList(SqlMacros.QueryCommand("select distinct trim(text) as text from client_notes WHERE DATE >= ADDDATE(NOW(),INTERVAL -60 DAY) order by text", DBUtils.OpenConnection, null), nl);
                     if (ok)
                     {
                         foreach (DBObject o in nl)
                         {
-                            string ntext = o.getString("text");
-                            AddTmpNote(ntext);
+                            AddTmpNote(o.getString("text"));
                         }
                     }
                 }
@@ -332,7 +330,7 @@ namespace SELRABEX
                 string clientdata = DTime.ToMMddyyyy(date_, "/") + "\n" + c.FullName + "\n" + c.getString("Phone1") + ", " + c.getString("Phone2");
                 clientdata = clientdata.Trim(new char[] { ' ', ',' });
                 gv[cClient.Index, clientstart].Value = clientdata;
-                gv.Rows[clientstart].Tag = c as Client;
+                gv.Rows[clientstart].Tag = c;
                 // Only the client cell of the first row is tinted. Rows added later get the tint
                 // through DefaultCellStyle.
                 gv[cClient.Index, clientstart].Style.BackColor = altcolor ? Color.White : Color.AliceBlue;
@@ -352,7 +350,7 @@ namespace SELRABEX
                                 gv.Rows[vrow].DefaultCellStyle.BackColor = altcolor ? Color.White : Color.AliceBlue;
                                 // Every row in the block carries the client in its Tag, which
                                 // EditNote uses when a row has no note object.
-                                gv.Rows[vrow].Tag = c as Client;
+                                gv.Rows[vrow].Tag = c;
                             }
                             gv[cVisit.Index, vrow].Tag = pssv;
 
@@ -367,7 +365,7 @@ namespace SELRABEX
                             {
                                 vrow = gv.Rows.Add();
                                 gv.Rows[vrow].DefaultCellStyle.BackColor = altcolor ? Color.White : Color.AliceBlue;
-                                gv.Rows[vrow].Tag = c as Client;
+                                gv.Rows[vrow].Tag = c;
                             }
                             gv[cVisit.Index, vrow].Tag = rnv;
 
@@ -396,7 +394,7 @@ namespace SELRABEX
                     {
                         noterow = gv.Rows.Add();
                         gv.Rows[noterow].DefaultCellStyle.BackColor = altcolor ? Color.White : Color.AliceBlue;
-                        gv.Rows[noterow].Tag = c as Client;
+                        gv.Rows[noterow].Tag = c;
                     }
                     gv[cNote.Index, noterow].Value = cn.Text;
                     gv[cNote.Index, noterow].Tag = cn;
@@ -594,7 +592,7 @@ namespace SELRABEX
         /// Opens the client list in select mode. On OK, the chosen id becomes client_ and the grid
         /// is rebuilt for that client.
         /// </summary>
-        private void button3_Click(object sender, EventArgs e)
+        private void btnClient_Click(object sender, EventArgs e)
         {
             ClientsForm f = new ClientsForm();
             f.SelectMode = true;

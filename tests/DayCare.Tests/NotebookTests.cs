@@ -78,7 +78,7 @@ public class NotebookTests
             Assert.Equal(new[] { "PCS:12:00 PM - 1:00 PM\nPlanned\nRuiz, Rita\n555-0201" }, Column(gv, "cVisit"));
             // the client chosen in the client list
             Answer<UI.ClientsForm>(d => { Field<ListView>(d, "list").Items[0].Selected = true; Call(d, "choose"); });
-            Call(f, "button3_Click", null, EventArgs.Empty);
+            Call(f, "btnClient_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "03/07/2016\nAdams, Ann\n555-0101", "" }, Column(gv, "cClient"));
             Answer<Utils.Dialog.AskDate>(d => d.Date = new DTime(new DateTime(2016, 3, 8)));
             Call(f, "btnFrom_Click", null, EventArgs.Empty);
