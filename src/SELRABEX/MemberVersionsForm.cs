@@ -138,8 +138,8 @@ namespace SELRABEX
             string code = cc[2];
             // The row Tag holds the Client set in RefreshClients, and that client's Id keys the
             // record.
-            Client manager = gvTable.Rows[row].Tag as Client;
-            MemberVersionRecordForm frm = new MemberVersionRecordForm(manager.Id, year, code);
+            Client client = gvTable.Rows[row].Tag as Client;
+            MemberVersionRecordForm frm = new MemberVersionRecordForm(client.Id, year, code);
             frm.Location = cell.ContentBounds.Location;
             DialogResult rc = frm.ShowDialog();
             // OK saves the dialog's record. Only if the save succeeds is the cell updated, in the
