@@ -229,7 +229,7 @@ namespace SELRABEX
                     {
                         for (int i = 0; i < pairs.Length; i += 2) record[pairs[i] as string] = pairs[i + 1];
                     }
-                    DocNativeForm frm = new DocNativeForm(fields, pfs, pms, record, (CMN.Record)null);
+                    DocNativeForm frm = new DocNativeForm(fields, pfs, pms, record, null);
                     frm.ContextFactory = null;
                     if (frm.ShowDialog() == DialogResult.OK)
                     {
@@ -296,7 +296,7 @@ namespace SELRABEX
             }
             lstFreeVisits.Items.Clear();
             SELRABEXVisit.List_t visits = new SELRABEXVisit.List_t();
-            bool rc = SELRABEXVisit.CancelledWithoutLetter(DBUtils.OpenConnection, let_.ClientId, visits);
+            SELRABEXVisit.CancelledWithoutLetter(DBUtils.OpenConnection, let_.ClientId, visits);
             foreach (SELRABEXVisit v in visits)
             {
                 Letter.Context ctx = new Letter.Context(v);

@@ -100,7 +100,7 @@ namespace SELRABEX
             clist.AddRange(Client.AllClients());
             // Records are loaded before RefreshClients, which reads them through
             // MemberVersion.Get.
-            bool rc = MemberVersion.Load(DBUtils.OpenConnection);
+            MemberVersion.Load(DBUtils.OpenConnection);
             gvTable.Columns.Clear();
             gvTable.Rows.Clear();
             DataGridViewColumn col = new DataGridViewTextBoxColumn();

@@ -46,7 +46,7 @@ namespace SELRABEX
 
       List<RegDoc.Searcher.Checker> checkers = new List<RegDoc.Searcher.Checker>();
       checkers.Add(new AppendixFExpired());
-      checkers.Add(new CarePathExpired() as RegDoc.Searcher.Checker);
+      checkers.Add(new CarePathExpired());
       checkers.Add(new MemberVersionExpired());
       return checkers.ToArray();
     }
@@ -56,7 +56,6 @@ namespace SELRABEX
     /// </summary>
     public static RegDoc.DocType[] Packages(uint client, RegDoc.DocType.SubGroup subgroup)
     {
-      Client cl = Client.Get(client);
       RegDoc.DocType.List_t ret = new RegDoc.DocType.List_t();
       foreach (var d in RegDoc.DocType.Packages(subgroup))
       {

@@ -188,7 +188,7 @@ namespace UI
                     // The pharmacy cache is reloaded only when the new id is not already in it.
                     // This must happen before FillMembers so the refreshed field can resolve the
                     // chosen pharmacy.
-                    if (global::PharmacyOld.Find((uint)pharmacy.Id) == null)
+                    if (global::PharmacyOld.Find(pharmacy.Id) == null)
                         global::PharmacyOld.LoadPharmacys();
                     tbl.FillMembers("Pharmacy");
                 }
