@@ -113,7 +113,7 @@ namespace UI
 
             tbl["btnCopyFromLegalAddress"].Click += new EventHandler(CopyFromLegalAddress);
 
-            tbl["btnRegistration"].Click += new EventHandler(ClientForm_Click);
+            tbl["btnRegistration"].Click += new EventHandler(Registration_Click);
             tbl["btnOutPackage"].Click += new EventHandler(OutPackage_Click);
             tbl["btnProgressNote"].Click += new EventHandler(ProgressNote_Click);
 
@@ -200,7 +200,7 @@ namespace UI
             }
         }
 
-        void ClientForm_Click(object sender, EventArgs e)
+        void Registration_Click(object sender, EventArgs e)
         {
             RegDoc.RegDocsListForm f = new RegDoc.RegDocsListForm(client.Id, client.FullName, RegDocLocal.Packages(client.Id, RegDoc.DocType.SubGroup.Registration), RegDoc.DocType.SubGroup.Registration);
             f.ShowDialog();

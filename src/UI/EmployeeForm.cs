@@ -1,7 +1,7 @@
 /*
  * Edits one employee through a control table built from an XML layout. DateFieldTable asks this
  * form for each member's value through events and reports edits back; the form writes them to the
- * database and clears e.Cancel only when a save succeeds. The employee is looked up from emp on
+ * database and clears e.Cancel only when a save succeeds. The employee is looked up from employeeId on
  * every access, so LoadEmployee switches the whole form by changing that id and refilling.
  * AddEmployee builds the ordered list behind the prior and next buttons. blockSignals suppresses
  * saving while events are wired and while the table fills.
@@ -30,13 +30,13 @@ public class EmployeeForm : Form {
   /// <summary>
   /// Stays 0 until LoadEmployee. The employee property calls Employee.Get with it on every use.
   /// </summary>
-  uint emp = 0;
+  uint employeeId = 0;
   
   TableLayoutFormat tableFormat = null;
   DateFieldTable tbl = new DateFieldTable();
 
   Employee employee {
-    get { return Employee.Get( emp ); }
+    get { return Employee.Get( employeeId ); }
   }
 
   List<uint> employees_ = new List<uint>();
@@ -81,7 +81,7 @@ public class EmployeeForm : Form {
   /// <param name="id">personal id of employee</param>
   public bool LoadEmployee( uint id ) {
     if( ok ) {
-      emp = id;
+      employeeId = id;
       return Fill();
     }
     return false;

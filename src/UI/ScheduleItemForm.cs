@@ -15,7 +15,7 @@ namespace UI
     {
         private Client client_;
         private DataGridView lines = new DataGridView { Width = 470, Height = 260, AllowUserToAddRows = true, RowHeadersWidth = 24 };
-        private DataGridViewComboBoxColumn mlt = new DataGridViewComboBoxColumn { HeaderText = "Limit", Width = 90 };
+        private DataGridViewComboBoxColumn monthLimit = new DataGridViewComboBoxColumn { HeaderText = "Limit", Width = 90 };
 
         public ScheduleItemForm(Client client)
             : base("Schedule: " + client.FullName)
@@ -28,8 +28,8 @@ namespace UI
             lines.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Units", Width = 45 });
             lines.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Start", Width = 70 });
             foreach (Client.Schedule.Line.MonthLimitType t in Enum.GetValues(typeof(Client.Schedule.Line.MonthLimitType)))
-                mlt.Items.Add(Client.Schedule.Line.MonthLimit(t).Name);
-            lines.Columns.Add(mlt);
+                monthLimit.Items.Add(Client.Schedule.Line.MonthLimit(t).Name);
+            lines.Columns.Add(monthLimit);
             Add("Lines", lines);
         }
 
@@ -97,7 +97,7 @@ namespace UI
                     }
                     start = start.Add(t.TimeOfDay);
                 }
-                int limit = Math.Max(0, mlt.Items.IndexOf(r.Cells[10].Value));
+                int limit = Math.Max(0, monthLimit.Items.IndexOf(r.Cells[10].Value));
                 s.Lines.Add(new Client.Schedule.Line(plan, units, Convert.ToString(r.Cells[0].Value).Trim(), start, s, (Client.Schedule.Line.MonthLimitType)limit));
             }
             return s;
