@@ -79,8 +79,7 @@ namespace SELRABEX
              // The name may contain subfolders, so the file's own directory is created; this call
              // does nothing when the directory already exists.
              Directory.CreateDirectory(fi.DirectoryName);
-             string content = lines[i + 1];
-             File.WriteAllText(fileName, content);
+             File.WriteAllText(fileName, lines[i + 1]);
           }
           return rc;
        }
@@ -120,8 +119,7 @@ namespace SELRABEX
              if (reader.Name == "code")
              {
                 ICDCode c = new ICDCode();
-                bool Ok = Decode(reader.ReadString(), c.DbValues);
-                if (!Ok)
+                if (!Decode(reader.ReadString(), c.DbValues))
                    return false;
                 // Codes are keyed by their code value, so a duplicate code overwrites the earlier
                 // entry.
@@ -147,8 +145,7 @@ namespace SELRABEX
              {
                 Billing.MedicaidProvider p = new Billing.MedicaidProvider();
                 p.Id = Convert.ToUInt32(reader.GetAttribute("id"));
-                bool Ok = Decode(reader.ReadString(), p.DbValues);
-                if (!Ok)
+                if (!Decode(reader.ReadString(), p.DbValues))
                    return false;
                 list.Add(p);
              }
@@ -408,14 +405,13 @@ namespace SELRABEX
 
             public bool Load(DirectoryInfo dateFolder, ref string err)
             {
-                DirectoryInfo folder = dateFolder;
                 try
                 {
                     bool rc = true;
 
                     // The schedule file must be named schedule.db in the date folder. If it is
                     // missing, the method returns false and leaves err unchanged.
-                    string file = folder.FullName + "\\schedule.db";
+                    string file = dateFolder.FullName + "\\schedule.db";
                     if (!File.Exists(file))
                         return false;
                     string sch = File.ReadAllText(file);
