@@ -542,14 +542,14 @@ public class Client : Sql.IdObject<Client>
 		{
 			set(member, newValue);
 			
-			return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, 2, member+"<=>"+SqlMacros.SqlValue(newValue), 0);
+			return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)History.Types.Client, member+"<=>"+SqlMacros.SqlValue(newValue), 0);
 		}
 		return false;
 	}
 	//----------------------------------------------------
 	public override uint GetHistoryType()
 	{
-		return 2;
+		return (uint)History.Types.Client;
 	}
 	//----------------------------------------------------
 	public CaseManager CaseManager
@@ -605,7 +605,7 @@ public class Client : Sql.IdObject<Client>
 					// The id is set before the history record is written, so the client keeps its
 					// new id even if the history write fails.
 					id_ = (uint)id;
-					return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, 2
+					return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)History.Types.Client
 					                                       , string.Format("firstName<=>{0}<;>lastName<=>{1}", 
 					                             SqlMacros.SqlValue(FirstName),
 					                             SqlMacros.SqlValue(LastName)),
@@ -1344,7 +1344,7 @@ public class Client : Sql.IdObject<Client>
 		//----------------------
 		public override uint GetHistoryType()
 		{
-			return 10;
+			return (uint)History.Types.MedProfile;
 		}
 		//----------------------
 		public override int GetHistoryRefValue()
@@ -1496,7 +1496,7 @@ public class Client : Sql.IdObject<Client>
 		//------------
 		public override uint GetHistoryType()
 		{
-			return 12;
+			return (uint)History.Types.Program;
 		}
 		//------------
 		public override int GetHistoryRefValue()
@@ -1616,7 +1616,7 @@ public class Client : Sql.IdObject<Client>
 		//----------------------
 		public override uint GetHistoryType()
 		{
-			return 13;
+			return (uint)History.Types.Enroll;
 		}
 		//----------------------
 		public override int GetHistoryRefValue()
@@ -1726,7 +1726,7 @@ public class Client : Sql.IdObject<Client>
 		//-------------- History Type
 		public override uint GetHistoryType()
 		{
-			return 17;
+			return (uint)History.Types.Diagnosis;
 		}
 		//-------------- History Type
 		public override int GetHistoryRefValue()
@@ -1912,7 +1912,7 @@ public class Client : Sql.IdObject<Client>
 		//---------------
 		public override uint GetHistoryType()
 		{
-			return 14;
+			return (uint)History.Types.CCP;
 		}
 		//----------------------
 		public override int GetHistoryRefValue()
@@ -2206,7 +2206,7 @@ public class Client : Sql.IdObject<Client>
 		//---------------
 		public override uint GetHistoryType()
 		{
-			return 15;
+			return (uint)History.Types.Schedule;
 		}
 		//-------
 		public override int GetHistoryRefValue()
@@ -2519,7 +2519,7 @@ public class Client : Sql.IdObject<Client>
 			//----------------
 			public override uint GetHistoryType()
 			{
-				return 16;
+				return (uint)History.Types.ScheduleLine;
 			}
 			
 			//-----------------------------

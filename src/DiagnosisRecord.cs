@@ -6,7 +6,7 @@ public class DiagnosisRecord : IdObject<DiagnosisRecord>
 {
     public override uint GetHistoryType()
     {
-        return 18;
+        return (uint)History.Types.DiagnosisRecord;
     }
     /// <summary>
     /// Owner 0 is treated as nothing to delete and reports success. Zero deleted rows also count as

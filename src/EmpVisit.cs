@@ -16,7 +16,7 @@ using Sql;
 public class EmpVisit : IdObject<EmpVisit>, IVisit
 {
 	public override uint GetHistoryType()
-	{ return 6; }
+	{ return (uint)History.Types.EMPVisit; }
 	public DateTime GetDate()
 	{
 		return Date;

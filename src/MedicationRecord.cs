@@ -38,7 +38,7 @@ public class MedicationRecord : IdObject<MedicationRecord>
     }
     public override uint GetHistoryType()
     {
-        return 11;
+        return (uint)History.Types.MedProfileRecord;
     }
     /// <summary>
     /// Owner 0 is treated as nothing to delete and reports success. Zero deleted rows also count as

@@ -16,7 +16,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
     public CMN.DBItem<RegDoc.SecuredDocRecord>.List_t Docs { get { return docs_; } }
 
     //
-    public override uint GetHistoryType() { return 5; }
+    public override uint GetHistoryType() { return (uint)History.Types.RNVisit; }
 
     //
     public string Description

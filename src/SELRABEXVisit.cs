@@ -195,7 +195,7 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
 
     public override uint GetHistoryType()
     {
-        return 4;
+        return (uint)History.Types.SELRABEXVisit;
     }
 
     public List<string> Texts(bool byclient)
