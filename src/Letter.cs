@@ -34,19 +34,19 @@ public class Letter : IdObject<Letter>
 
     public struct Info
     {
-       public DTime dd1;
-       public DTime dd2;
-       public DTime dd3;
-       public string t1;
-       public string t2;
-       public string t3;
+       public DTime ChangeDate;
+       public DTime DischargeDate;
+       public DTime Date;
+       public string Remark;
+       public string DischargeText;
+       public string Comment;
        public string Name;                
     }
     /// <summary>
     /// Flattens the body into the fields of Info, so the same slots carry different columns per
-    /// type. For MIF, t1 is c_text and t3 is the comment; for CCNF, t1 is the comment and t3 is
-    /// empty. dd3 is the letter date for both types, and the other fields keep their defaults when
-    /// no body is attached.
+    /// type. For MIF, Remark is c_text and Comment is the comment; for CCNF, Remark is the comment
+    /// and Comment is empty. Date is the letter date for both types, and the other fields keep their
+    /// defaults when no body is attached.
     /// </summary>
     public Info GetInfo
     {
@@ -58,27 +58,27 @@ public class Letter : IdObject<Letter>
             {
                 case Types.MIF:
                     ret.Name="MIF";
-                    ret.dd3 = new DTime(Date);
+                    ret.Date = new DTime(Date);
                     if (mif_ != null)
                     {
-                        ret.dd1 = mif_.getDate("c_date");
-                        ret.dd2 = mif_.getDate("d_date");
-                        ret.t1 = mif_.getString("c_text");
-                        ret.t2 = mif_.getString("d_text");
-                        ret.t3 = mif_.getString("comment");
+                        ret.ChangeDate = mif_.getDate("c_date");
+                        ret.DischargeDate = mif_.getDate("d_date");
+                        ret.Remark = mif_.getString("c_text");
+                        ret.DischargeText = mif_.getString("d_text");
+                        ret.Comment = mif_.getString("comment");
                     }
                     break;
                 case Types.CCNF:
                     ret.Name = "CCNF";
-                    ret.t1 = "";
-                    ret.dd3 = new DTime(Date);
+                    ret.Remark = "";
+                    ret.Date = new DTime(Date);
                     if (ccnf_ != null)
                     {
-                        ret.dd1 = ccnf_.getDate("c_date");
-                        ret.dd2 = ccnf_.getDate("d_date");
-                        ret.t1 = ccnf_.getString("comment");
-                        ret.t2 = ccnf_.getString("d_text");
-                        ret.t3 = "";
+                        ret.ChangeDate = ccnf_.getDate("c_date");
+                        ret.DischargeDate = ccnf_.getDate("d_date");
+                        ret.Remark = ccnf_.getString("comment");
+                        ret.DischargeText = ccnf_.getString("d_text");
+                        ret.Comment = "";
                     }
                     break;
             }

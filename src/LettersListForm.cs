@@ -39,7 +39,7 @@ public class LettersListForm : Form
         foreach (Letter l in letters)
         {
             Letter.Info i = l.GetInfo;
-            list_.Items.Add(new ListViewItem(new string[] { DTime.ToMMddyyyy(i.dd3, "/"), i.Name, DTime.ToMMddyyyy(i.dd1, "/"), DTime.ToMMddyyyy(i.dd2, "/"), i.t1, i.t2 }) { Tag = l });
+            list_.Items.Add(new ListViewItem(new string[] { DTime.ToMMddyyyy(i.Date, "/"), i.Name, DTime.ToMMddyyyy(i.ChangeDate, "/"), DTime.ToMMddyyyy(i.DischargeDate, "/"), i.Remark, i.DischargeText }) { Tag = l });
         }
     }
 

@@ -36,7 +36,7 @@ insert into comments(type,name) values (1,'Refused. '),(2,'Assessed');
         Letter.List_t list = new Letter.List_t();
         Assert.True(Letter.Load(conn, 1, list));
         Letter back = list.Single();
-        Assert.Equal("Refused. ", back.GetInfo.t1);
+        Assert.Equal("Refused. ", back.GetInfo.Remark);
         Assert.Equal("AF", back.CCNF.getString("c_checks"));
         Assert.Equal(new DateTime(2026, 12, 18), back.Date);
         Assert.Equal("selrabex1", back.ContextList.Single().UID);
