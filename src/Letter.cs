@@ -54,7 +54,7 @@ public class Letter : IdObject<Letter>
         {
             Info ret;
             ret = new Info();
-            switch ((Types)Type)
+            switch (Type)
             {
                 case Types.MIF:
                     ret.Name="MIF";
@@ -129,13 +129,13 @@ public class Letter : IdObject<Letter>
 
         if (ok)
         {
-            if ((Types)Type == Types.MIF)
+            if (Type == Types.MIF)
             {
                 mif_.set("letter", Id);
                 ok = mif_.DBSave(conn, tran, ref err);
             }
             else
-                if ((Types)Type == Types.CCNF)
+                if (Type == Types.CCNF)
                 {
                     ccnf_.set("letter", Id);
                     ok = ccnf_.DBSave(conn, tran, ref err);

@@ -112,7 +112,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
             // The first text is always kept as a fallback. After that the last text that fits the
             // width wins, and Texts orders them from short to long, so the longest fitting one is
             // shown.
-            if ((i == 0) || ((float)sz.Width <= width)) txt = txts[i];
+            if ((i == 0) || (sz.Width <= width)) txt = txts[i];
         }
         return txt;
     }
@@ -414,7 +414,7 @@ public class RNVisit : Sql.IdObject<RNVisit>, IVisit
                     for (int i = 0; i < cls[c].Count; ++i)
                     {
                         RNPlanInfo p = new RNPlanInfo();
-                        p.Visit = (RNVisit)cls[c][i];
+                        p.Visit = cls[c][i];
                         // The unit count is taken as of each visit's own date, so visits of one
                         // client can get different intervals.
                         p.UnitsPerWeek = cl.UnitsPerWeek(p.Visit.Date);

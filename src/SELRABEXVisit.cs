@@ -600,8 +600,8 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
             Client c = Client.Get(ClientId);
             Employee e = Employee.Get(EmployeeId);
             return string.Format("PCS VISIT [{1}]->[{0}]",
-                (object)c == null ? "" : c.FullName,
-                (object)e == null ? "" : e.FullName
+                c == null ? "" : c.FullName,
+                e == null ? "" : e.FullName
             );
         }
     }

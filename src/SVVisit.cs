@@ -507,7 +507,7 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
 
     public uint DValue(string key)
     {
-        return (uint)(dfields_.ContainsKey(key) ? dfields_[key].Value : 0);
+        return dfields_.ContainsKey(key) ? dfields_[key].Value : 0;
     }
 
     public bool BValue(string key)
