@@ -8,10 +8,10 @@ using Sql;
 
 public class ProgressNote : IdObject<ProgressNote>
 {
-    public static string[] group1 = { "f_health", "f_behavior", "f_social", "f_nutrition", "f_other" };
-    public static string[] titles1 = { "Health", "Behavior", "Social", "Nutrition", "Other" };
-    public static string[] group2 = { "v_center", "v_home", "v_phone" };
-    public static string[] titles2 = { "Center", "Home", "Phone" };
+    public static string[] FocusMembers = { "f_health", "f_behavior", "f_social", "f_nutrition", "f_other" };
+    public static string[] FocusTitles = { "Health", "Behavior", "Social", "Nutrition", "Other" };
+    public static string[] VisitTypeMembers = { "v_center", "v_home", "v_phone" };
+    public static string[] VisitTypeTitles = { "Center", "Home", "Phone" };
 
     protected override string DBTable()
     {
@@ -25,8 +25,8 @@ public class ProgressNote : IdObject<ProgressNote>
         set("client", client);
         set("date", new DTime(date));
         set("note", "");
-        foreach (string m in group1) set(m, 0);
-        foreach (string m in group2) set(m, 0);
+        foreach (string m in FocusMembers) set(m, 0);
+        foreach (string m in VisitTypeMembers) set(m, 0);
     }
 
     public uint ClientId { get { return getUInt("client"); } }

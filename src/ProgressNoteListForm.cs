@@ -36,7 +36,7 @@ public class ProgressNoteListForm : Form
         list_.Items.Clear();
         foreach (ProgressNote n in notes)
         {
-            string focus = string.Join(", ", ProgressNote.group1.Select((m, i) => n.getBool(m) ? ProgressNote.titles1[i] : null).Where(t => t != null).ToArray());
+            string focus = string.Join(", ", ProgressNote.FocusMembers.Select((m, i) => n.getBool(m) ? ProgressNote.FocusTitles[i] : null).Where(t => t != null).ToArray());
             list_.Items.Add(new ListViewItem(new string[] { DTime.ToMMddyyyy(n.Date, "/"), focus, n.Note.Replace("\r", " ").Replace("\n", " ") }) { Tag = n });
         }
     }
@@ -93,11 +93,11 @@ public class ProgressNoteListForm : Form
             top.Controls.Add(new Label { Text = "Date (MM/dd/yyyy):", AutoSize = true });
             date_.Text = DTime.ToMMddyyyy(note.Date, "/");
             top.Controls.Add(date_);
-            FlowLayoutPanel g1 = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            FlowLayoutPanel g2 = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            g2.Controls.Add(new Label { Text = "Visit type:", AutoSize = true });
-            for (int i = 0; i < ProgressNote.group1.Length; i++) g1.Controls.Add(check(ProgressNote.group1[i], ProgressNote.titles1[i]));
-            for (int i = 0; i < ProgressNote.group2.Length; i++) g2.Controls.Add(check(ProgressNote.group2[i], ProgressNote.titles2[i]));
+            FlowLayoutPanel focusPanel = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
+            FlowLayoutPanel visitTypePanel = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
+            visitTypePanel.Controls.Add(new Label { Text = "Visit type:", AutoSize = true });
+            for (int i = 0; i < ProgressNote.FocusMembers.Length; i++) focusPanel.Controls.Add(check(ProgressNote.FocusMembers[i], ProgressNote.FocusTitles[i]));
+            for (int i = 0; i < ProgressNote.VisitTypeMembers.Length; i++) visitTypePanel.Controls.Add(check(ProgressNote.VisitTypeMembers[i], ProgressNote.VisitTypeTitles[i]));
             text_.Text = note.Note;
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, FlowDirection = FlowDirection.RightToLeft };
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
@@ -106,8 +106,8 @@ public class ProgressNoteListForm : Form
             buttons.Controls.Add(cancel);
             buttons.Controls.Add(ok);
             Controls.Add(text_);
-            Controls.Add(g2);
-            Controls.Add(g1);
+            Controls.Add(visitTypePanel);
+            Controls.Add(focusPanel);
             Controls.Add(top);
             Controls.Add(buttons);
             CancelButton = cancel;

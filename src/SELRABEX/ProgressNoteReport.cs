@@ -36,14 +36,15 @@ namespace SELRABEX
          Table type = table.AddTable(2, 0);
          type.RowSpan = 2;
 
-         // group1 and titles1 are read with the same index, so titles1 must have at least as many
-         // entries as group1. The same holds for group2 and titles2.
-         for (int i = 0; i < ProgressNote.group1.Length; i++)
-            focus.Append(note_.getBool(ProgressNote.group1[i]), ProgressNote.titles1[i]);
+         // FocusMembers and FocusTitles are read with the same index, so FocusTitles must have at
+         // least as many entries as FocusMembers. The same holds for VisitTypeMembers and
+         // VisitTypeTitles.
+         for (int i = 0; i < ProgressNote.FocusMembers.Length; i++)
+            focus.Append(note_.getBool(ProgressNote.FocusMembers[i]), ProgressNote.FocusTitles[i]);
 
          type.Append("VISIT TYPE:", 2);
-         for (int i = 0; i < ProgressNote.group2.Length; i++)
-            type.Append(note_.getBool(ProgressNote.group2[i]), ProgressNote.titles2[i]);
+         for (int i = 0; i < ProgressNote.VisitTypeMembers.Length; i++)
+            type.Append(note_.getBool(ProgressNote.VisitTypeMembers[i]), ProgressNote.VisitTypeTitles[i]);
 
          focus.ColumnsAutosize();
          type.ColumnsAutosize();
