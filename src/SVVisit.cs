@@ -27,22 +27,22 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
             "vital1","vital2","vital3","vital4","vital5","vital6","vital7",
             "comments", "signature", "signDate"
         };
-        foreach (string kay in items)
-            if (data.ContainsKey(kay))
+        foreach (string key in items)
+            if (data.ContainsKey(key))
             {
-                string value = data[kay] == null ? null : data[kay].ToString();
+                string value = data[key] == null ? null : data[key].ToString();
                 // Vital values are cut to 10 characters, so "120/80 mmHg sitting" is stored as
                 // "120/80 mmH".
-                if (kay.StartsWith("vital") && value != null && value.Length > 10)
+                if (key.StartsWith("vital") && value != null && value.Length > 10)
                     value = value.Substring(0, 10);
-                set(kay, value);
+                set(key, value);
             }
         // These values come in as strings or numbers and are converted to unsigned numbers, so "3"
         // is stored as 3. A null value gives 0.
         string[] uintItems = new string[]{"general", "activityLevel", "assistanceNeeded"};
-        foreach (string kay in uintItems)
-            if (data.ContainsKey(kay))
-                set(kay, Convert.ToUInt32(data[kay]));
+        foreach (string key in uintItems)
+            if (data.ContainsKey(key))
+                set(key, Convert.ToUInt32(data[key]));
         string datePCP = "datePCP";
         if (data.ContainsKey(datePCP))
         {
@@ -51,18 +51,18 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
         }
         // Keys already handled above are skipped so they are not stored a second time as checklist
         // answers.
-        foreach(string kay in data.Keys)
+        foreach(string key in data.Keys)
         {
-            if (items.Contains(kay))
+            if (items.Contains(key))
                 continue;
-            if (uintItems.Contains(kay))
+            if (uintItems.Contains(key))
                 continue;
-            if (datePCP == kay)
+            if (datePCP == key)
                 continue;
-            if (kay.StartsWith("b") || kay.StartsWith("d"))
-                SetDField(kay, Convert.ToUInt32(data[kay]));
-            if (kay.StartsWith("s"))
-                SetSField(kay, data[kay] as string);
+            if (key.StartsWith("b") || key.StartsWith("d"))
+                SetDField(key, Convert.ToUInt32(data[key]));
+            if (key.StartsWith("s"))
+                SetSField(key, data[key] as string);
         }
     }
     /// <summary>
@@ -77,11 +77,11 @@ public class SVVisit : CMN.DBItem<SVVisit>, Profile.IDateUniqueItem, Profile.IDa
         fields.AddRange(DFields.Select<KeyValuePair<string, SVVisit.DField>, string>(field => FieldToJSON("_" + field.Key, field.Value.Value.ToString())));
         fields.AddRange(SFields.Select<KeyValuePair<string, SVVisit.SField>, string>(field => FieldToJSON("_" + field.Key, field.Value.Value)));
         string[] items = new string[]{"vital1","vital2","vital3","vital4","vital5","vital6","vital7","comments"};
-        foreach (string kay in items)
-            fields.Add(FieldToJSON(kay, getString(kay)));
+        foreach (string key in items)
+            fields.Add(FieldToJSON(key, getString(key)));
         items = new string[]{"general", "activityLevel", "assistanceNeeded"};
-        foreach (string kay in items)
-            fields.Add(FieldToJSON(kay, getUInt(kay).ToString()));
+        foreach (string key in items)
+            fields.Add(FieldToJSON(key, getUInt(key).ToString()));
         fields.Add(FieldToJSON("datePCP", DTime.ToMMddyyyy(getDate("datePCP"), "/")));
         fields.Add(FieldToJSON("nurse", Nurse.FindName(NurseId)));
         json += string.Join(",", fields);
