@@ -1548,7 +1548,7 @@ public class Client : Sql.IdObject<Client>
 			return providers.ContainsKey(program) ? providers[program] : "";
 		}
 		//------------------
-		public static string ServideProviderId(DateTime date, Client client)
+		public static string ServiceProviderId(DateTime date, Client client)
 		{
 			string s = "";
 			uint prog = client.Program(date);

@@ -23,8 +23,8 @@ public class ClientFilter
             NameLetter = objdb.getString("name");
             // Program ids are stored as one string split on commas and spaces, so "1, 2,3" gives
             // 1, 2 and 3; a non-numeric or negative entry makes Convert.ToUInt32 throw.
-            var programss = objdb.getString("program").Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var s in programss)
+            var programs = objdb.getString("program").Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var s in programs)
             {
                 Programs.Add(Convert.ToUInt32(s));
             }

@@ -27,7 +27,7 @@ public class WeekAttendance
     public EmpVisit.PersonDict_t EMP = new EmpVisit.PersonDict_t();
 
     public SELRABEXVisit.PersonDict_t SELRABEXDict { get { return SELRABEX; } }
-    public RNVisit.PersonDict_t RNDIct { get { return RN; } }
+    public RNVisit.PersonDict_t RNDict { get { return RN; } }
 
     /// <summary>
     /// The employees active at some time in the week, in name order.

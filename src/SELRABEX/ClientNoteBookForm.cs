@@ -279,7 +279,7 @@ namespace SELRABEX
                         visit_dict[v.GetDate()][v.ClientId] = new List<IVisit>();
                     visit_dict[v.GetDate()][v.ClientId].Add(v);
                  }
-                foreach (RNVisit v in week_.RNDIct.ClientVisits)
+                foreach (RNVisit v in week_.RNDict.ClientVisits)
                 {
                     if (v.Date != date_) continue;
                     if (client_ == null)

@@ -55,7 +55,7 @@ insert into client_notes(id,client,date,text) values (1,1,'2016-03-07','Ate well
         Assert.Equal(new DateTime(2016, 3, 12), week.DateTo);
         Assert.Same(week.SELRABEX, week.SELRABEXDict);
         Assert.Equal(new uint[] { 1, 2 }, week.SELRABEX.Get(1, new DateTime(2016, 3, 7), false).Select(v => v.Id).OrderBy(i => i));
-        Assert.Equal(2u, week.RNDIct.Get(1, new DateTime(2016, 3, 7), true)[0].EmployeeId);
+        Assert.Equal(2u, week.RNDict.Get(1, new DateTime(2016, 3, 7), true)[0].EmployeeId);
         Assert.Equal(new[] { "Nash, Nell", "Ruiz, Rita" }, week.Employees.Select(e => e.FullName));
         week.EmployeeId = 1;
         Assert.Equal(TimeSpan.FromHours(8), week.Times[0][0]);

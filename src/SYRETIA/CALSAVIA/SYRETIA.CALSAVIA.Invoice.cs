@@ -260,7 +260,7 @@ namespace SYRETIA.CALSAVIA
         }
 
         public string ServiceProviderId {
-            get { return Client.ProgramItem.ServideProviderId (date_, GetClient); }
+            get { return Client.ProgramItem.ServiceProviderId (date_, GetClient); }
         }
 
         private uint client_ = 0;
