@@ -19,20 +19,20 @@ public class MedicationRecord : IdObject<MedicationRecord>
         Medications.Clear();
         DrugDose.Clear();
         Frequency.Clear();
-        var l1 = new DBItem<DBRecord.Item>.List_t();
-        var l3 = new DBItem<DBRecord.Item>.List_t();
-        var l5 = new DBItem<DBRecord.Item>.List_t();
-        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from medication where not name is null and not name='' order by name", Adapt.Open), l1))
+        var medicationRows = new DBItem<DBRecord.Item>.List_t();
+        var doseRows = new DBItem<DBRecord.Item>.List_t();
+        var frequencyRows = new DBItem<DBRecord.Item>.List_t();
+        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from medication where not name is null and not name='' order by name", Adapt.Open), medicationRows))
             return false;
-        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from drugdose where not name is null and not name='' order by name", Adapt.Open), l3))
+        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from drugdose where not name is null and not name='' order by name", Adapt.Open), doseRows))
             return false;
-        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from frequency where not name is null and not name='' order by name", Adapt.Open), l5))
+        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from frequency where not name is null and not name='' order by name", Adapt.Open), frequencyRows))
             return false;
-        foreach (var n in l1)
+        foreach (var n in medicationRows)
             Medications.Add(n.getString("name"));
-        foreach (var n in l3)
+        foreach (var n in doseRows)
             DrugDose.Add(n.getString("name"));
-        foreach (var n in l5)
+        foreach (var n in frequencyRows)
             Frequency.Add(n.getString("name"));
         return true;
     }
