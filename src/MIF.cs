@@ -33,7 +33,7 @@ public class MIF : IdObject<MIF>
 
     /// <summary>
     /// Copies the member name as "Last, First", the Medicaid number and the case manager name (null
-    /// when there is none) from the client. Direction 1 equals WayDir.FromProvider, and c_checks
+    /// when there is none) from the client. The direction is FromProvider, and c_checks
     /// starts empty.
     /// </summary>
     public MIF(Client c, DateTime date, Types type) 
@@ -45,7 +45,7 @@ public class MIF : IdObject<MIF>
         set("cmname", c.CaseManager == null ? null : c.CaseManager.getString("Name"));
         set("type", (uint)type);
         set("serviceType",6);
-        set("direction", 1);
+        set("direction", (int)WayDir.FromProvider);
         set("resp", 1);
         set("c_checks", "");
         set("provider", Company.SELRABEXName);
