@@ -176,7 +176,7 @@ using Common;
                 // yet on the first date but there is one by the second. For example, someone whose
                 // first enrollment falls inside the window is included even if that record is a
                 // discharge.
-                if ((item != null && item.State == 1) || (item1 != null && item1.State == 1) || (item == null && item1 != null))
+                if ((item != null && item.State == (uint)CMN.Enrollment.Type.Enrolled) || (item1 != null && item1.State == (uint)CMN.Enrollment.Type.Enrolled) || (item == null && item1 != null))
                 {
                     res.Add(c);
                 }
@@ -265,7 +265,7 @@ using Common;
         {
             Employee.EnrollItem item = StateDataItem.ItemOnDate(date, Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
 
-            return item != null && item.State == 1;
+            return item != null && item.State == (uint)CMN.Enrollment.Type.Enrolled;
         }
 
         static Employee()
@@ -346,7 +346,7 @@ using Common;
             EnrollItem item = StateDataItem.ItemOnDate(to, Profile, typeof(EnrollItem)) as EnrollItem;
             if (item != null)
             {
-                if (item.State == 1)
+                if (item.State == (uint)CMN.Enrollment.Type.Enrolled)
                 {
                     return true;
                 }
@@ -544,7 +544,7 @@ using Common;
         {
             // With extended set to true, the lookup may reach past the date. getValue passes true,
             // while the no-argument overloads pass false.
-            DataItem i = StateDataItem.ItemOnDate(1, date, Profile,  typeof(EnrollItem), extended);
+            DataItem i = StateDataItem.ItemOnDate((uint)CMN.Enrollment.Type.Enrolled, date, Profile,  typeof(EnrollItem), extended);
             return i != null ? i.Date : null;
         }
 
@@ -555,11 +555,11 @@ using Common;
 
         public DTime DischargeDate(System.DateTime date, bool extended)
         {
-            // The first argument picks the state to look for: 1 is the latest enrollment and 0 is
-            // the latest discharge. A discharge only counts when there is no enrollment or it is
-            // on or after that enrollment, so a re-enrolled person has no discharge date.
-            DataItem i = StateDataItem.ItemOnDate(1, date, Profile, typeof(EnrollItem), extended);
-            DataItem d = StateDataItem.ItemOnDate(0, date, Profile, typeof(EnrollItem), extended);
+            // The first argument picks the state to look for: the latest enrollment or the latest
+            // discharge. A discharge only counts when there is no enrollment or it is on or after
+            // that enrollment, so a re-enrolled person has no discharge date.
+            DataItem i = StateDataItem.ItemOnDate((uint)CMN.Enrollment.Type.Enrolled, date, Profile, typeof(EnrollItem), extended);
+            DataItem d = StateDataItem.ItemOnDate((uint)CMN.Enrollment.Type.Discharged, date, Profile, typeof(EnrollItem), extended);
 
             return d != null && (i == null || i.Date.Date <= d.Date.Date) ? d.Date : null;
         }
@@ -894,8 +894,8 @@ using Common;
                         titles_ = new Dictionary<uint, String>();
                         // These keys match the value column produced by Load: 1 for a start date
                         // and 0 for an end date.
-                        titles_.Add(1, "Enrolled");
-                        titles_.Add(0, "Discharged");
+                        titles_.Add((uint)CMN.Enrollment.Type.Enrolled, "Enrolled");
+                        titles_.Add((uint)CMN.Enrollment.Type.Discharged, "Discharged");
                     }
 
                     return titles_; 
