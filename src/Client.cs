@@ -385,7 +385,6 @@ public class Client : Sql.IdObject<Client>
 		string[] parts = member.Split(new char[]{'.'});
 		if(parts.Length == 2)
 		{
-			object v = get(parts[0]);
 			Sql.IMembers item = getIMember(parts[0]);
 			if(item!=null)
 			{
@@ -2274,8 +2273,7 @@ public class Client : Sql.IdObject<Client>
 			{
 				list.Add(DTime.WeekDayNames3[i]+" - "+string.Join(" + ", dict[i].ToArray()));
 			}
-			string s1 = string.Join(" ; ", list.ToArray());
-			return s1;
+			return string.Join(" ; ", list.ToArray());
 		}
 		//----------------
 		public string DurationsPerWeek(Client c)

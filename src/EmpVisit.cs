@@ -130,7 +130,6 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 	{
 		List<string> ret = new List<string>();
 		string time = DTime.ToTime(Shift == null ? TimeSpan.Zero : Shift.EndTime - Shift.StartTime);
-		string data = "";
 		string patData = time + " - ";
 
 		if (byclient && EmployeeId != 0)
@@ -140,8 +139,6 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 		aideData += (Shift == null ? "" : Shift.IntervalInfo) + ">";
 
 		ret.Add(time);
-		if (data.Length > 0)
-			ret.Add(data);
 		ret.Add(patData);
 		ret.Add(aideData);
 

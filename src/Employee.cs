@@ -242,7 +242,6 @@ using Common;
             // whole string.
             if (members.Length == 2)
             {
-                object childrenref = get(members[0]);
                 IMembers t = getIMember(members[0]);
                 if (t != null)
                 {
@@ -284,8 +283,7 @@ using Common;
         { 
             get 
             {
-                string s = getString("ssn");
-                return s;
+                return getString("ssn");
             }
         }
 
@@ -628,7 +626,7 @@ using Common;
                         String query = "select * from personal__languages";
                         // The load result is not checked. A failed load leaves an empty dictionary
                         // that is never retried.
-                        bool res = CMN.DBItem<Language>.LoadDict(SqlMacros.QueryCommand(query, DBUtils.OpenConnection, null), items_);
+                        CMN.DBItem<Language>.LoadDict(SqlMacros.QueryCommand(query, DBUtils.OpenConnection, null), items_);
                     }
                     return items_;
                 }

@@ -58,7 +58,6 @@ public class Global
     {
         if (CMN.User.Current.HasDeveloper)
         {
-            FileInfo f = new FileInfo(@"c:\daycare_log.txt");
             File.AppendAllText(@"c:\daycare_log.txt", DTime.ToMMddyyyyHHmmSS(DTime.Now, "/") + "\n" + text + "\n\n");
         }
     }

@@ -81,7 +81,6 @@ public class History
             if (item != null)
             {
                 uint id = item.ObjectId;
-                string[] str = item.getString("obj_value").Split(new string[] { "<=>", "<;>" }, StringSplitOptions.RemoveEmptyEntries);
 
                 string ret = item.getString("obj_value").Replace("<=>", ": ").Replace("<;>", "\n");
 

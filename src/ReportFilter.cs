@@ -324,8 +324,7 @@ public class ReportFilter
             if (ProgramSingle_combo == null)
                 return 0;
 
-            int result = (int)(ProgramSingle_combo.SelectedItem as Billing.MedicaidProvider).DBId;
-            return result;
+            return (int)(ProgramSingle_combo.SelectedItem as Billing.MedicaidProvider).DBId;
         }
     }
 }
