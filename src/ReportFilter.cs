@@ -12,10 +12,10 @@ public class ReportFilter
     private TextBox            teDatabase = null;
 
     public enum                ClientDepend {None, Selected};
-    private ClientDepend       clientsFilter = ClientDepend.None;
+    private ClientDepend       clientDepend_ = ClientDepend.None;
 
     public enum                ProgramDepend {None, Single, Several};  
-    private ProgramDepend      programs_ = ProgramDepend.None;
+    private ProgramDepend      programDepend_ = ProgramDepend.None;
 
     private ComboBox           locations_  = null;  // depend on selected location in combobox
     private ComboBox           icdcodes_   = null;   // depend on selected ICD9code in combobox
@@ -30,7 +30,7 @@ public class ReportFilter
     private ComboBox           ProgramSingle_combo = null;
 
     public enum                TimeDepend {None,Day,Month, Interval};
-    private TimeDepend         interval_ = TimeDepend.None;
+    private TimeDepend         timeDepend_ = TimeDepend.None;
     private DateTimePicker     TimeDay = null;
     private DateTimePicker     TimeMonth = null;
     private DateTimePicker     TimeIntervalFrom = null;
@@ -62,21 +62,21 @@ public class ReportFilter
     {
         get
         {
-            return programs_;
+            return programDepend_;
         }
     }
     public ClientDepend GetClientDepend
     {
         get
         {
-            return clientsFilter;
+            return clientDepend_;
         }
     }
 
     public void SetClientDepend(ListBox clients)
     {
         clients_ = clients;
-        clientsFilter = ClientDepend.Selected;
+        clientDepend_ = ClientDepend.Selected;
     }
 
 
@@ -209,26 +209,26 @@ public class ReportFilter
         ProgramSeveral_SOURCE2 = source2;
         ProgramSeveral_SOURCE3 = source3;
         ProgramSeveral_SOURCE4 = source4;
-        programs_ = ProgramDepend.Several;
+        programDepend_ = ProgramDepend.Several;
     }
 
     public void           SetProgramsDepend(CheckedListBox programs)
     {
         SeveralPrograms_ = programs;
-        programs_ = ProgramDepend.Several;
+        programDepend_ = ProgramDepend.Several;
     }
 
     public void           SetProgramsDepend(ComboBox program)
     {
         ProgramSingle_combo = program;
-        programs_ = ProgramDepend.Single;
+        programDepend_ = ProgramDepend.Single;
     }
 
     public TimeDepend       GetTimeDepend
     {
         get
         {
-            return interval_;
+            return timeDepend_;
         }
     }
 
@@ -240,12 +240,12 @@ public class ReportFilter
         {
             case TimeDepend.Day: 
                 TimeDay = dtp;
-                interval_ = td;
+                timeDepend_ = td;
                 break;
 
             case TimeDepend.Month: 
                 TimeMonth = dtp;
-                interval_ = td;
+                timeDepend_ = td;
                 break;
         }
     }
@@ -255,7 +255,7 @@ public class ReportFilter
         TimeIntervalFrom = from;
         TimeIntervalTo = to;
 
-        interval_ = TimeDepend.Interval;
+        timeDepend_ = TimeDepend.Interval;
     }
 
 
