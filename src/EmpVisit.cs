@@ -130,17 +130,17 @@ public class EmpVisit : IdObject<EmpVisit>, IVisit
 	{
 		List<string> ret = new List<string>();
 		string time = DTime.ToTime(Shift == null ? TimeSpan.Zero : Shift.EndTime - Shift.StartTime);
-		string patData = time + " - ";
+		string named = time + " - ";
 
 		if (byclient && EmployeeId != 0)
-			patData += Employee.Get(EmployeeId).FullName;
+			named += Employee.Get(EmployeeId).FullName;
 
-		string aideData = patData + "<";
-		aideData += (Shift == null ? "" : Shift.IntervalInfo) + ">";
+		string withInterval = named + "<";
+		withInterval += (Shift == null ? "" : Shift.IntervalInfo) + ">";
 
 		ret.Add(time);
-		ret.Add(patData);
-		ret.Add(aideData);
+		ret.Add(named);
+		ret.Add(withInterval);
 
 		return ret;
 	}

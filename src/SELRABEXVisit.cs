@@ -219,28 +219,28 @@ public class SELRABEXVisit : IdObject<SELRABEXVisit>, IVisit
             }
         }
 
-        string status = stxt + " - ";
+        string named = stxt + " - ";
         
         if (byclient && EmployeeId != 0)
-            status += Employee.Get(EmployeeId).FullName;
+            named += Employee.Get(EmployeeId).FullName;
 
         if (!byclient && ClientId != 0)
-            status += Client.Get(ClientId).FullName;
+            named += Client.Get(ClientId).FullName;
 
-        string len = status + "<";
-        len += ((Shift == null ? "" : Shift.IntervalInfo) + ">");
+        string withInterval = named + "<";
+        withInterval += ((Shift == null ? "" : Shift.IntervalInfo) + ">");
 
         // The list grows from short to long so that Text can choose the widest one that fits.
         result.Add(stxt);
         if (ctxt.Length > 0)
             result.Add(ctxt);
 
-        result.Add(status);
-        result.Add(len);
+        result.Add(named);
+        result.Add(withInterval);
 
         if (ClientId != 0)
         {
-            string addr = len + ", ";
+            string addr = withInterval + ", ";
             addr += Client.Get(ClientId).FullAddress;
 
             result.Add(addr);
