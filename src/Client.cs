@@ -316,18 +316,18 @@ public class Client : Sql.IdObject<Client>
 		}
 	}
 	//----------------------------------------------------
-	public static List_t ActiveClients(DateTime date, DateTime date1)
+	public static List_t ActiveClients(DateTime from, DateTime to)
 	{
 		List_t list = new List_t();
 		foreach(Client c in clients_.Values)
 		{
-			EnrollItem ei = StateDataItem.ItemOnDate(date, c.Profile, typeof(EnrollItem)) as EnrollItem;
-			EnrollItem ei1 = StateDataItem.ItemOnDate(date1, c.Profile, typeof(EnrollItem)) as EnrollItem;
+			EnrollItem fromItem = StateDataItem.ItemOnDate(from, c.Profile, typeof(EnrollItem)) as EnrollItem;
+			EnrollItem toItem = StateDataItem.ItemOnDate(to, c.Profile, typeof(EnrollItem)) as EnrollItem;
 			// A client counts as active when it is enrolled on either bound date, or when it has
 			// no enrollment state at the start but has one by the end date.
-			if((ei!=null && ei.State==(uint)CMN.Enrollment.Type.Enrolled)
-				|| (ei1!=null && ei1.State==(uint)CMN.Enrollment.Type.Enrolled)
-				|| (ei==null && ei1!=null) )
+			if((fromItem!=null && fromItem.State==(uint)CMN.Enrollment.Type.Enrolled)
+				|| (toItem!=null && toItem.State==(uint)CMN.Enrollment.Type.Enrolled)
+				|| (fromItem==null && toItem!=null) )
 			{
 				list.Add(c);
 			}

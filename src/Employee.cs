@@ -164,19 +164,19 @@ using Common;
             return Employees.ContainsKey(id) ? Employees[id] : null;
         }
 
-        public static List_t ActiveEmployees(DateTime date, DateTime date1)
+        public static List_t ActiveEmployees(DateTime from, DateTime to)
         {
             List_t res = new List_t();
             foreach (Employee c in Employees.Values)
             {
-                Employee.EnrollItem item = StateDataItem.ItemOnDate(date, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
-                Employee.EnrollItem item1 = StateDataItem.ItemOnDate(date1, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
+                Employee.EnrollItem fromItem = StateDataItem.ItemOnDate(from, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
+                Employee.EnrollItem toItem = StateDataItem.ItemOnDate(to, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
 
                 // An employee counts when enrolled on either end date, or when there is no state
                 // yet on the first date but there is one by the second. For example, someone whose
                 // first enrollment falls inside the window is included even if that record is a
                 // discharge.
-                if ((item != null && item.State == (uint)CMN.Enrollment.Type.Enrolled) || (item1 != null && item1.State == (uint)CMN.Enrollment.Type.Enrolled) || (item == null && item1 != null))
+                if ((fromItem != null && fromItem.State == (uint)CMN.Enrollment.Type.Enrolled) || (toItem != null && toItem.State == (uint)CMN.Enrollment.Type.Enrolled) || (fromItem == null && toItem != null))
                 {
                     res.Add(c);
                 }
