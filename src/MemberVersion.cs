@@ -18,24 +18,24 @@ public class MemberVersion : Sql.IdObject<MemberVersion>
     public static void Remove(MemberVersion mv)
     {
         // The cache is left alone when any level of the key is missing.
-        if (cd_.ContainsKey(mv.ClientId) && cd_[mv.ClientId].ContainsKey(mv.Year) && cd_[mv.ClientId][mv.Year].ContainsKey(mv.Code))
+        if (versions_.ContainsKey(mv.ClientId) && versions_[mv.ClientId].ContainsKey(mv.Year) && versions_[mv.ClientId][mv.Year].ContainsKey(mv.Code))
         {
-            cd_[mv.ClientId][mv.Year].Remove(mv.Code);
+            versions_[mv.ClientId][mv.Year].Remove(mv.Code);
         }
     }
     //
     public static void Add(MemberVersion mv)
     {
-        if (!cd_.ContainsKey(mv.ClientId)) cd_[mv.ClientId] = new YearDict_t();
-        if (!cd_[mv.ClientId].ContainsKey(mv.Year)) cd_[mv.ClientId][mv.Year] = new CodeDict_t();
+        if (!versions_.ContainsKey(mv.ClientId)) versions_[mv.ClientId] = new YearDict_t();
+        if (!versions_[mv.ClientId].ContainsKey(mv.Year)) versions_[mv.ClientId][mv.Year] = new CodeDict_t();
         // The first row for a given client, year and code wins. Later duplicates are ignored.
-        if (!cd_[mv.ClientId][mv.Year].ContainsKey(mv.Code)) cd_[mv.ClientId][mv.Year][mv.Code] = mv;
+        if (!versions_[mv.ClientId][mv.Year].ContainsKey(mv.Code)) versions_[mv.ClientId][mv.Year][mv.Code] = mv;
     }
     //
     public static MemberVersion Get(uint client, uint year, string code)
     {
         // Returns null when the client, the year or the code is absent.
-        YearDict_t yd = cd_.ContainsKey(client) ? cd_[client] : null;
+        YearDict_t yd = versions_.ContainsKey(client) ? versions_[client] : null;
         if (yd != null)
         {
             CodeDict_t cd = yd.ContainsKey(year) ? yd[year] : null;
@@ -77,7 +77,7 @@ public class MemberVersion : Sql.IdObject<MemberVersion>
     {
         // The cache is emptied first, so the rows that were just loaded replace it completely,
         // even when the load fails.
-        cd_.Clear();
+        versions_.Clear();
         //
         List_t res = new List_t();
         bool ld = LoadList(SqlMacros.QueryCommand("select * from member_versions", conn, null), res);
@@ -103,7 +103,7 @@ public class MemberVersion : Sql.IdObject<MemberVersion>
     }
 
     //
-    private static ClientDict_t cd_ = new ClientDict_t();
+    private static ClientDict_t versions_ = new ClientDict_t();
     public class CodeDict_t : Dictionary<string, MemberVersion> { }
     public class YearDict_t : Dictionary<uint, CodeDict_t> { }
     public class ClientDict_t : Dictionary<uint, YearDict_t> { }
