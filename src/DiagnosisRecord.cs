@@ -77,9 +77,9 @@ public class DiagnosisRecord : IdObject<DiagnosisRecord>
     /// list keeps its sort order. The dictionary is cleared first, so after a failed load it stays
     /// empty.
     /// </summary>
-    public static bool Load(IDbConnection conn, Dictionary<uint, List_t> codes_)
+    public static bool Load(IDbConnection conn, Dictionary<uint, List_t> codes)
     {
-        codes_.Clear();
+        codes.Clear();
         var lst = new List_t();
         var ok = LoadList(SqlMacros.QueryCommand("select * from client_diagnosis_entry order by owner,sort", conn, null), lst);
         if (ok)
@@ -87,9 +87,9 @@ public class DiagnosisRecord : IdObject<DiagnosisRecord>
             foreach (var drec in lst)
             {
                 var owner = drec.OwnerId;
-                if (!codes_.ContainsKey(owner))
-                    codes_[owner] = new List_t();
-                codes_[owner].Add(drec);
+                if (!codes.ContainsKey(owner))
+                    codes[owner] = new List_t();
+                codes[owner].Add(drec);
             }
         }
         return ok;

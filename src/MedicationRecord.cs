@@ -87,9 +87,9 @@ public class MedicationRecord : IdObject<MedicationRecord>
     /// Groups medication profile entries by owner, each list ordered by name. The dictionary is
     /// cleared first, so after a failed load it stays empty.
     /// </summary>
-    public static bool Load(IDbConnection conn, Dictionary<uint, List_t> records_)
+    public static bool Load(IDbConnection conn, Dictionary<uint, List_t> records)
     {
-        records_.Clear();
+        records.Clear();
         var lst = new List_t();
         var ok = LoadList(SqlMacros.QueryCommand("select * from client_medprofile_entry order by owner,name", conn, null), lst);
         if (ok)
@@ -97,9 +97,9 @@ public class MedicationRecord : IdObject<MedicationRecord>
             foreach (var mrec in lst)
             {
                 var owner = mrec.getUInt("owner");
-                if (!records_.ContainsKey(owner))
-                    records_[owner] = new List_t();
-                records_[owner].Add(mrec);
+                if (!records.ContainsKey(owner))
+                    records[owner] = new List_t();
+                records[owner].Add(mrec);
             }
         }
         return ok;
