@@ -316,18 +316,18 @@ public class Client : Sql.IdObject<Client>
 		}
 	}
 	//----------------------------------------------------
-	public static List_t ActiveClients(DateTime date, DateTime date1)
+	public static List_t ActiveClients(DateTime from, DateTime to)
 	{
 		List_t list = new List_t();
 		foreach(Client c in clients_.Values)
 		{
-			EnrollItem ei = StateDataItem.ItemOnDate(date, c.Profile, typeof(EnrollItem)) as EnrollItem;
-			EnrollItem ei1 = StateDataItem.ItemOnDate(date1, c.Profile, typeof(EnrollItem)) as EnrollItem;
+			EnrollItem fromItem = StateDataItem.ItemOnDate(from, c.Profile, typeof(EnrollItem)) as EnrollItem;
+			EnrollItem toItem = StateDataItem.ItemOnDate(to, c.Profile, typeof(EnrollItem)) as EnrollItem;
 			// A client counts as active when it is enrolled on either bound date, or when it has
 			// no enrollment state at the start but has one by the end date.
-			if((ei!=null && ei.State==(uint)CMN.Enrollment.Type.Enrolled)
-				|| (ei1!=null && ei1.State==(uint)CMN.Enrollment.Type.Enrolled)
-				|| (ei==null && ei1!=null) )
+			if((fromItem!=null && fromItem.State==(uint)CMN.Enrollment.Type.Enrolled)
+				|| (toItem!=null && toItem.State==(uint)CMN.Enrollment.Type.Enrolled)
+				|| (fromItem==null && toItem!=null) )
 			{
 				list.Add(c);
 			}
@@ -385,7 +385,6 @@ public class Client : Sql.IdObject<Client>
 		string[] parts = member.Split(new char[]{'.'});
 		if(parts.Length == 2)
 		{
-			object v = get(parts[0]);
 			Sql.IMembers item = getIMember(parts[0]);
 			if(item!=null)
 			{
@@ -542,14 +541,14 @@ public class Client : Sql.IdObject<Client>
 		{
 			set(member, newValue);
 			
-			return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, 2, member+"<=>"+SqlMacros.SqlValue(newValue), 0);
+			return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)History.Types.Client, member+"<=>"+SqlMacros.SqlValue(newValue), 0);
 		}
 		return false;
 	}
 	//----------------------------------------------------
 	public override uint GetHistoryType()
 	{
-		return 2;
+		return (uint)History.Types.Client;
 	}
 	//----------------------------------------------------
 	public CaseManager CaseManager
@@ -605,7 +604,7 @@ public class Client : Sql.IdObject<Client>
 					// The id is set before the history record is written, so the client keeps its
 					// new id even if the history write fails.
 					id_ = (uint)id;
-					return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, 2
+					return Common.HistoryRecord.UpdateItem(conn, tran, ref err, id_, (uint)History.Types.Client
 					                                       , string.Format("firstName<=>{0}<;>lastName<=>{1}", 
 					                             SqlMacros.SqlValue(FirstName),
 					                             SqlMacros.SqlValue(LastName)),
@@ -1344,7 +1343,7 @@ public class Client : Sql.IdObject<Client>
 		//----------------------
 		public override uint GetHistoryType()
 		{
-			return 10;
+			return (uint)History.Types.MedProfile;
 		}
 		//----------------------
 		public override int GetHistoryRefValue()
@@ -1496,7 +1495,7 @@ public class Client : Sql.IdObject<Client>
 		//------------
 		public override uint GetHistoryType()
 		{
-			return 12;
+			return (uint)History.Types.Program;
 		}
 		//------------
 		public override int GetHistoryRefValue()
@@ -1548,7 +1547,7 @@ public class Client : Sql.IdObject<Client>
 			return providers.ContainsKey(program) ? providers[program] : "";
 		}
 		//------------------
-		public static string ServideProviderId(DateTime date, Client client)
+		public static string ServiceProviderId(DateTime date, Client client)
 		{
 			string s = "";
 			uint prog = client.Program(date);
@@ -1616,7 +1615,7 @@ public class Client : Sql.IdObject<Client>
 		//----------------------
 		public override uint GetHistoryType()
 		{
-			return 13;
+			return (uint)History.Types.Enroll;
 		}
 		//----------------------
 		public override int GetHistoryRefValue()
@@ -1726,7 +1725,7 @@ public class Client : Sql.IdObject<Client>
 		//-------------- History Type
 		public override uint GetHistoryType()
 		{
-			return 17;
+			return (uint)History.Types.Diagnosis;
 		}
 		//-------------- History Type
 		public override int GetHistoryRefValue()
@@ -1912,7 +1911,7 @@ public class Client : Sql.IdObject<Client>
 		//---------------
 		public override uint GetHistoryType()
 		{
-			return 14;
+			return (uint)History.Types.CCP;
 		}
 		//----------------------
 		public override int GetHistoryRefValue()
@@ -2206,7 +2205,7 @@ public class Client : Sql.IdObject<Client>
 		//---------------
 		public override uint GetHistoryType()
 		{
-			return 15;
+			return (uint)History.Types.Schedule;
 		}
 		//-------
 		public override int GetHistoryRefValue()
@@ -2274,8 +2273,7 @@ public class Client : Sql.IdObject<Client>
 			{
 				list.Add(DTime.WeekDayNames3[i]+" - "+string.Join(" + ", dict[i].ToArray()));
 			}
-			string s1 = string.Join(" ; ", list.ToArray());
-			return s1;
+			return string.Join(" ; ", list.ToArray());
 		}
 		//----------------
 		public string DurationsPerWeek(Client c)
@@ -2519,7 +2517,7 @@ public class Client : Sql.IdObject<Client>
 			//----------------
 			public override uint GetHistoryType()
 			{
-				return 16;
+				return (uint)History.Types.ScheduleLine;
 			}
 			
 			//-----------------------------

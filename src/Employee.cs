@@ -164,19 +164,19 @@ using Common;
             return Employees.ContainsKey(id) ? Employees[id] : null;
         }
 
-        public static List_t ActiveEmployees(DateTime date, DateTime date1)
+        public static List_t ActiveEmployees(DateTime from, DateTime to)
         {
             List_t res = new List_t();
             foreach (Employee c in Employees.Values)
             {
-                Employee.EnrollItem item = StateDataItem.ItemOnDate(date, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
-                Employee.EnrollItem item1 = StateDataItem.ItemOnDate(date1, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
+                Employee.EnrollItem fromItem = StateDataItem.ItemOnDate(from, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
+                Employee.EnrollItem toItem = StateDataItem.ItemOnDate(to, c.Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
 
                 // An employee counts when enrolled on either end date, or when there is no state
                 // yet on the first date but there is one by the second. For example, someone whose
                 // first enrollment falls inside the window is included even if that record is a
                 // discharge.
-                if ((item != null && item.State == 1) || (item1 != null && item1.State == 1) || (item == null && item1 != null))
+                if ((fromItem != null && fromItem.State == (uint)CMN.Enrollment.Type.Enrolled) || (toItem != null && toItem.State == (uint)CMN.Enrollment.Type.Enrolled) || (fromItem == null && toItem != null))
                 {
                     res.Add(c);
                 }
@@ -242,7 +242,6 @@ using Common;
             // whole string.
             if (members.Length == 2)
             {
-                object childrenref = get(members[0]);
                 IMembers t = getIMember(members[0]);
                 if (t != null)
                 {
@@ -265,7 +264,7 @@ using Common;
         {
             Employee.EnrollItem item = StateDataItem.ItemOnDate(date, Profile, typeof(Employee.EnrollItem)) as Employee.EnrollItem;
 
-            return item != null && item.State == 1;
+            return item != null && item.State == (uint)CMN.Enrollment.Type.Enrolled;
         }
 
         static Employee()
@@ -284,8 +283,7 @@ using Common;
         { 
             get 
             {
-                string s = getString("ssn");
-                return s;
+                return getString("ssn");
             }
         }
 
@@ -346,7 +344,7 @@ using Common;
             EnrollItem item = StateDataItem.ItemOnDate(to, Profile, typeof(EnrollItem)) as EnrollItem;
             if (item != null)
             {
-                if (item.State == 1)
+                if (item.State == (uint)CMN.Enrollment.Type.Enrolled)
                 {
                     return true;
                 }
@@ -544,7 +542,7 @@ using Common;
         {
             // With extended set to true, the lookup may reach past the date. getValue passes true,
             // while the no-argument overloads pass false.
-            DataItem i = StateDataItem.ItemOnDate(1, date, Profile,  typeof(EnrollItem), extended);
+            DataItem i = StateDataItem.ItemOnDate((uint)CMN.Enrollment.Type.Enrolled, date, Profile,  typeof(EnrollItem), extended);
             return i != null ? i.Date : null;
         }
 
@@ -555,11 +553,11 @@ using Common;
 
         public DTime DischargeDate(System.DateTime date, bool extended)
         {
-            // The first argument picks the state to look for: 1 is the latest enrollment and 0 is
-            // the latest discharge. A discharge only counts when there is no enrollment or it is
-            // on or after that enrollment, so a re-enrolled person has no discharge date.
-            DataItem i = StateDataItem.ItemOnDate(1, date, Profile, typeof(EnrollItem), extended);
-            DataItem d = StateDataItem.ItemOnDate(0, date, Profile, typeof(EnrollItem), extended);
+            // The first argument picks the state to look for: the latest enrollment or the latest
+            // discharge. A discharge only counts when there is no enrollment or it is on or after
+            // that enrollment, so a re-enrolled person has no discharge date.
+            DataItem i = StateDataItem.ItemOnDate((uint)CMN.Enrollment.Type.Enrolled, date, Profile, typeof(EnrollItem), extended);
+            DataItem d = StateDataItem.ItemOnDate((uint)CMN.Enrollment.Type.Discharged, date, Profile, typeof(EnrollItem), extended);
 
             return d != null && (i == null || i.Date.Date <= d.Date.Date) ? d.Date : null;
         }
@@ -628,7 +626,7 @@ using Common;
                         String query = "select * from personal__languages";
                         // The load result is not checked. A failed load leaves an empty dictionary
                         // that is never retried.
-                        bool res = CMN.DBItem<Language>.LoadDict(SqlMacros.QueryCommand(query, DBUtils.OpenConnection, null), items_);
+                        CMN.DBItem<Language>.LoadDict(SqlMacros.QueryCommand(query, DBUtils.OpenConnection, null), items_);
                     }
                     return items_;
                 }
@@ -894,8 +892,8 @@ using Common;
                         titles_ = new Dictionary<uint, String>();
                         // These keys match the value column produced by Load: 1 for a start date
                         // and 0 for an end date.
-                        titles_.Add(1, "Enrolled");
-                        titles_.Add(0, "Discharged");
+                        titles_.Add((uint)CMN.Enrollment.Type.Enrolled, "Enrolled");
+                        titles_.Add((uint)CMN.Enrollment.Type.Discharged, "Discharged");
                     }
 
                     return titles_; 

@@ -19,26 +19,26 @@ public class MedicationRecord : IdObject<MedicationRecord>
         Medications.Clear();
         DrugDose.Clear();
         Frequency.Clear();
-        var l1 = new DBItem<DBRecord.Item>.List_t();
-        var l3 = new DBItem<DBRecord.Item>.List_t();
-        var l5 = new DBItem<DBRecord.Item>.List_t();
-        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from medication where not name is null and not name='' order by name", Adapt.Open), l1))
+        var medicationRows = new DBItem<DBRecord.Item>.List_t();
+        var doseRows = new DBItem<DBRecord.Item>.List_t();
+        var frequencyRows = new DBItem<DBRecord.Item>.List_t();
+        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from medication where not name is null and not name='' order by name", Adapt.Open), medicationRows))
             return false;
-        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from drugdose where not name is null and not name='' order by name", Adapt.Open), l3))
+        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from drugdose where not name is null and not name='' order by name", Adapt.Open), doseRows))
             return false;
-        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from frequency where not name is null and not name='' order by name", Adapt.Open), l5))
+        if (!DBItem<DBRecord.Item>.LoadList(DB.Select("select distinct name from frequency where not name is null and not name='' order by name", Adapt.Open), frequencyRows))
             return false;
-        foreach (var n in l1)
+        foreach (var n in medicationRows)
             Medications.Add(n.getString("name"));
-        foreach (var n in l3)
+        foreach (var n in doseRows)
             DrugDose.Add(n.getString("name"));
-        foreach (var n in l5)
+        foreach (var n in frequencyRows)
             Frequency.Add(n.getString("name"));
         return true;
     }
     public override uint GetHistoryType()
     {
-        return 11;
+        return (uint)History.Types.MedProfileRecord;
     }
     /// <summary>
     /// Owner 0 is treated as nothing to delete and reports success. Zero deleted rows also count as
@@ -87,9 +87,9 @@ public class MedicationRecord : IdObject<MedicationRecord>
     /// Groups medication profile entries by owner, each list ordered by name. The dictionary is
     /// cleared first, so after a failed load it stays empty.
     /// </summary>
-    public static bool Load(IDbConnection conn, Dictionary<uint, List_t> records_)
+    public static bool Load(IDbConnection conn, Dictionary<uint, List_t> records)
     {
-        records_.Clear();
+        records.Clear();
         var lst = new List_t();
         var ok = LoadList(SqlMacros.QueryCommand("select * from client_medprofile_entry order by owner,name", conn, null), lst);
         if (ok)
@@ -97,9 +97,9 @@ public class MedicationRecord : IdObject<MedicationRecord>
             foreach (var mrec in lst)
             {
                 var owner = mrec.getUInt("owner");
-                if (!records_.ContainsKey(owner))
-                    records_[owner] = new List_t();
-                records_[owner].Add(mrec);
+                if (!records.ContainsKey(owner))
+                    records[owner] = new List_t();
+                records[owner].Add(mrec);
             }
         }
         return ok;
