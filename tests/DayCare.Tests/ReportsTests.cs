@@ -79,7 +79,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         TestDisplay.Ensure();
     }
 
-    //------------------------------------------------------------------ client lists (issue 6)
+    //------------------------------------------------------------------ client lists
     [Fact]
     public void AllergiesListsTheActiveClients()
     {
@@ -325,7 +325,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         Assert.Null(filter.Month);
     }
 
-    //------------------------------------------------------------------ per-client forms (issue 7)
+    //------------------------------------------------------------------ per-client forms
     [Fact]
     public void ClientInformationSheet()
     {
@@ -386,7 +386,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         Assert.Equal(2, Pages(r));
     }
 
-    //------------------------------------------------------------------ Excel exports (issue 9)
+    //------------------------------------------------------------------ Excel exports
     static string[] Export(PrintReport r)
     {
         Assert.True(r.ExternalExport);
