@@ -575,9 +575,9 @@ namespace Reports
                 tbl1.Add(1 + (int)date.DayOfWeek, 0, DTime.WeekDayNames3[(int)date.DayOfWeek] + ", " + DTime.ToMMddyyyy(date, "/"), styleBold + ";align:center");
                 tbl1.GetCell(1 + (int)date.DayOfWeek, 0).outerBorderWidth = 0.01f;
     
-                Report.Table tb122 = tbl1.AddTable(1 + (int)date.DayOfWeek, 1, 1, 1);
-                tb122.Width = tbl1.Columns[1 + (int)date.DayOfWeek].Width;
-                tb122.outerBorderWidth = 0.01f;
+                Report.Table dayTable = tbl1.AddTable(1 + (int)date.DayOfWeek, 1, 1, 1);
+                dayTable.Width = tbl1.Columns[1 + (int)date.DayOfWeek].Width;
+                dayTable.outerBorderWidth = 0.01f;
     
                 // Visits are keyed by start time. Two visits starting at the same time on one day
                 // would make Add throw.
@@ -621,8 +621,8 @@ namespace Reports
                     float height1 = (float)(keys[i] - start).TotalHours * hourHeight - offset;
                     if (height1 > 0)
                     {
-                        tb122.Add(0, tableRow, "", "");
-                        tb122.Rows[tableRow].Height = height1;
+                        dayTable.Add(0, tableRow, "", "");
+                        dayTable.Rows[tableRow].Height = height1;
                         tableRow++;
                     }
                     offset += height1;
@@ -640,17 +640,17 @@ namespace Reports
                     if (value is EmpVisit)
                         descr = "Office" + "\n" + (value as EmpVisit).Shift.IntervalInfo;
                             
-                    tb122.Add(0, tableRow, descr, styleSmall + ";align:center");
-                    tb122.Rows[tableRow].Height = height2;
-                    tb122.GetCell(0, tableRow).leftBorderWidth = 0.03f;
-                    tb122.GetCell(0, tableRow).topBorderWidth = 0.03f;
+                    dayTable.Add(0, tableRow, descr, styleSmall + ";align:center");
+                    dayTable.Rows[tableRow].Height = height2;
+                    dayTable.GetCell(0, tableRow).leftBorderWidth = 0.03f;
+                    dayTable.GetCell(0, tableRow).topBorderWidth = 0.03f;
     
                     tableRow++;
                 }
-                tb122.Add(0, tableRow, "", "");
+                dayTable.Add(0, tableRow, "", "");
                 // The final filler stretches the day column to the bottom of the grid. The value
                 // can go negative if visits run past the grid's end time.
-                tb122.Rows[tableRow].Height = (float)(end - start).TotalHours * hourHeight - offset;
+                dayTable.Rows[tableRow].Height = (float)(end - start).TotalHours * hourHeight - offset;
                 tableRow++;
             }
 
