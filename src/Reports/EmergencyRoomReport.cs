@@ -42,16 +42,16 @@ namespace Reports
             // in the order that Get returns them.
             foreach (var client in Client.AllClients())
             {
-                var store = Client.EmergencyRoom.Get(client.Storage, from, to);
-                if (store.Count>0)
+                var visits = Client.EmergencyRoom.Get(client.Storage, from, to);
+                if (visits.Count>0)
                 {
-                    foreach (var house in store)
+                    foreach (var visit in visits)
                     {
                         var record = new List<string>();
                         record.Add(client.FullName);
-                        record.Add(Utils.DTime.ToMMddyyyy(house.Date, "/"));
-                        record.Add(house.Hospital);
-                        record.Add(house.Notes);
+                        record.Add(Utils.DTime.ToMMddyyyy(visit.Date, "/"));
+                        record.Add(visit.Hospital);
+                        record.Add(visit.Notes);
                         records.Add(record);
                     }
                 }
