@@ -81,8 +81,6 @@ namespace Reports
             rlist_.Clear();
             var reportDict = new SortedDictionary<DateTime, List<uint>>();
 
-            reportDict = new SortedDictionary<DateTime, List<uint>>();
-
 
             SELRABEXVisit.List_t list = new SELRABEXVisit.List_t();
             RNVisit.List_t list1 = new RNVisit.List_t();
@@ -181,7 +179,7 @@ namespace Reports
                     data.Add("\r\n");
                     var rowClient = rlist_[i].client;
                     var dt = rlist_[i].dt;
-                    string cname = rowClient.FullName + " " + ((string)rowClient.getString("Phone1") + ", " + (string)rowClient.getString("Phone2"));
+                    string cname = rowClient.FullName + " " + (rowClient.getString("Phone1") + ", " + rowClient.getString("Phone2"));
                     // Trimming removes the separator left when one or both phones are empty. For
                     // example, "Ann Lee , " becomes "Ann Lee".
                     cname = cname.Trim(' ', ',');
@@ -209,7 +207,7 @@ namespace Reports
                         // that is, when the id is not 0.
                         if (v.EmployeeId != 0)
                         {
-                            string ephone = (string)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                            string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                             ephone = ephone.Trim(' ', ',');
                             vdata.Add(Employee.Get(v.EmployeeId).FullName);
                             vdata.Add(ephone);
@@ -229,7 +227,7 @@ namespace Reports
                         vdata.Add(s);
                         if (v.EmployeeId != 0)
                         {
-                            string ephone = (String)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                            string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                             ephone = ephone.Trim(' ', ',');
                             vdata.Add(Employee.Get(v.EmployeeId).FullName);
                             vdata.Add(ephone);
@@ -339,7 +337,7 @@ namespace Reports
                 int n1 = 1;
                 row = table2.Rows.Count;
 
-                string cname = client.FullName + "\n" + (string)client.getString("Phone1") + ", " + (string)client.getString("Phone2");
+                string cname = client.FullName + "\n" + client.getString("Phone1") + ", " + client.getString("Phone2");
                 cname = cname.Trim(' ', ',');
                 if (from_ != to_)
                     cname = DTime.ToMMddyyyy(dt, "/") + "\n" + cname;
@@ -365,7 +363,7 @@ namespace Reports
                     vdata.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (string)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         vdata.Add(Employee.Get(v.EmployeeId).FullName);
                         vdata.Add(ephone);
@@ -385,7 +383,7 @@ namespace Reports
                     vdata.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (String)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         vdata.Add(Employee.Get(v.EmployeeId).FullName);
                         vdata.Add(ephone);
@@ -502,7 +500,7 @@ namespace Reports
                 int n1 = 1;
                 row = table2.Rows.Count;
 
-                string cname = client.FullName + "\n" + (string)client.getString("Phone1") + ", " + (string)client.getString("Phone2");
+                string cname = client.FullName + "\n" + client.getString("Phone1") + ", " + client.getString("Phone2");
                 cname = cname.Trim(' ', ',');
                 if (from_ != to_)
                     cname = DTime.ToMMddyyyy(dt, "/") + "\n" + cname;
@@ -526,7 +524,7 @@ namespace Reports
                     data.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (string)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         data.Add(Employee.Get(v.EmployeeId).FullName);
                         data.Add(ephone);
@@ -544,7 +542,7 @@ namespace Reports
                     data.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (String)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         data.Add(Employee.Get(v.EmployeeId).FullName);
                         data.Add(ephone);
