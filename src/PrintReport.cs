@@ -298,13 +298,13 @@ public class PrintReport
         // The mark is measured in bold, because a checked box draws its mark in bold and the width
         // has to fit either state.
         string stbold = style + ";fontStyle:bold";
-        SizeF isimBold = GetSize(e, "X", stbold);
+        SizeF markSize = GetSize(e, "X", stbold);
 
-        SizeF isimText = GetSize(e, text, style);
+        SizeF textSize = GetSize(e, text, style);
 
         // Measures with "X" while PrintCheckBox uses "V". Both computed sizes are written to
         // realRect, and the centre offset is worked out from the "X" value.
-        realRect.Size = new SizeF(isimBold.Width + isimText.Width, isimText.Height);
+        realRect.Size = new SizeF(markSize.Width + textSize.Width, textSize.Height);
 
         // Centres the mark plus text inside rect. For example, rect 1 to 5 and content width 2
         // gives a start of 2.
@@ -316,26 +316,26 @@ public class PrintReport
     public void PrintCheckBox(PrintPageEventArgs e, float x, bool check, string text, string style, RectangleF rect, ref RectangleF realRect, bool onlySize, Pen pen)
     {
         string stbold = style + ";fontStyle:bold";
-        SizeF isimBold = GetSize(e, "V", stbold);
+        SizeF markSize = GetSize(e, "V", stbold);
 
-        SizeF isimText = GetSize(e, text, style);
+        SizeF textSize = GetSize(e, text, style);
 
-        realRect.Size = new SizeF(isimBold.Width + isimText.Width, isimText.Height);
+        realRect.Size = new SizeF(markSize.Width + textSize.Width, textSize.Height);
         // With onlySize set, only realRect is filled. This lets callers lay out a box before
         // drawing it.
         if (!onlySize)
         {
-            string sim = check ? "V" : "_";
+            string mark = check ? "V" : "_";
             SizeF dummy = new SizeF();
-            PrintString(e, sim, check ? stbold : style, new RectangleF(x, rect.Y, isimBold.Width, isimBold.Height), ref dummy);
+            PrintString(e, mark, check ? stbold : style, new RectangleF(x, rect.Y, markSize.Width, markSize.Height), ref dummy);
             if (check)
             {
                 // The frame is a square whose side is the height of the bold mark.
-                e.Graphics.DrawRectangle(pen, x, rect.Y, isimBold.Height, isimBold.Height);
+                e.Graphics.DrawRectangle(pen, x, rect.Y, markSize.Height, markSize.Height);
             }
             // The label starts at the box height, not the mark width, so that it clears the square
             // frame.
-            PrintString(e, text, style, new RectangleF(x + isimBold.Height, rect.Y, rect.Width, rect.Height), ref dummy);
+            PrintString(e, text, style, new RectangleF(x + markSize.Height, rect.Y, rect.Width, rect.Height), ref dummy);
         }
 
     }
