@@ -74,7 +74,7 @@ namespace UI
             add("Latest notice letter (CCNF/MIF)", (c, d) => { Letter.List_t l = new Letter.List_t(); Letter.Load(DBUtils.OpenConnection, c.Id, l); return l.Count == 0 ? null : new CCNFReport(l[0]); });
             add("Latest progress note", (c, d) => { ProgressNote.List_t l = new ProgressNote.List_t(); ProgressNote.Load(DBUtils.OpenConnection, c.Id, l); return l.Count == 0 ? null : new SELRABEX.ProgressNoteReport(l[0]); });
             add("Monthly attendance", Depend.Month | Depend.Programs, () => new AttendanceReport(null));
-            add("Monthly attendance sheets", Depend.Month | Depend.Programs, () => new AttendanceReport1(null));
+            add("Monthly attendance sheets", Depend.Month | Depend.Programs, () => new AttendanceSheetsReport(null));
             add("Week schedule of an employee", Depend.Day, () => EmployeeWeek(dtDay.Value.Date));
             add("Weekly client attendance", Depend.Day, () => new WeekClientsReport());
             add("Weekly employees attendance", Depend.Day, () => new WeekEmployeesReport());

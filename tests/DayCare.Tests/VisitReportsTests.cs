@@ -126,7 +126,7 @@ public class VisitReportsTests
     public void MonthlyAttendanceSheetsPerProgram()
     {
         Reset();
-        AttendanceReport1 r = new AttendanceReport1(null);
+        AttendanceSheetsReport r = new AttendanceSheetsReport(null);
         Assert.True(r.PreloadData(DBUtils.OpenConnection, new DateTime(2016, 3, 1), new List<uint> { 1 }));
         Assert.Equal(new[] { "Adams, Ann", "Brown, Bob" }, Names(Field<Dictionary<uint, Sql.BaseObject<Client>.List_t>>(r, "pclients_")[1]));
         Assert.Single(Field<PrintVersion1.Document>(r, "pdoc_").Pages);

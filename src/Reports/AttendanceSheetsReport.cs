@@ -11,7 +11,7 @@ namespace Reports
 	/// Builds a monthly attendance sheet per program. Create lays out every page in advance, and
 	/// PrintPage only prints them in turn.
 	/// </summary>
-	public class AttendanceReport1 : PrintReport
+	public class AttendanceSheetsReport : PrintReport
    {
       private PrintVersion1.Document pdoc_ = new PrintVersion1.Document();
        private ReportNote.ClientDict_t notes_ = null;
@@ -42,7 +42,7 @@ namespace Reports
       private Dictionary<int, uint> WeekCounts = new Dictionary<int, uint>();
       private List<DateTime[]> weeks = new List<DateTime[]>();
 
-       public AttendanceReport1(ReportNote.ClientDict_t notes) : base("Monthly Attendance")
+       public AttendanceSheetsReport(ReportNote.ClientDict_t notes) : base("Monthly Attendance")
        {
            notes_ = notes;
            doc_.DefaultPageSettings.Landscape = true;
@@ -51,7 +51,7 @@ namespace Reports
 		/// <summary>
 		/// This constructor leaves notes_ null, so PreloadData loads the month's notes itself.
 		/// </summary>
-		public AttendanceReport1(int year, int month)
+		public AttendanceSheetsReport(int year, int month)
         {
           DateTime t1 = new DateTime(year, month, 1);
 		  
