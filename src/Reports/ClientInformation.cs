@@ -30,8 +30,8 @@ namespace Reports
 		private DateTime dt_;
 		private Client client_ = null;
 
-		private string style14    = "fontSize:10"; 
-		private string style14Bold = "fontSize:10;fontStyle:bold,italic";
+		private string style10    = "fontSize:10"; 
+		private string style10Bold = "fontSize:10;fontStyle:bold,italic";
 		private string styleTitle = "fontName:Arial;fontSize:12;fontStyle:bold,italic";
         private string styleTitle1 = "fontName:Arial;fontSize:14;fontStyle:bold";
 		private string styleAddress = "fontName:Arial;fontSize:10;fontStyle:bold,italic";
@@ -359,7 +359,7 @@ namespace Reports
 		private void PrintStringMember(PrintPageEventArgs e, string member, RectangleF rec, ref SizeF size)
 		{
 			string s = string.Format("{0}", client_.get(member));
-			PrintString (e, s, style14Bold, rec, ref size);
+			PrintString (e, s, style10Bold, rec, ref size);
 		}
 
 		/// <summary>
@@ -370,7 +370,7 @@ namespace Reports
 		{
 			DTime d = client_.get(member) as DTime;
 			string s = DTime.ToMMddyyyy(d, "/");
-			PrintString (e, s, style14Bold, rec,ref size);
+			PrintString (e, s, style10Bold, rec,ref size);
 		}		
 
 		/// <summary>
@@ -381,8 +381,8 @@ namespace Reports
 		private void PrintBool(PrintPageEventArgs e, bool check, RectangleF rec, ref SizeF size)
 		{
 			string s = check ? "V" : " ";
-			SizeF size1 = GetSize(e, "V", style14Bold);
-			PrintString (e, s, check ? style14Bold : style14 , rec, ref size);
+			SizeF size1 = GetSize(e, "V", style10Bold);
+			PrintString (e, s, check ? style10Bold : style10 , rec, ref size);
 			e.Graphics.DrawRectangle (pen, rec.X, rec.Y, size1.Height, size1.Height);
 			size.Height = size1.Height;
 			size.Width  = size1.Height;
