@@ -268,7 +268,6 @@ namespace Reports
                     // label cell, so the text and blank fields can sit side by side.
                     if (t.Items.Count > 1)
                     {
-                        tt = new RepTable.Table();                        
                         tt = cm.AddTable(col,row,t.Items.Count, 1);
                         tt.Width = cm.Columns[col].Width;
                     }

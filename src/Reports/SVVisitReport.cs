@@ -125,8 +125,6 @@ namespace Reports
                 // one column per item.
                 if (title.Items.Count > 1)
                 {
-                    rr = new RepTable.Table();
-                    
                     rr = t2.AddTable(currentCol, currentRow, title.Items.Count, 1);
                     rr.Width = t2.Columns[currentCol].Width;
                 }
@@ -211,7 +209,7 @@ namespace Reports
                     {
                         // DValue
                         string s = title.Key;
-                        uint val = (uint)(svisit_.DFields.ContainsKey(s) ? svisit_.DFields[s].Value : 0);
+                        uint val = svisit_.DFields.ContainsKey(s) ? svisit_.DFields[s].Value : 0;
                         string ss = "";
                         // A "d" key holds the problem kind from the legend above: 1 new, 2
                         // continuous, 3 periodic; any other value leaves the cell blank.
@@ -365,7 +363,7 @@ namespace Reports
                 }
                 else
                 {
-                    string dt = DTime.ToMMddyyyy(svisit_.@get("datePCP") as DTime, "/");
+                    string dt = DTime.ToMMddyyyy(svisit_.get("datePCP") as DTime, "/");
                     q_14_table = table.AddObjectRow(0, i - 1, new object[] { q_14[i - 14], styleBold, 
                     "Date:", style,
                     dt, styleData,
