@@ -81,7 +81,7 @@ namespace Reports
 			RectangleF bounds = new RectangleF();
 
 			RepTable.Table tb;
-			string[] mas;
+			string[] cells;
 
 			// Header block: the agency name sits in column 0 and spans four rows, with the
 			// address, city line, phone and fax stacked in column 1 at a fixed row height of 0.25.
@@ -176,7 +176,7 @@ namespace Reports
 
                 //--------------------------------------------------
 
-                mas = new string[]{"DATE OF BIRTH:", DTime.ToMMddyyyy(client_.getDate("DBirth"), "/"), " ", 
+                cells = new string[]{"DATE OF BIRTH:", DTime.ToMMddyyyy(client_.getDate("DBirth"), "/"), " ", 
 								      "SSN:", client_.SSNReport, 
 								      "MEDICAID #", client_.Medicaid, " ", 
 								      "MEDICARE #", client_.getString("Medicare")};
@@ -186,14 +186,14 @@ namespace Reports
                 // which is the MEDICARE # label.
                 tb = table.AddTable(0, 5, 2);
                 tb.Width = table.Width;
-                for (int i=0; i<mas.Length; i++)
+                for (int i=0; i<cells.Length; i++)
                 {
                     int col = i % tb.Columns.Count;
                     int row = i / tb.Columns.Count;
 
                     // With five columns only columns 1 and 4 carry values, so those two get the
                     // data style and the col 7 test never matches.
-                    tb.Add(col, row, mas[i], ((col==1) || (col==4) || (col==7)) ? styleData : styleSimple);
+                    tb.Add(col, row, cells[i], ((col==1) || (col==4) || (col==7)) ? styleData : styleSimple);
                     tb.Columns[col].AdjustWidthByCell(row, e.Graphics);
                 }
 
@@ -362,7 +362,7 @@ namespace Reports
 
                 //-------------------------------------
 
-                mas = new string[]{"NAME:", client_.getString("EmName1"), " ",
+                cells = new string[]{"NAME:", client_.getString("EmName1"), " ",
 					                  "RELATIONSHIP:", client_.getString("EmRel1"), 
 					                  "PHONE# (H)    ", client_.getString("EmPhone1H"), " ", 
 					                  "(W)", client_.getString("EmPhone1W"), 
@@ -378,7 +378,7 @@ namespace Reports
                 // into a fifth row.
                 tb = table.AddTable(0, 5, 4);
                 tb.Width = table.Width;
-                for (int i=0; i<mas.Length; i++)
+                for (int i=0; i<cells.Length; i++)
                 {
                     int col = i % tb.Columns.Count;
                     int row = i / tb.Columns.Count;
@@ -386,7 +386,7 @@ namespace Reports
                     // Odd rows are the phone rows, where column 3 holds the "(W)" label, so that
                     // label is centered. Example: entry 8 lands at column 3, row 1.
                     if (col == 3 && row % 2 == 1) s += ";align:center";
-                    tb.Add(col, row,	mas[i],	s);
+                    tb.Add(col, row,	cells[i],	s);
                     tb.Columns[col].AdjustWidthByCell(row, e.Graphics);
                 }
 

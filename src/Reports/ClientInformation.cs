@@ -86,7 +86,7 @@ namespace Reports
 
 			RepTable.Table tb;
 			RepTable.Table t;
-			string[] mas;
+			string[] cells;
 
 			// Header block of 2 columns and 4 rows: the agency name sits in column 0 and spans all
 			// four rows, while the address, city line, phone and fax stack in column 1.
@@ -114,7 +114,7 @@ namespace Reports
 			// Twenty-four entries fill an 8-column grid row by row, giving three rows of labels,
 			// values and blank spacers. Example: entry 17 lands at column 17 % 8 = 1, row 17 / 8 =
 			// 2, which is the last name.
-			mas = new string[]{"REFERRAL DATE:", DTime.ToMMddyyyy(client_.getDate("DReferral"), "/"), " ", 
+			cells = new string[]{"REFERRAL DATE:", DTime.ToMMddyyyy(client_.getDate("DReferral"), "/"), " ", 
 								  "CONTACT DATE:", DTime.ToMMddyyyy(client_.getDate("DContact"), "/"), " ",
 								  " ", " ", 
 								  "ADMISSION DATE:", DTime.ToMMddyyyy(client_.EnrollDate(dt_, true), "/"), " ", 
@@ -126,14 +126,14 @@ namespace Reports
 
 			tb = table.AddTable(0, 8, 4);
 			tb.Width = table.Width;
-			for (int i=0; i<mas.Length; i++)
+			for (int i=0; i<cells.Length; i++)
 			{
 				int col = i % tb.Columns.Count;
 				int row = i / tb.Columns.Count;
 
 				// Columns 1, 4 and 7 hold values and get the bold italic data style. Fitting after
 				// every cell leaves each column as wide as its widest entry so far.
-				tb.Add(col, row, mas[i], ((col==1) || (col==4) || (col==7)) ? styleData : styleSimple);
+				tb.Add(col, row, cells[i], ((col==1) || (col==4) || (col==7)) ? styleData : styleSimple);
 				tb.Columns[col].AdjustWidthByCell(row, e.Graphics);
 			}
 			// Row 3 is one cell spanning all eight columns, shrunk to 0.03 high with a bottom
