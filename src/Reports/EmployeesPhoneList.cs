@@ -13,7 +13,7 @@ namespace Reports
     /// </summary>
     public class EmployeesPhoneList : PrintReport
     {
-        BaseObject<Employee>.List_t clients_ = new BaseObject<Employee>.List_t();
+        BaseObject<Employee>.List_t employees_ = new BaseObject<Employee>.List_t();
         DateTime dt_;
         String styleTitle = "fontFamily:Arial;fontSize:12;fontStyle:bold;align:center";
         String style = "fontFamily:Arial;fontSize:10";
@@ -22,7 +22,7 @@ namespace Reports
         String styleData = "fontFamily:Arial;fontSize:10;fontStyle:bold";
         String styleCheck = "fontFamily:Arial;fontSize:9;fontStyle:bold;align:right";
         Pen  pen = new Pen(Brushes.Black, 0.01f);
-        int  currentClient = 0;
+        int  currentEmployee = 0;
         float rowHeight = 0.4f;
         float sepWidth = 0.3f;
 
@@ -34,7 +34,7 @@ namespace Reports
             : this()
         {
             dt_ = day;
-            clients_ = Employee.ActiveEmployees(dt_);
+            employees_ = Employee.ActiveEmployees(dt_);
         }
 
         public EmployeesPhoneList()
@@ -48,7 +48,7 @@ namespace Reports
             // discarded here.
             dt_ = Filter.Day.Date;
             Employee.List_t employees = new Employee.List_t();
-            clients_.Clear();
+            employees_.Clear();
             bool res = Employee.LoadActiveEmployees(dt_, conn, employees);
             // The search dialog is shown only after a successful load; cancelling it aborts the
             // report by returning false.
@@ -56,9 +56,9 @@ namespace Reports
                 Employee.SearchFilter spec = new Employee.SearchFilter();
                 SELRABEX.EmployeeSearchFilterForm frm = new SELRABEX.EmployeeSearchFilterForm(spec);
                 if (frm.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-                    foreach (Employee client in employees) {
-                        if (spec.Check (client)) {
-                            clients_.Add(client);
+                    foreach (Employee employee in employees) {
+                        if (spec.Check (employee)) {
+                            employees_.Add(employee);
                         }
                     }
                 } else
@@ -73,7 +73,7 @@ namespace Reports
             // preview start from the first employee.
             if (currentPage_ == 1)
             {
-                currentClient = 0;
+                currentEmployee = 0;
             }
             Table main = new Table();
             main.Location = new PointF(page.Left, page.Top);
@@ -84,20 +84,20 @@ namespace Reports
             // Rows use 90% of the page height. For example, a 10-unit page with 0.4 rows gives
             // (int)(9/0.4) = 22 rows per page.
             int rowsCount = (int)(page.Height*9/10/rowHeight);
-            int firstClient = currentClient;
-            for (; currentClient < firstClient + rowsCount && currentClient < clients_.Count; currentClient++)
+            int firstEmployee = currentEmployee;
+            for (; currentEmployee < firstEmployee + rowsCount && currentEmployee < employees_.Count; currentEmployee++)
             {
-                Employee client = clients_[currentClient];
-                String phone1 = client.getString("phone1");
-                String phone2 = client.getString("phone2");
+                Employee employee = employees_[currentEmployee];
+                String phone1 = employee.getString("phone1");
+                String phone2 = employee.getString("phone2");
                 // The trailing ", " is always appended, so the address reads "street, city state,
                 // zip" with an optional "APT: room, " in between.
-                String address = client.getString("address")+", ";
-                if (client.getString("room").Length > 0)
-                    address += "APT: "+client.getString("room")+", ";
-                address += client.getString("city") + " " + client.getString("state") + ", " + client.getString("zip");
+                String address = employee.getString("address")+", ";
+                if (employee.getString("room").Length > 0)
+                    address += "APT: "+employee.getString("room")+", ";
+                address += employee.getString("city") + " " + employee.getString("state") + ", " + employee.getString("zip");
                 Table t = main.AddObjectRow(0, main.Rows.Count, new object[] {
-                    client.FullName, style,
+                    employee.FullName, style,
                     (phone1+", "+phone2).Trim(new char[] {' ', ','}), style,
                     address, style }, e.Graphics);
                 t.Rows[0].Height = rowHeight;
@@ -109,7 +109,7 @@ namespace Reports
             main.Print(e.Graphics, ref rc);
             // The loop stops at rowsCount, so any employee left over means another page is
             // requested.
-            if (currentClient < clients_.Count)
+            if (currentEmployee < employees_.Count)
             {
                 e.HasMorePages = true;
             }

@@ -276,7 +276,7 @@ insert into client_emroom(client,date,hospital,notes) values (1,'2024-05-02','Gr
         EmployeesPhoneList r = Wire(new EmployeesPhoneList(), Day);
         NotebookTests.Answer<SELRABEX.EmployeeSearchFilterForm>(f => f.Controls.OfType<ComboBox>().Single().SelectedIndex = 1);
         Assert.True(r.PreloadData());
-        Assert.Equal(new[] { "Smith, John" }, Field<IEnumerable>(r, "clients_").Cast<Employee>().Select(e => e.FullName));
+        Assert.Equal(new[] { "Smith, John" }, Field<IEnumerable>(r, "employees_").Cast<Employee>().Select(e => e.FullName));
         Assert.Equal(1, Pages(r));
     }
 
