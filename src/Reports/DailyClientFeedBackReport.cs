@@ -82,19 +82,19 @@ namespace Reports
             var reportDict = new SortedDictionary<DateTime, List<uint>>();
 
 
-            SELRABEXVisit.List_t list = new SELRABEXVisit.List_t();
-            RNVisit.List_t list1 = new RNVisit.List_t();
+            SELRABEXVisit.List_t pssList = new SELRABEXVisit.List_t();
+            RNVisit.List_t rnList = new RNVisit.List_t();
             ClientNote.List_t noteList = new ClientNote.List_t();
 
-            bool rc = SELRABEXVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), list);
-            rc = rc ? RNVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), list1) : rc;
+            bool rc = SELRABEXVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), pssList);
+            rc = rc ? RNVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), rnList) : rc;
             // Each load runs only if the previous ones succeeded. A failure leaves rlist_ empty
             // and rc false.
             rc = rc ? ClientNote.Load(from_, to_, client_, DBUtils.OpenConnection, noteList) : rc;
 
             if (rc)
             {
-                foreach (SELRABEXVisit v in list)
+                foreach (SELRABEXVisit v in pssList)
                 {
                     if (client_ != 0 && v.ClientId != client_) continue;
 
@@ -105,7 +105,7 @@ namespace Reports
                     if (!reportDict[v.Date].Contains(v.ClientId)) reportDict[v.Date].Add(v.ClientId);
                 }
 
-                foreach (RNVisit v in list1)
+                foreach (RNVisit v in rnList)
                 {
                     if (client_ != 0 && v.ClientId != client_) continue;
                     rnvisits_.Add(v);
@@ -142,14 +142,14 @@ namespace Reports
                 // sorted by name.
                 foreach (DateTime d in reportDict.Keys)
                 {
-                    var list2 = new Client.List_t();
+                    var dayClients = new Client.List_t();
 
                     foreach (uint id in reportDict[d])
-                        list2.Add(Client.Get(id));
+                        dayClients.Add(Client.Get(id));
 
-                    list2 = Client.NameOrdered(list2.ToArray());
+                    dayClients = Client.NameOrdered(dayClients.ToArray());
 
-                    foreach (Client item in list2)
+                    foreach (Client item in dayClients)
                     {
                         Record r;
                         r.client = item;
@@ -447,7 +447,7 @@ namespace Reports
         /// field is on its own line. Rows are at least 1 unit high. Paging works the same way as in
         /// PrintPage.
         /// </summary>
-        public void PrintPage1(PrintPageEventArgs e, Graphics g)
+        public void PrintPageThreeColumns(PrintPageEventArgs e, Graphics g)
         {
             if (currentPage_ == 1)
             {
