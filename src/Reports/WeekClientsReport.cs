@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Data;
 
-using CurrentListT = Sql.BaseObject<Client>.List_t;
+using ClientsT = Sql.BaseObject<Client>.List_t;
 
 namespace Reports
 {
@@ -28,10 +28,10 @@ namespace Reports
             // loops below use "dt <= to_" to cover all seven.
             to_ = dt.AddDays(6d);
 
-            CurrentListT all = Client.ActiveClients(from_, to_);
+            ClientsT all = Client.ActiveClients(from_, to_);
             all = Client.NameOrdered(all.ToArray());
-            CurrentListT hh = new CurrentListT();
-            CurrentListT tfc = new CurrentListT();
+            ClientsT hh = new ClientsT();
+            ClientsT op = new ClientsT();
             clients_.Clear();
             foreach (Client cl in all) {
                 uint program = cl.Program(from_);
@@ -45,10 +45,10 @@ namespace Reports
                     hh.Add(cl);
                 }
                 else if (provider.ProviderType == TELBELIA.DomainModel.Billing.MedicaidProviderType.OP) {
-                    tfc.Add(cl);
+                    op.Add(cl);
                 }
             }
-            clients_.AddRange(tfc);
+            clients_.AddRange(op);
             // The null entry is a group separator: PrintPage skips it and ends the page, so the
             // HHA group always starts on a new page.
             clients_.Add(null); 
@@ -87,7 +87,7 @@ namespace Reports
 
         Pen pen = new Pen(Brushes.Black, 0.01f);
 
-        CurrentListT clients_ = new CurrentListT();
+        ClientsT clients_ = new ClientsT();
         SELRABEXVisit.PersonDict_t pssvisits_ = new SELRABEXVisit.PersonDict_t();
         RNVisit.PersonDict_t rnvisits_ = new RNVisit.PersonDict_t();
         int currentClient = 0;
