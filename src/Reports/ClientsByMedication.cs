@@ -47,9 +47,9 @@ namespace Reports
 
 			foreach (Client client in Client.ActiveClients(dt_))
             {
-                var diag = Client.MedProfile.ItemOnDate(dt_, client.Profile, true);
-                if (null == diag) continue;
-				foreach(MedicationRecord rec in diag.Records)
+                var medProfile = Client.MedProfile.ItemOnDate(dt_, client.Profile, true);
+                if (null == medProfile) continue;
+				foreach(MedicationRecord rec in medProfile.Records)
 				{	
 					// Keys are lowercased and trimmed, so the same drug and dose written in
 					// different ways fall together. Records where both name and dose are blank are
@@ -73,12 +73,12 @@ namespace Reports
 			
 			var meds = filtered.Keys.ToList<string>();				
 			meds.Sort();
-			var apmList = new Utils.Dialog.AskItemList(meds.ToArray());
+			var picker = new Utils.Dialog.AskItemList(meds.ToArray());
 			// Cancelling the picker returns false, which ends the report before it prints.
-			if (apmList.ShowDialog() == DialogResult.OK)
+			if (picker.ShowDialog() == DialogResult.OK)
 			{
 				var added = new Sql.BaseObject<Client>.List_t();
-				foreach (string s in apmList.Values)
+				foreach (string s in picker.Values)
 				{				
 					texts_.Add(s);
 					foreach(var c in filtered[s])
