@@ -37,14 +37,14 @@ namespace Reports
         public override bool PreloadData(System.Data.IDbConnection conn)
         {
             dt_ = Filter.Day.Date;
-            var db = new Sql.BaseObject<Client>.List_t();
+            var active = new Sql.BaseObject<Client>.List_t();
             clients_.Clear();
             // clients_ is filled only when loading works, so a failed load leaves it empty and
             // returns false.
-            bool success = Client.LoadActiveClients(dt_, conn,db);
+            bool success = Client.LoadActiveClients(dt_, conn,active);
             if(success)
             {
-                foreach(var client in db)
+                foreach(var client in active)
                 {
                     clients_.Add(client);
                 }                

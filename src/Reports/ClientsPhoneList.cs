@@ -37,9 +37,9 @@ namespace Reports
         public override bool PreloadData(System.Data.IDbConnection conn)
         {
             dt_ = Filter.Day.Date;
-            var db = new Sql.BaseObject<Client>.List_t();
+            var active = new Sql.BaseObject<Client>.List_t();
             clients_.Clear();
-            bool success = Client.LoadActiveClients(dt_, conn, db);
+            bool success = Client.LoadActiveClients(dt_, conn, active);
             if(success)
             {
                 var filter = new Client.SearchFilter();
@@ -50,7 +50,7 @@ namespace Reports
                 if (frm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     displayenroll = filter.EnrollInMonth != 0;
-                    foreach (var client in db)
+                    foreach (var client in active)
                     {                        
                         if (filter.Check(client))
                         {
