@@ -36,17 +36,17 @@ namespace Reports
             string query = "select rf.rndate as futuredate,rf.client,rp.rndate as pastdate from ";
             query += "(select min(rn.date) as rndate,rn.client from rn_visits rn where rn.employee = {0} and rn.date >= {1} and rn.status=1  group by rn.client ) rf ";
             query += " left outer join ( select max(rn.date) as rndate,rn.client from rn_visits rn where rn.employee = {0} and rn.date <= {1} and rn.status=2 group by rn.client )  rp on rp.client = rf.client ";
-            var store = new BaseObject<SELRABEXVisit>.List_t();
+            var weekVisits = new BaseObject<SELRABEXVisit>.List_t();
             var visits = new Dictionary<uint, BaseObject<SELRABEXVisit>.List_t>();
             query = string.Format(query, rn,SqlMacros.SqlValue(dt));
-            var storeRn = new DBItem<DBRecord.Item>.List_t();
-            bool success = DBItem<DBRecord.Item>.LoadList(SqlMacros.QueryCommand(query, conn, null), storeRn);
+            var rnDates = new DBItem<DBRecord.Item>.List_t();
+            bool success = DBItem<DBRecord.Item>.LoadList(SqlMacros.QueryCommand(query, conn, null), rnDates);
             // The week's visits are loaded only if the first query worked, and a failure in either
             // load leaves the records empty.
-            success = success ? SELRABEXVisit.LoadList(conn,new Utils.DTime(dt),new Utils.DTime(dt.AddDays(7)),store) : success;
+            success = success ? SELRABEXVisit.LoadList(conn,new Utils.DTime(dt),new Utils.DTime(dt.AddDays(7)),weekVisits) : success;
             if (success)
             {
-                foreach (var visit in store)
+                foreach (var visit in weekVisits)
                 {
                     if (!visits.ContainsKey(visit.ClientId)) visits[visit.ClientId] = new BaseObject<SELRABEXVisit>.List_t();
                     visits[visit.ClientId].Add(visit);
@@ -54,13 +54,13 @@ namespace Reports
 
                 SortedList<string, List<List<string>>> items = new SortedList<string, List<List<string>>>();
                 SortedList<string, List<int>> lines = new SortedList<string, List<int>>();
-                foreach (var rec in storeRn)
+                foreach (var rec in rnDates)
                 {
                     // Four lines is the base cell height used for paging: name, phones and the two
                     // address lines. An apartment line adds one.
                     int maxLine = 4;
-                    var nDate = rec.getDate("futuredate");
-                    var dateF = rec.getDate("pastdate");
+                    var nextDate = rec.getDate("futuredate");
+                    var prevDate = rec.getDate("pastdate");
                     var client = Client.Get(rec.getUInt("client"));
                     if (null == client) continue;
                     var cells = new List<string>(new string[] { "", "","", "" });
@@ -87,8 +87,8 @@ namespace Reports
                         }
                     }
 
-                    cells[2] = Utils.DTime.ToMMddyyyy(dateF, "/");
-                    cells[3] = Utils.DTime.ToMMddyyyy(nDate, "/");
+                    cells[2] = Utils.DTime.ToMMddyyyy(prevDate, "/");
+                    cells[3] = Utils.DTime.ToMMddyyyy(nextDate, "/");
 
                     var workers = new List<string>();
                     if (visits.ContainsKey(client.Id))
@@ -136,7 +136,7 @@ namespace Reports
             return success;
         }
 
-        private Table Add()
+        private Table AddPageTable()
         {
             Page page = AddPage();
             // Each page starts with the nurse's name and then a new four-column table, and the
@@ -157,7 +157,7 @@ namespace Reports
         {
             int pageSize = 40;
 
-            Table table = Add();
+            Table table = AddPageTable();
             for (int i = 0; i < records.Count; i++)
             {
                 int lineCnt = lines[i];
@@ -166,7 +166,7 @@ namespace Reports
                 if (lineCnt + cnt_ > pageSize && lineCnt < pageSize)
                 {
                     Border(table);
-                    table = Add();
+                    table = AddPageTable();
                 }
 
                 var row = records[i];
