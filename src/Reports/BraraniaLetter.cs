@@ -31,9 +31,8 @@ namespace Reports
         {
             clients_.Clear();
             dt_ = Filter.Day.Date;
-            Client.List_t allClients = new Client.List_t();
-            // Clients are loaded straight into clients_; allClients is not used, and the load
-            // result is ignored, so this always reports success.
+            // Clients are loaded straight into clients_, and the load result is ignored, so this
+            // always reports success.
             Client.LoadActiveClients(dt_, conn , clients_);
             return true;
         }

@@ -125,7 +125,7 @@ namespace Reports
         public AttendanceReport(ReportNote.ClientDict_t notes) : base ("Monthly Attendance")
         {
             notes_ = notes;
-            doc_.DefaultPageSettings.Landscape = true;;
+            doc_.DefaultPageSettings.Landscape = true;
         }
 
         public AttendanceReport(int year, int month)
@@ -134,7 +134,7 @@ namespace Reports
             month_ = month;
             year_ = year;
             clients_ = Client.ActiveClients(dt, dt.AddMonths(1).AddDays(-1));
-            doc_.DefaultPageSettings.Landscape = true;;
+            doc_.DefaultPageSettings.Landscape = true;
         }
     
         public override void PrintPage(System.Drawing.Printing.PrintPageEventArgs e)
@@ -526,7 +526,7 @@ namespace Reports
         public WeekEmployeeReport(WeekAttendance week)
         {
             week_ = week;
-            doc_.DefaultPageSettings.Landscape = true;;
+            doc_.DefaultPageSettings.Landscape = true;
         }
     
         public override void PrintPage(System.Drawing.Printing.PrintPageEventArgs e)
