@@ -130,35 +130,35 @@ namespace Reports
             int rows = (int)((height - rowHeight) / rowHeight / 2);
             if (rows > (clients_.Count - currentClient)) rows = (clients_.Count - currentClient);
 
-            var header = table.AddTable(0, 2, rows);
+            var grid = table.AddTable(0, 2, rows);
 
-            header.Width = table.Width;
+            grid.Width = table.Width;
 
-            header.Add(0, 0, "", styleBold);
-            header.Add(1, 0, "Client's Name", styleBold);
-			header.Add(2, 0, "Medication", styleBold);
-            header.Rows[0].Height = 2 * rowHeight;
+            grid.Add(0, 0, "", styleBold);
+            grid.Add(1, 0, "Client's Name", styleBold);
+			grid.Add(2, 0, "Medication", styleBold);
+            grid.Rows[0].Height = 2 * rowHeight;
 
-            for(int c=0;c<header.Columns.Count;c++)
+            for(int c=0;c<grid.Columns.Count;c++)
             {
-                header.GetCell(c, 0).outerBorderWidth = 0.01f;
-                if(c!=3) header.Columns[c].AdjustWidthByCell(0, e.Graphics);
+                grid.GetCell(c, 0).outerBorderWidth = 0.01f;
+                if(c!=3) grid.Columns[c].AdjustWidthByCell(0, e.Graphics);
             }
 
             for (int r = 0; r < rows; r++)
             {
                 List<string> cell = clients_[currentClient + r];
-                header.Add(0, r + 1, (currentClient + r + 1).ToString(),style+";align:center");
+                grid.Add(0, r + 1, (currentClient + r + 1).ToString(),style+";align:center");
                 string txt = cell[0];
                 if (txt.Length > 26) txt = txt.Replace(", ", "\n");
-                header.Add(1, r + 1, txt, styleTitle+";align:center");
-                header.Add(2, r + 1, cell[1], styleTitle + ";align:center");
-                header.Rows[r + 1].Height = rowHeight * 2;
+                grid.Add(1, r + 1, txt, styleTitle+";align:center");
+                grid.Add(2, r + 1, cell[1], styleTitle + ";align:center");
+                grid.Rows[r + 1].Height = rowHeight * 2;
 
-                for (int c = 0; c < header.Columns.Count; c++)
+                for (int c = 0; c < grid.Columns.Count; c++)
                 {
-                    header.GetCell(c, r + 1).outerBorderWidth = 0.01f;
-                    if (c != 3) header.Columns[c].AdjustWidthByCell(r + 1, e.Graphics);
+                    grid.GetCell(c, r + 1).outerBorderWidth = 0.01f;
+                    if (c != 3) grid.Columns[c].AdjustWidthByCell(r + 1, e.Graphics);
                 }
 
             }

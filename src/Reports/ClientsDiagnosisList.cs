@@ -74,8 +74,8 @@ namespace Reports
             // that is 45 clients; long diagnosis lists make the rows taller, and fewer are kept.
             int cnt = (int)(page.Height * 9f / 10f / rowHeight);
             int start = currentClient;
-            RepTable.Table header = table.AddTable(0, 2, 1);
-            header.Width = table.Width;
+            RepTable.Table grid = table.AddTable(0, 2, 1);
+            grid.Width = table.Width;
 
             currentClient = start;
             for (; currentClient < (start + cnt) && currentClient < clients_.Count; currentClient++)
@@ -86,22 +86,22 @@ namespace Reports
                 foreach (var pair in client.ICDCodes(dt_, true))
                     diag.Add(pair.Key);
 
-                int index = header.Rows.Count;
-                header.Add(0, index, client.FullName, style);
-                header.Add(1, index, string.Join("; ", diag.ToArray()), style);
-                header.GetCell(0, index).outerBorderWidth = 0.01f;
-                header.GetCell(1, index).outerBorderWidth = 0.01f;
-                header.Columns[0].AdjustWidthByCell(index, e.Graphics);
+                int index = grid.Rows.Count;
+                grid.Add(0, index, client.FullName, style);
+                grid.Add(1, index, string.Join("; ", diag.ToArray()), style);
+                grid.GetCell(0, index).outerBorderWidth = 0.01f;
+                grid.GetCell(1, index).outerBorderWidth = 0.01f;
+                grid.Columns[0].AdjustWidthByCell(index, e.Graphics);
             }
             // The name column is sized to the longest name, and the diagnosis column gets the rest
             // of the width.
-            header.Columns[1].Width = header.Width - header.Columns[0].Width;
-            header.AdjustRows(e.Graphics);
+            grid.Columns[1].Width = grid.Width - grid.Columns[0].Width;
+            grid.AdjustRows(e.Graphics);
             // Long diagnosis lists make rows taller: the clients whose rows would pass the same
             // 90% of the page go back to the next page, keeping at least one client on this one.
-            while (header.Rows.Count > 2 && header.HintSize(e.Graphics, page.Size).Height > page.Height * 9f / 10f)
+            while (grid.Rows.Count > 2 && grid.HintSize(e.Graphics, page.Size).Height > page.Height * 9f / 10f)
             {
-                header.RemoveRow(header.Rows.Count - 1);
+                grid.RemoveRow(grid.Rows.Count - 1);
                 currentClient--;
             }
             

@@ -94,40 +94,40 @@ namespace Reports
             // the list.
             if (rows > (records.Count - currentClient)) rows = (records.Count - currentClient);
 
-            var header = table.AddTable(0, 2, rows);
+            var grid = table.AddTable(0, 2, rows);
 
-            header.Width = table.Width;
+            grid.Width = table.Width;
 
-            header.Add(0, 0, "", styleBold);
-            header.Add(1, 0, "Name", styleBold);
-            header.Add(2, 0, "Date", styleBold);
-            header.Add(3, 0, "Hospital", styleBold);
-            header.Add(4, 0, "Notes", styleBold);
-            header.Rows[0].Height = 2 * rowHeight;
+            grid.Add(0, 0, "", styleBold);
+            grid.Add(1, 0, "Name", styleBold);
+            grid.Add(2, 0, "Date", styleBold);
+            grid.Add(3, 0, "Hospital", styleBold);
+            grid.Add(4, 0, "Notes", styleBold);
+            grid.Rows[0].Height = 2 * rowHeight;
 
-            for(int c=0;c<header.Columns.Count;c++)
+            for(int c=0;c<grid.Columns.Count;c++)
             {
-                header.GetCell(c, 0).outerBorderWidth = 0.01f;
+                grid.GetCell(c, 0).outerBorderWidth = 0.01f;
                 // Column 1 (Name) is not sized to fit its cells. Every other column is widened to
                 // its content.
-                if(c!=1) header.Columns[c].AdjustWidthByCell(0, e.Graphics);
+                if(c!=1) grid.Columns[c].AdjustWidthByCell(0, e.Graphics);
             }
 
             for (int r = 0; r < rows; r++)
             {
                 List<string> rec = records[currentClient + r];
-                header.Add(0, r + 1, (currentClient + r + 1).ToString(),style+";align:center");
-                header.Add(1, r + 1, rec[0], styleTitle + ";align:center");
-                header.Add(2, r + 1, rec[1], styleTitle + ";align:center");
-                header.Add(3, r + 1, rec[2], styleTitle + ";align:center");
-                header.Add(4, r + 1, rec[3], styleTitle + ";align:center");
+                grid.Add(0, r + 1, (currentClient + r + 1).ToString(),style+";align:center");
+                grid.Add(1, r + 1, rec[0], styleTitle + ";align:center");
+                grid.Add(2, r + 1, rec[1], styleTitle + ";align:center");
+                grid.Add(3, r + 1, rec[2], styleTitle + ";align:center");
+                grid.Add(4, r + 1, rec[3], styleTitle + ";align:center");
 
-                header.Rows[r + 1].Height = rowHeight * 2;
+                grid.Rows[r + 1].Height = rowHeight * 2;
 
-                for (int c = 0; c < header.Columns.Count; c++)
+                for (int c = 0; c < grid.Columns.Count; c++)
                 {
-                    header.GetCell(c, r + 1).outerBorderWidth = 0.01f;
-                    if (c != 1) header.Columns[c].AdjustWidthByCell(r + 1, e.Graphics);
+                    grid.GetCell(c, r + 1).outerBorderWidth = 0.01f;
+                    if (c != 1) grid.Columns[c].AdjustWidthByCell(r + 1, e.Graphics);
                 }
 
             }
