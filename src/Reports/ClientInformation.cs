@@ -30,8 +30,8 @@ namespace Reports
 		private DateTime dt_;
 		private Client client_ = null;
 
-		private string style14    = "fontSize:10"; 
-		private string style14Bold = "fontSize:10;fontStyle:bold,italic";
+		private string style10    = "fontSize:10"; 
+		private string style10Bold = "fontSize:10;fontStyle:bold,italic";
 		private string styleTitle = "fontName:Arial;fontSize:12;fontStyle:bold,italic";
         private string styleTitle1 = "fontName:Arial;fontSize:14;fontStyle:bold";
 		private string styleAddress = "fontName:Arial;fontSize:10;fontStyle:bold,italic";
@@ -86,7 +86,7 @@ namespace Reports
 
 			RepTable.Table tb;
 			RepTable.Table t;
-			string[] mas;
+			string[] cells;
 
 			// Header block of 2 columns and 4 rows: the agency name sits in column 0 and spans all
 			// four rows, while the address, city line, phone and fax stack in column 1.
@@ -114,7 +114,7 @@ namespace Reports
 			// Twenty-four entries fill an 8-column grid row by row, giving three rows of labels,
 			// values and blank spacers. Example: entry 17 lands at column 17 % 8 = 1, row 17 / 8 =
 			// 2, which is the last name.
-			mas = new string[]{"REFERRAL DATE:", DTime.ToMMddyyyy(client_.getDate("DReferral"), "/"), " ", 
+			cells = new string[]{"REFERRAL DATE:", DTime.ToMMddyyyy(client_.getDate("DReferral"), "/"), " ", 
 								  "CONTACT DATE:", DTime.ToMMddyyyy(client_.getDate("DContact"), "/"), " ",
 								  " ", " ", 
 								  "ADMISSION DATE:", DTime.ToMMddyyyy(client_.EnrollDate(dt_, true), "/"), " ", 
@@ -126,14 +126,14 @@ namespace Reports
 
 			tb = table.AddTable(0, 8, 4);
 			tb.Width = table.Width;
-			for (int i=0; i<mas.Length; i++)
+			for (int i=0; i<cells.Length; i++)
 			{
 				int col = i % tb.Columns.Count;
 				int row = i / tb.Columns.Count;
 
 				// Columns 1, 4 and 7 hold values and get the bold italic data style. Fitting after
 				// every cell leaves each column as wide as its widest entry so far.
-				tb.Add(col, row, mas[i], ((col==1) || (col==4) || (col==7)) ? styleData : styleSimple);
+				tb.Add(col, row, cells[i], ((col==1) || (col==4) || (col==7)) ? styleData : styleSimple);
 				tb.Columns[col].AdjustWidthByCell(row, e.Graphics);
 			}
 			// Row 3 is one cell spanning all eight columns, shrunk to 0.03 high with a bottom
@@ -359,7 +359,7 @@ namespace Reports
 		private void PrintStringMember(PrintPageEventArgs e, string member, RectangleF rec, ref SizeF size)
 		{
 			string s = string.Format("{0}", client_.get(member));
-			PrintString (e, s, style14Bold, rec, ref size);
+			PrintString (e, s, style10Bold, rec, ref size);
 		}
 
 		/// <summary>
@@ -370,7 +370,7 @@ namespace Reports
 		{
 			DTime d = client_.get(member) as DTime;
 			string s = DTime.ToMMddyyyy(d, "/");
-			PrintString (e, s, style14Bold, rec,ref size);
+			PrintString (e, s, style10Bold, rec,ref size);
 		}		
 
 		/// <summary>
@@ -381,8 +381,8 @@ namespace Reports
 		private void PrintBool(PrintPageEventArgs e, bool check, RectangleF rec, ref SizeF size)
 		{
 			string s = check ? "V" : " ";
-			SizeF size1 = GetSize(e, "V", style14Bold);
-			PrintString (e, s, check ? style14Bold : style14 , rec, ref size);
+			SizeF size1 = GetSize(e, "V", style10Bold);
+			PrintString (e, s, check ? style10Bold : style10 , rec, ref size);
 			e.Graphics.DrawRectangle (pen, rec.X, rec.Y, size1.Height, size1.Height);
 			size.Height = size1.Height;
 			size.Width  = size1.Height;

@@ -81,22 +81,20 @@ namespace Reports
             rlist_.Clear();
             var reportDict = new SortedDictionary<DateTime, List<uint>>();
 
-            reportDict = new SortedDictionary<DateTime, List<uint>>();
 
-
-            SELRABEXVisit.List_t list = new SELRABEXVisit.List_t();
-            RNVisit.List_t list1 = new RNVisit.List_t();
+            SELRABEXVisit.List_t pssList = new SELRABEXVisit.List_t();
+            RNVisit.List_t rnList = new RNVisit.List_t();
             ClientNote.List_t noteList = new ClientNote.List_t();
 
-            bool rc = SELRABEXVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), list);
-            rc = rc ? RNVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), list1) : rc;
+            bool rc = SELRABEXVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), pssList);
+            rc = rc ? RNVisit.LoadList(DBUtils.OpenConnection, new DTime(from_), new DTime(to_), rnList) : rc;
             // Each load runs only if the previous ones succeeded. A failure leaves rlist_ empty
             // and rc false.
             rc = rc ? ClientNote.Load(from_, to_, client_, DBUtils.OpenConnection, noteList) : rc;
 
             if (rc)
             {
-                foreach (SELRABEXVisit v in list)
+                foreach (SELRABEXVisit v in pssList)
                 {
                     if (client_ != 0 && v.ClientId != client_) continue;
 
@@ -107,7 +105,7 @@ namespace Reports
                     if (!reportDict[v.Date].Contains(v.ClientId)) reportDict[v.Date].Add(v.ClientId);
                 }
 
-                foreach (RNVisit v in list1)
+                foreach (RNVisit v in rnList)
                 {
                     if (client_ != 0 && v.ClientId != client_) continue;
                     rnvisits_.Add(v);
@@ -144,14 +142,14 @@ namespace Reports
                 // sorted by name.
                 foreach (DateTime d in reportDict.Keys)
                 {
-                    var list2 = new Client.List_t();
+                    var dayClients = new Client.List_t();
 
                     foreach (uint id in reportDict[d])
-                        list2.Add(Client.Get(id));
+                        dayClients.Add(Client.Get(id));
 
-                    list2 = Client.NameOrdered(list2.ToArray());
+                    dayClients = Client.NameOrdered(dayClients.ToArray());
 
-                    foreach (Client item in list2)
+                    foreach (Client item in dayClients)
                     {
                         Record r;
                         r.client = item;
@@ -181,7 +179,7 @@ namespace Reports
                     data.Add("\r\n");
                     var rowClient = rlist_[i].client;
                     var dt = rlist_[i].dt;
-                    string cname = rowClient.FullName + " " + ((string)rowClient.getString("Phone1") + ", " + (string)rowClient.getString("Phone2"));
+                    string cname = rowClient.FullName + " " + (rowClient.getString("Phone1") + ", " + rowClient.getString("Phone2"));
                     // Trimming removes the separator left when one or both phones are empty. For
                     // example, "Ann Lee , " becomes "Ann Lee".
                     cname = cname.Trim(' ', ',');
@@ -209,7 +207,7 @@ namespace Reports
                         // that is, when the id is not 0.
                         if (v.EmployeeId != 0)
                         {
-                            string ephone = (string)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                            string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                             ephone = ephone.Trim(' ', ',');
                             vdata.Add(Employee.Get(v.EmployeeId).FullName);
                             vdata.Add(ephone);
@@ -229,7 +227,7 @@ namespace Reports
                         vdata.Add(s);
                         if (v.EmployeeId != 0)
                         {
-                            string ephone = (String)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                            string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                             ephone = ephone.Trim(' ', ',');
                             vdata.Add(Employee.Get(v.EmployeeId).FullName);
                             vdata.Add(ephone);
@@ -339,7 +337,7 @@ namespace Reports
                 int n1 = 1;
                 row = table2.Rows.Count;
 
-                string cname = client.FullName + "\n" + (string)client.getString("Phone1") + ", " + (string)client.getString("Phone2");
+                string cname = client.FullName + "\n" + client.getString("Phone1") + ", " + client.getString("Phone2");
                 cname = cname.Trim(' ', ',');
                 if (from_ != to_)
                     cname = DTime.ToMMddyyyy(dt, "/") + "\n" + cname;
@@ -365,7 +363,7 @@ namespace Reports
                     vdata.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (string)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         vdata.Add(Employee.Get(v.EmployeeId).FullName);
                         vdata.Add(ephone);
@@ -385,7 +383,7 @@ namespace Reports
                     vdata.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (String)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         vdata.Add(Employee.Get(v.EmployeeId).FullName);
                         vdata.Add(ephone);
@@ -449,7 +447,7 @@ namespace Reports
         /// field is on its own line. Rows are at least 1 unit high. Paging works the same way as in
         /// PrintPage.
         /// </summary>
-        public void PrintPage1(PrintPageEventArgs e, Graphics g)
+        public void PrintPageThreeColumns(PrintPageEventArgs e, Graphics g)
         {
             if (currentPage_ == 1)
             {
@@ -502,7 +500,7 @@ namespace Reports
                 int n1 = 1;
                 row = table2.Rows.Count;
 
-                string cname = client.FullName + "\n" + (string)client.getString("Phone1") + ", " + (string)client.getString("Phone2");
+                string cname = client.FullName + "\n" + client.getString("Phone1") + ", " + client.getString("Phone2");
                 cname = cname.Trim(' ', ',');
                 if (from_ != to_)
                     cname = DTime.ToMMddyyyy(dt, "/") + "\n" + cname;
@@ -526,7 +524,7 @@ namespace Reports
                     data.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (string)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         data.Add(Employee.Get(v.EmployeeId).FullName);
                         data.Add(ephone);
@@ -544,7 +542,7 @@ namespace Reports
                     data.Add(s);
                     if (v.EmployeeId != 0)
                     {
-                        string ephone = (String)Employee.Get(v.EmployeeId).getString("phone1") + ", " + (string)Employee.Get(v.EmployeeId).getString("phone2");
+                        string ephone = Employee.Get(v.EmployeeId).getString("phone1") + ", " + Employee.Get(v.EmployeeId).getString("phone2");
                         ephone = ephone.Trim(' ', ',');
                         data.Add(Employee.Get(v.EmployeeId).FullName);
                         data.Add(ephone);
